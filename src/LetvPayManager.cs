@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members, so it carries no state or behaviour.
+/// </summary>
+public class LetvPayManager
+{
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using LitJson;
+
+/// <summary>
+/// Empty component with no fields or methods.
+/// </summary>
+public class QihuAgent : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using LitJson;
+
+
+public class WdjAgent : MonoBehaviour
+{
+    
+}
