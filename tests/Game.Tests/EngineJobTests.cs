@@ -1,0 +1,40 @@
+// Jobs that run on the engine stand-in through the game's own scripts: frame loop, components, destruction.
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class EngineJobTests : EngineTest
+	{
+		[Fact]
+		public void DropFliesToItsTargetThenRemovesItself()
+		{
+			GameObject target = new GameObject("Player");
+			target.transform.position = new Vector3(3, 0, 4);
+			GameObject drop = new GameObject("HpDrop");
+			DropHpAi ai = drop.AddComponent<DropHpAi>();
+			ai.Target = target;
+			ai.m_speed = 10f;
+
+			EngineHost.Step();
+			Assert.Equal(10f / 30f, drop.transform.position.magnitude, 3);
+
+			Assert.True(EngineHost.RunUntil(() => drop.GetComponent<EffectAutoDestruct>() != null, 30));
+			Assert.True((target.transform.position - drop.transform.position).magnitude <= 10f / 30f);
+			Assert.True(EngineHost.RunUntil(() => drop == null, 10));
+			Assert.True(target != null);
+		}
+
+		[Fact]
+		public void DropWhoseTargetIsGoneFadesAway()
+		{
+			GameObject target = new GameObject("Player");
+			GameObject drop = new GameObject("HpDrop");
+			drop.AddComponent<DropHpAi>().Target = target;
+			Object.Destroy(target);
+			EngineHost.Step();
+			Assert.True(target == null);
+			Assert.True(EngineHost.RunUntil(() => drop == null, 10));
+		}
+	}
+}
