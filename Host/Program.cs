@@ -20,6 +20,15 @@ public static class Program
 			EngineHost.ResourcesPath = Path.Combine(root, "Resources");
 		}
 		EngineHost.PlayerPrefsPath = Environment.GetEnvironmentVariable("HOST_PLAYERPREFS") ?? Path.Combine(Path.GetTempPath(), "game-host-playerprefs.txt");
+		// The game server's address the code names is pointed at this machine: HOST_MAP="host=address[:port],...".
+		foreach (string pair in (Environment.GetEnvironmentVariable("HOST_MAP") ?? "203.0.113.10=127.0.0.1").Split(','))
+		{
+			string[] kv = pair.Split('=');
+			if (kv.Length == 2)
+			{
+				EngineHost.HostMap[kv[0].Trim()] = kv[1].Trim();
+			}
+		}
 		EngineHost.LogWritten += line => Console.WriteLine(line);
 		string loaded = null;
 		EngineHost.SceneLoaded += name => { loaded = name; Console.WriteLine("[Scene] " + name); };

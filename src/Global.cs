@@ -222,6 +222,9 @@ public static class Global
 	// Blueprints won in the missions, as the part of the equipment key after the character token
 	// (weapon keys are "<char>_<slot>_<last name token>"); the names are choices.
 	public static readonly string[] BlueprintNameList = { "A_6", "B_6", "A_7", "B_7", "A_8", "B_8", "A_9", "B_9", "A_10", "B_10" };
+	// Characters that own blueprints: the two that the shop and the server know (set before the
+	// builders below read it: static fields start in text order).
+	private static readonly CharIndex[] BlueprintOwners = { CharIndex.Gunner, CharIndex.Explode };
 	// "<CharString>_<blueprint name>" for each character that owns blueprints, and, at the same
 	// index, the wave level of the mission that gives it.
 	public static readonly string[] BlueprintString = BuildBlueprintString();
@@ -347,9 +350,6 @@ public static class Global
 	#endregion
 	
 	#region static data builders
-	
-	// Characters that own blueprints: the two that the shop and the server know.
-	private static readonly CharIndex[] BlueprintOwners = { CharIndex.Gunner, CharIndex.Explode };
 	
 	private static string[] BuildBlueprintString()
 	{

@@ -36,5 +36,34 @@ namespace Game.Tests
 			Assert.True(target == null);
 			Assert.True(EngineHost.RunUntil(() => drop == null, 10));
 		}
+	
+		[Fact]
+		public void OneAudioPlayerCarriesMusicAcrossScenesAndMutesEffects()
+		{
+			new GameObject("Sound").AddComponent<AudioManager>();
+			GameObject second = new GameObject("Sound2");
+			second.AddComponent<AudioManager>();
+			EngineHost.Step(2);
+			Assert.True(second == null);
+			GameObject player = GameObject.Find("AudioManager");
+			AudioSource source = player.GetComponent<AudioSource>();
+
+			AudioClip music = AudioClip.Create("theme", 44100 * 60, 1, 44100, false, false);
+			AudioManager.PlayMusic(null, music, 0.5f);
+			Application.LoadLevel("ShopScene");
+			EngineHost.Step();
+			Assert.Equal("ShopScene", Application.loadedLevelName);
+			Assert.True(source != null && source.isPlaying && source.loop);
+			Assert.Equal(0.5f, source.volume);
+
+			source.Stop();
+			AudioClip shot = AudioClip.Create("shot", 4410, 1, 44100, false, false);
+			AudioListener.volume = 0;
+			AudioManager.PlaySfx(null, shot);
+			Assert.False(source.isPlaying);
+			AudioListener.volume = 1;
+			AudioManager.PlaySfx(null, shot);
+			Assert.True(source.isPlaying);
+		}
 	}
 }

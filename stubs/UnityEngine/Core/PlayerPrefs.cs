@@ -22,7 +22,7 @@ namespace UnityEngine
 				{
 					s_loadedFrom = path;
 					s_values = new Dictionary<string, string[]>();
-					if (File.Exists(path))
+					if (File.Exists(path) && new FileInfo(path).Length > 0)
 					{
 						try
 						{
