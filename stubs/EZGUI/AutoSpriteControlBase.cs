@@ -152,32 +152,40 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 
 	/// <summary>
 	/// Calls methodName on target by name, private methods included, found on the target's most
-	/// derived type and its bases. The argument follows the method's parameters. When strParam is
+	/// derived type and its bases. With no target set (a view built at run time from a prefab
+	/// cannot name the scene's script), the nearest script on this object or above it that has
+	/// the method is the target. The argument follows the method's parameters. When strParam is
 	/// set, the first of these forms that exists is called: (string) with strParam, (string, int)
-	/// with strParam and intParam, (), (int) with intParam, (a type this control is) with the
-	/// control. When strParam is empty: (), (int), (string, int), (string), (control).
+	/// with strParam and intParam, (), (int) with intParam, (int, control) with intParam and this
+	/// control, (a type this control is) with the control. When strParam is empty: (), (int),
+	/// (int, control), (string, int), (string), (control).
 	/// </summary>
 	protected void InvokeByName(MonoBehaviour target, string methodName, string strParam, int intParam)
 	{
-		if (target == null || string.IsNullOrEmpty(methodName))
+		if (string.IsNullOrEmpty(methodName))
 		{
 			return;
 		}
-		List<MethodInfo> found = new List<MethodInfo>();
-		for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+		for (Transform t = transform; ReferenceEquals(target, null) && t != null; t = t.parent)
 		{
-			foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
 			{
-				if (m.Name == methodName)
+				if (!(mb is SpriteRoot) && MethodsNamed(mb, methodName).Count > 0)
 				{
-					found.Add(m);
+					target = mb;
+					break;
 				}
 			}
 		}
+		if (target == null)
+		{
+			return;
+		}
+		List<MethodInfo> found = MethodsNamed(target, methodName);
 		string str = strParam ?? string.Empty;
 		string[] order = str.Length > 0
-			? new string[] { "s", "si", "", "i", "c" }
-			: new string[] { "", "i", "si", "s", "c" };
+			? new string[] { "s", "si", "", "i", "ic", "c" }
+			: new string[] { "", "i", "ic", "si", "s", "c" };
 		foreach (string form in order)
 		{
 			foreach (MethodInfo m in found)
@@ -192,6 +200,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 					case "s": args = new object[] { str }; break;
 					case "si": args = new object[] { str, intParam }; break;
 					case "i": args = new object[] { intParam }; break;
+					case "ic": args = new object[] { intParam, this }; break;
 					case "c": args = new object[] { this }; break;
 					default: args = new object[0]; break;
 				}
@@ -232,6 +241,26 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 		{
 			return "c";
 		}
+		if (ps.Length == 2 && ps[0].ParameterType == typeof(int) && !ps[1].ParameterType.IsByRef && ps[1].ParameterType.IsAssignableFrom(GetType()))
+		{
+			return "ic";
+		}
 		return null;
+	}
+
+	static List<MethodInfo> MethodsNamed(MonoBehaviour target, string methodName)
+	{
+		List<MethodInfo> found = new List<MethodInfo>();
+		for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (m.Name == methodName)
+				{
+					found.Add(m);
+				}
+			}
+		}
+		return found;
 	}
 }
