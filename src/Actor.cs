@@ -12,6 +12,7 @@ public class Actor : Attribute
         Upper,
         Pants,
         Num,
+        Max = Num,
     }    
 
     const int BUFF_CHARACTER_MAX_NUM = 10;
@@ -963,7 +964,7 @@ public class Actor : Attribute
         ChangeEquip(EquipPref, equipment, eEnum, isNeedChangeData, 0, comp, comLevel);
     }
 
-    public void ChangeEquip(string equipment, EquipEnum eEnum, bool isNeedChangeData, int equipId = 0)
+    public void ChangeEquip(string equipment, EquipEnum eEnum, bool isNeedChangeData = false, int equipId = 0)
     {
         if (string.IsNullOrEmpty(equipment))
         {
@@ -1966,7 +1967,7 @@ public class Actor : Attribute
             dodgeRate -= attackerHitRate;
             if ( dodgeRate > 0 && UnityEngine.Random.Range( 0.0f, 1.0f ) < dodgeRate )
             {
-                LevelInfo.Active.PlayCriticalDamageNumber(this, DataTables.GetTextDataByID((int)STRING_INDEX.STR_UI_MISS_2, Global.LanguageType), Color.green);
+                LevelInfo.Active.PlayCriticalDamageNumber(this, DataTables.GetTextDataByID((int)TextDataEnum.STR_UI_MISS_2, Global.LanguageType), Color.green);
                 if (m_dodgeShieldPrefab && m_dodgeShield == null)
                 {
                     m_dodgeShield = (GameObject)Instantiate(m_dodgeShieldPrefab, LastPos, transform.rotation);

@@ -65,7 +65,36 @@ public enum TextDataEnum
 	TURKEY,
 	ARABIC,
 	CHINESETRA,
-	JAPANESE
+	JAPANESE,
+	/// <summary>
+	/// Text ids: these values are row positions in the text table (GetTextDataByID), not language
+	/// columns.
+	/// </summary>
+	SAID_UP = 6,
+	SAID_MAX = 7,
+	SAID_CHARATTR_ATTACKPOWER = 41,
+	LEVEL = 46,
+	SAID_CHARATTR_DURATION = 47,
+	SAID_CHARATTR_ENERGYORB = 48,
+	SAID_CHARATTR_VALKRIE = 49,
+	SAID_CHARATTR_DISTANCE = 50,
+	SAID_CHARATTR_SHIELDHP = 51,
+	SAID_CHARATTR_SKILLCD = 52,
+	SAID_CHARATTR_ATTACKINER = 55,
+	SAID_CHARATTR_RANGE = 56,
+	S_select = 304,
+	S_difficulty = 305,
+	S_HOSTSELECT = 306,
+	S_SEARCHING = 307,
+	S_MATCHING = 308,
+	S_CONNECTING = 309,
+	S_HIGHSCORE = 310,
+	S_bestwave = 311,
+	S_EASY_EQUIP = 316,	// the five difficulty names are 316 to 320
+	S_DEFTITLE = 321,
+	STR_UI_MISS_2 = 347,
+	S_MISSIONSELECT = 418,
+	SUCCESS_UPGRADE = 1002
 }
 
 public enum UpgradableOutfitDataEnum

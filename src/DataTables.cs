@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Loads every tab-separated table once into static arrays, so all instances and scenes share the
@@ -756,6 +757,11 @@ public class DataTables : MonoBehaviour
 	}
 	
 	//trigger text data
+	public static string GetTextDataByID(TextDataEnum Id, TextDataEnum type = TextDataEnum.INVALID)
+	{
+		return GetTextDataByID((int)Id, type);
+	}
+
 	public static string GetTextDataByID(int Id, TextDataEnum type = TextDataEnum.INVALID)
 	{
 		if (TextTable != null)
@@ -1054,6 +1060,51 @@ public class DataTables : MonoBehaviour
 			}
 		}
 		return null;
+	}
+	
+	/// <summary>
+	/// The shop's auto-add (UIShop.AutoAddSkillAndFacilities) counts the skills by their place in
+	/// DataCache.m_stringSkill (m_key: the skill prefab name) and the facilities by type.
+	/// </summary>
+	public class PoolItem
+	{
+		public string m_key;
+	}
+	
+	public static List<PoolItem> m_skillPool
+	{
+		get
+		{
+			List<PoolItem> pool = new List<PoolItem>();
+			foreach (string skill in DataCache.m_stringSkill)
+			{
+				PoolItem item = new PoolItem();
+				item.m_key = skill;
+				pool.Add(item);
+			}
+			return pool;
+		}
+	}
+	
+	public static List<FacilitiesData> m_facilitiesPool
+	{
+		get
+		{
+			List<FacilitiesData> pool = new List<FacilitiesData>();
+			for (int type = 0; type < (int)FacilitiesManager.Facilities.MAX_NUM; type++)
+			{
+				pool.Add(GetFacilitiesData(type, 1));
+			}
+			return pool;
+		}
+	}
+	
+	/// <summary>
+	/// The place of an equipment name in a list of names, -1 when it is not there.
+	/// </summary>
+	public static int GetIndexForEquipment(List<string> list, string name)
+	{
+		return list.IndexOf(name);
 	}
 	
 	private void ReadBufferTable()

@@ -111,11 +111,11 @@ public class FlashEnemy : Enemy
         }
         // 如果被搬运
         GameObject src = null;
-        // BuffCare overwrites param through out, so this allocation only gives a defined value
+        // BuffCare may overwrite param through ref, so this allocation only gives a defined value
         // when no buff is found.
         float[] param = new float[Global.CARE_PARAM_NUM];
         if (!m_Actor.IsVanishing() &&
-            null != m_Actor.BuffCare(Buff.BuffCareEnum.FIX_POS, out src, out param))
+            null != m_Actor.BuffCare(Buff.BuffCareEnum.FIX_POS, ref src, ref param))
         {
             if (src)
             {
@@ -148,7 +148,7 @@ public class FlashEnemy : Enemy
             return;
         }
 
-        if (null != m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, out src, out param))
+        if (null != m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, ref src, ref param))
         {
             DoDizzy();
             StopEffect();
@@ -248,7 +248,7 @@ public class FlashEnemy : Enemy
             float rate = 1.0f;
             GameObject src = null;
             float[] param = new float[Global.CARE_PARAM_NUM];
-            if (null != m_Actor.BuffCare(Buff.BuffCareEnum.ATTACK_SPEED, out src, out param))
+            if (null != m_Actor.BuffCare(Buff.BuffCareEnum.ATTACK_SPEED, ref src, ref param))
             {
                 rate = param[0];
             }

@@ -6,6 +6,10 @@ using UnityEngine;
 /// </summary>
 public class GameInput
 {
+    public static class GameAction { public const int FIRE = 0; }
+    public static class Button { public const int ButtonA = 0; public const int ButtonB = 1; }
+    public static class CONTROL_INDEX { public const int SELECT = 0; }
+
     /// <summary>
     /// Held means the touch moved or stayed still this frame; Began and Ended frames do not count.
     /// </summary>

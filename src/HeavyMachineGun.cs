@@ -60,7 +60,7 @@ public class HeavyMachineGun : MachineGun
                     Bullet b = bullet.GetComponent<Bullet>();
                     if (b)
                     {
-                        b.SetDirection(direction, m_target, cb);
+                        b.SetDirection(direction, m_target, m_pierceRate);
                         b.SetDamage(m_damage, m_ownerCriticalRate, m_ownerCriticalDamage);
                         b.SetOwner(m_owner);
                         b.SetBulletBuff(buffPrefab, m_stunRate, m_poisonRate, m_lifeRestoreRate, m_freezeRate);

@@ -143,7 +143,7 @@ public abstract class Launcher : Enemy
             GameObject caster = null;
             float[] careParams = new float[Global.CARE_PARAM_NUM];
             // 眩晕buff严格人物状态
-            if (m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, out caster, out careParams) != null)
+            if (m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, ref caster, ref careParams) != null)
             {
                 DoDizzy();
                 return;

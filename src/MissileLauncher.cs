@@ -120,7 +120,7 @@ public class MissileLauncher : Launcher
                             tempPos.x += r;
                             tempPos.z += z;
                             bulletScript.SetPosition(tempPos, m_target.layer, m_missileRiseTime, m_missileSuspendTime);
-                            bulletScript.SetDirection(projectileTrans.right, m_target);
+                            bulletScript.SetDirection(projectileTrans.right, m_target, 0f);
                             bulletScript.SetOwner(gameObject);
 
                             bulletScript.SetDamage(m_Actor.GetActorAttr(Attribute.AttributeEnum.AttackPower), 0, 0);

@@ -144,10 +144,10 @@ public class ParallelShotEnemy : Enemy {
 
 		// 检查特殊buff的作用
 		GameObject causeBuffCharacter = null;
-		// The buff query overwrites this array through its out parameter, so this allocation only
+		// The buff query may overwrite this array through its ref parameter, so this allocation only
 		// sets a default.
 		float[] causeBuffParam = new float[Global.CARE_PARAM_NUM];
-		if (m_Actor.BuffCare(Buff.BuffCareEnum.FIX_POS, out causeBuffCharacter, out causeBuffParam)) {
+		if (m_Actor.BuffCare(Buff.BuffCareEnum.FIX_POS, ref causeBuffCharacter, ref causeBuffParam)) {
 			// 催眠
 			if (causeBuffCharacter) {
 				// Pulls the enemy toward the buff's caster on x and z separately. Each axis moves
@@ -167,7 +167,7 @@ public class ParallelShotEnemy : Enemy {
 				transform.position += new Vector3(x, 0, z);
 			}
 			return;
-		}else if (m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, out causeBuffCharacter, out causeBuffParam)) {
+		}else if (m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, ref causeBuffCharacter, ref causeBuffParam)) {
 			DoDizzy();
 			return;
 		}

@@ -67,7 +67,7 @@ public class Plant : MultiShotEnemy {
 				float fRate = 1f;
 				GameObject causeBuffCharacter = null;
 				float[] causeBuffParam = new float[Global.CARE_PARAM_NUM];
-				if (m_Actor.BuffCare(Buff.BuffCareEnum.ATTACK_SPEED, out causeBuffCharacter, out causeBuffParam)) {
+				if (m_Actor.BuffCare(Buff.BuffCareEnum.ATTACK_SPEED, ref causeBuffCharacter, ref causeBuffParam)) {
 					fRate = causeBuffParam[0];
 				}
 				AnimationManager.PlayAnimation(transform, Animation_Attack_Idle, false, WrapMode.Loop, fRate);
@@ -140,7 +140,7 @@ public class Plant : MultiShotEnemy {
 					float[] causeBuffParam = new float[Global.CARE_PARAM_NUM];
 					// Bosses skip the hypnosis and dizzy handling. For the rest, either effect
 					// pulls or stuns the plant and clears any pending weapon hit.
-					if (m_Actor.BuffCare(Buff.BuffCareEnum.FIX_POS, out causeBuffCharacter, out causeBuffParam) && causeBuffCharacter) 
+					if (m_Actor.BuffCare(Buff.BuffCareEnum.FIX_POS, ref causeBuffCharacter, ref causeBuffParam) && causeBuffCharacter) 
 					{// 催眠
 							Vector3 car = causeBuffCharacter.transform.position - m_Actor.LastPos;
 							float x = 0;
@@ -160,7 +160,7 @@ public class Plant : MultiShotEnemy {
 							CancelAttack();
 						    break;
 					}
-					if (m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, out causeBuffCharacter, out causeBuffParam)) 
+					if (m_Actor.BuffCare(Buff.BuffCareEnum.DIZZY, ref causeBuffCharacter, ref causeBuffParam)) 
 					{// 晕眩
 						DoDizzy();
 						CancelAttack();
@@ -257,7 +257,7 @@ public class Plant : MultiShotEnemy {
 			float fRate = 1f;
 			GameObject causeBuffCharacter = null;
 			float[] causeBuffParam = new float[Global.CARE_PARAM_NUM];
-			if (m_Actor.BuffCare(Buff.BuffCareEnum.ATTACK_SPEED, out causeBuffCharacter, out causeBuffParam)) {
+			if (m_Actor.BuffCare(Buff.BuffCareEnum.ATTACK_SPEED, ref causeBuffCharacter, ref causeBuffParam)) {
 				fRate = causeBuffParam[0];
 			}
 			AnimationManager.PlayAnimation(transform, attackAnimation, fRate);

@@ -232,7 +232,7 @@ public class PlayerInfo
 				return m_weaponStatus[i][key];
 			}
 			
-			for(int j = 0; j < (int)Armor.Category.MAX_CATEGORY; j++)
+			for(int j = 0; j < (int)Armor.Category.NumCategories; j++)
 			{
 				if(m_outfitStatus[i, j].ContainsKey(key))
 				{
@@ -279,7 +279,7 @@ public class PlayerInfo
 
 	public bool IsShowBankPackage(UIShop.BankButtonType type)
 	{
-		if(type < UIShop.BankButtonType.FIRST || type > UIShop.BankButtonType.SECOND)
+		if(type < UIShop.BankButtonType.PACKAGE_1 || type > UIShop.BankButtonType.PACKAGE_2)
 			return false;
 		
         if (m_packageStatus.Count > (int)type)
@@ -358,6 +358,97 @@ public class PlayerInfo
         SaveAutoSkillAndFacilities();
     }
 
+	// The shop's auto-add (UIShop.AutoAddSkillAndFacilities) in this version's terms: a skill is
+	// its place in DataTables.m_skillPool, a facility its type; both unlock by wave level and are
+	// added by equipping them (offline: online the server equips); the skills and facilities in use
+	// are the equipped ones; the "once" flags are the saved auto-add flags (1 = not done yet).
+	public class EachRunItem
+	{
+		public int index;
+		public int useCountdown;
+	}
+
+	public bool m_hasAutoAddSkillOnce
+	{
+		get { return !IsCanAutoAddSkill(); }
+		set { SetCanAutoAddSkill(!value); }
+	}
+
+	public bool m_hasAutoAddFacilityOnce
+	{
+		get { return !IsCanAutoAddFacilities(); }
+		set { SetCanAutoAddFacilities(!value); }
+	}
+
+	public EachRunItem[] m_playerSkills
+	{
+		get
+		{
+			List<DataTables.PoolItem> pool = DataTables.m_skillPool;
+			EachRunItem[] items = new EachRunItem[pool.Count];
+			for (int i = 0; i < items.Length; i++)
+			{
+				items[i] = new EachRunItem();
+				items[i].index = i;
+				items[i].useCountdown = IsEquippedSkill(pool[i].m_key) ? 1 : 0;
+			}
+			return items;
+		}
+	}
+
+	public EachRunItem[] m_playerFacilities
+	{
+		get
+		{
+			EachRunItem[] items = new EachRunItem[DataTables.m_facilitiesPool.Count];
+			for (int i = 0; i < items.Length; i++)
+			{
+				items[i] = new EachRunItem();
+				items[i].index = i;
+				items[i].useCountdown = IsFacilitiesEquip(i) ? 1 : 0;
+			}
+			return items;
+		}
+	}
+
+	public bool IsSkillUnlocked(int index)
+	{
+		SkillInfoData data = DataTables.GetSkillInfo(DataTables.m_skillPool[index].m_key);
+		return data != null && GetWaveLevel() >= data.m_unlockLevel;
+	}
+
+	public bool IsSkillCurrentlyUnlocked(int index)
+	{
+		return IsSkillUnlocked(index);
+	}
+
+	public void AddSkillEachRun(int index)
+	{
+		if (!NetworkRequestUtils.UsingNetworkData)
+		{
+			AddEquippedSkill(DataTables.m_skillPool[index].m_key);
+		}
+	}
+
+	public bool IsFacilityUnlocked(int type)
+	{
+		FacilitiesData data = DataTables.GetFacilitiesData(type, 1);
+		return data != null && GetWaveLevel() >= data.m_unlockLevel;
+	}
+
+	public bool IsFacilityCurrentlyUnlocked(int type)
+	{
+		return IsFacilityUnlocked(type);
+	}
+
+	public void AddFacilityEachRun(int type)
+	{
+		if (!NetworkRequestUtils.UsingNetworkData)
+		{
+			AddFacilitiesPosType(type);
+		}
+	}
+
     public void SetCanSelectExpload(bool value)
     {
         if (value)
@@ -433,7 +524,7 @@ public class PlayerInfo
 			SaveHalfPriceLastTime((Global.CharIndex)i);
 			SaveWeaponUpgradableLevel((Global.CharIndex)i);
 
-			for (int j = 0; j < (int)Armor.Category.MAX_CATEGORY; j++)
+			for (int j = 0; j < (int)Armor.Category.NumCategories; j++)
 			{
 				SaveArmorComponent((Global.CharIndex)i, (Armor.Category)j);
 				SaveArmorStatus((Global.CharIndex)i, (Armor.Category)j);
@@ -3412,7 +3503,7 @@ public class PlayerInfo
 		int styleCount = 0;  // 帽子
 		int jacketCount = 0;  // 上衣
 		int trouserCount = 0; // 裤子
-		for(int i = 0; i < (int)Armor.Category.MAX_CATEGORY; i++)
+		for(int i = 0; i < (int)Armor.Category.NumCategories; i++)
 		{
 			foreach(EquipmentStatus eStatus in m_outfitStatus[(int)chartype,i].Values)
 			{
@@ -3944,7 +4035,7 @@ public class PlayerInfo
 			{
 				int setCount = 0;
 				int blueprintSetCount = 0;
-				for(int j = 0; j < (int)Armor.Category.MAX_CATEGORY; j++)
+				for(int j = 0; j < (int)Armor.Category.NumCategories; j++)
 				{					
 					foreach(short name in m_outfitStatus[i, j].Keys)
 					{

@@ -181,21 +181,21 @@ public class PurchaseManager
     /// </summary>
     public static float GetPrice(UIShop.BankButtonType type)
     {
-        if (type >= UIShop.BankButtonType.Diamond0 && type <= UIShop.BankButtonType.Diamond7)
+        if (type >= UIShop.BankButtonType.HARD_1 && type <= UIShop.BankButtonType.HARD_8)
         {
-            return GemPrice[type - UIShop.BankButtonType.Diamond0];
+            return GemPrice[type - UIShop.BankButtonType.HARD_1];
         }
-        else if (type >= UIShop.BankButtonType.Gold0 && type <= UIShop.BankButtonType.Gold5)
+        else if (type >= UIShop.BankButtonType.SOFT_1 && type <= UIShop.BankButtonType.SOFT_6)
         {
-            return CoinPrice[type - UIShop.BankButtonType.Gold0];
+            return CoinPrice[type - UIShop.BankButtonType.SOFT_1];
         }
-        else if (type >= UIShop.BankButtonType.Energy && type <= UIShop.BankButtonType.Energy)
+        else if (type >= UIShop.BankButtonType.ENERGY_1 && type <= UIShop.BankButtonType.ENERGY_1)
         {
-            return EnergyPrice[type - UIShop.BankButtonType.Energy];
+            return EnergyPrice[type - UIShop.BankButtonType.ENERGY_1];
         }
-        else if (type >= UIShop.BankButtonType.Package0 && type <= UIShop.BankButtonType.Package1)
+        else if (type >= UIShop.BankButtonType.PACKAGE_1 && type <= UIShop.BankButtonType.PACKAGE_2)
         {
-            return PackagePrice[type - UIShop.BankButtonType.Package0];
+            return PackagePrice[type - UIShop.BankButtonType.PACKAGE_1];
         }
         return 0f;
     }

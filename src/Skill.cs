@@ -52,11 +52,14 @@ public class Skill : MonoBehaviour{
 	{
 		Myself,
 		UserSelectPoint,
+		PointOnSelf = Myself,
 	}
 	public enum TargetType
 	{
 		Friend,
 		Enemy,
+		Buff = Friend,
+		Self = Friend,
 	}
 
 	public enum SKILL_STATE

@@ -512,7 +512,7 @@ public partial class UIShop : MonoBehaviour
 
         HideSelectmTurretSomething();
 
-        if (m_MapSelectState == MapSelectState.SINGLE_PLAYER)
+        if (m_MapSelectState == MapSelectState.SINGLE_MAP_1)
         {
             if (isFacilitiesUnlock)
             {

@@ -354,7 +354,7 @@ public partial class UIShop : MonoBehaviour {
 
                 if(nConnect)
                 {
-                    if(m_MultiType == MultiType.SINGLE)
+                    if(m_MultiType == MultiType.ENDLESS)
                     {
                         nConnect.OnStartLoadNetWorkGame();
                     }

@@ -699,7 +699,7 @@ public partial class UIShop : MonoBehaviour
             {
                 MasterServer.updateRate = 0;
 
-                if (m_MultiType == MultiType.FREE)
+                if (m_MultiType == MultiType.ENDLESS)
                 {
                     MasterServer.RegisterHost(Global.GAMENAME + Global.VERSION, DataCache.CurrentPlayerInfo.GetPlayerName().ToUpper(),
                         (Global.RoomPassword + "|" + MultiDiffLeve));
@@ -826,7 +826,7 @@ public partial class UIShop : MonoBehaviour
 
             if (m_isSearchName)
             {
-                if (m_MultiType == MultiType.FREE)
+                if (m_MultiType == MultiType.ENDLESS)
                 {
                     MasterServer.RequestHostList(Global.GAMENAME + Global.VERSION + "|" + m_lastSearchName.ToUpper());
                 }
@@ -838,7 +838,7 @@ public partial class UIShop : MonoBehaviour
             }
             else
             {
-                if (m_MultiType == MultiType.FREE)
+                if (m_MultiType == MultiType.ENDLESS)
                 {
                     MasterServer.RequestHostList(Global.GAMENAME + Global.VERSION);
                 }
@@ -892,7 +892,7 @@ public partial class UIShop : MonoBehaviour
     {
         GameObject GoSearchItem;
         
-        if (m_MultiType == MultiType.FREE)
+        if (m_MultiType == MultiType.ENDLESS)
         {
             GoSearchItem = Resources.Load("UI/SHOP/Item_Search") as GameObject;
         }
@@ -930,7 +930,7 @@ public partial class UIShop : MonoBehaviour
             cl_pJoinButton.ButtonStrParam = delegatStr;
             cl_pJoinText.Text = DataTables.GetTextDataByID(350);
 
-            if (m_MultiType == MultiType.FREE)
+            if (m_MultiType == MultiType.ENDLESS)
             {
                 for (int j = 0; j < cl_pDifficulty.childCount; j++)
                 {

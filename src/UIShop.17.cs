@@ -8,7 +8,7 @@ public partial class UIShop : MonoBehaviour
 	private void InitWanSearchList()
 	{
 		GameObject original;
-		if (this.m_MultiType == UIShop.MultiType.Laser)
+		if (this.m_MultiType == UIShop.MultiType.ENDLESS)
 		{
 			original = (GameObject)Resources.Load("UI/SHOP/Item_Search");
 		}
@@ -67,7 +67,7 @@ public partial class UIShop : MonoBehaviour
 				"|",
 				text
 			});
-			if (this.m_MultiType == UIShop.MultiType.Laser)
+			if (this.m_MultiType == UIShop.MultiType.ENDLESS)
 			{
 				for (int j = 0; j < transform.childCount; j++)
 				{

@@ -59,6 +59,7 @@ public partial class UIShop : MonoBehaviour
 		EXCHANGE,
 		EXCHANGE_ANTI,
 		MAX_NUM,
+		PURCHASE_ENERGY, GACHA_3,	// offers with no bank slot (beyond MAX_NUM): InitBankListStruct leaves them unfilled
 	}
 
 	public enum MapSelectState
@@ -77,6 +78,7 @@ public partial class UIShop : MonoBehaviour
 
 	public enum MultiType
 	{
+		NONE = -1,
 		ENDLESS = 0,
 		MISSSION,
 	}

@@ -719,7 +719,7 @@ public partial class UIShop : MonoBehaviour
     void ChangeWaveLevelText()
     {
         SpriteText level = m_WaveText.GetComponent<SpriteText>();
-        if (m_MapSelectState == MapSelectState.NORMAL_MAP)
+        if (m_MapSelectState == MapSelectState.SINGLE_MAP_1)
         {
             level.Text = DataTables.GetTextDataByID(42) + " " + DataCache.CurrentPlayerInfo.GetWaveLevel();
         }

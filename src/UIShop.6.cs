@@ -568,7 +568,7 @@ public partial class UIShop : MonoBehaviour {
         HideGroupStartButton();
     }
 
-    private void HideDuel(bool showStartButton, bool showTitle)
+    private void HideDuel(bool showStartButton, bool showTitle = true)
     {
         if (showTitle)
         {

@@ -233,7 +233,7 @@ public partial class UIShop : MonoBehaviour {
             // Coop brings in the Buttons panel and other modes bring in the Difficulty panel. The
             // dismiss method must use the same branch so the panel that was shown is the one
             // dismissed.
-            if (m_MultiType == MULTI_TYPE.COOP) {
+            if (m_MultiType == MultiType.ENDLESS) {
                 panelButtons.StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
             } else {
                 panelDifficulty.StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
@@ -249,7 +249,7 @@ public partial class UIShop : MonoBehaviour {
             UIPanel panelDifficulty = m_MultiPlayer_Host.transform.FindChild("Difficulty").gameObject.GetComponent<UIPanel>();
             Transform objHosting = m_MultiPlayer_Host.transform.FindChild("Hosting");
             panelHighScore.StartTransition(UIPanelManager.SHOW_MODE.DismissForward); 
-            if (m_MultiType == MULTI_TYPE.COOP) {
+            if (m_MultiType == MultiType.ENDLESS) {
                 panelButtons.StartTransition(UIPanelManager.SHOW_MODE.DismissForward); 
             } else {
                 panelDifficulty.StartTransition(UIPanelManager.SHOW_MODE.DismissForward); 
@@ -265,7 +265,7 @@ public partial class UIShop : MonoBehaviour {
             UIPanel panelSlider = m_MultiPlayer_Search.transform.FindChild("Slider").gameObject.GetComponent<UIPanel>();
             UIButton butSearch = m_MultiPlayer_Search.transform.FindChild("Slider/Button_Search").gameObject.GetComponent<UIButton>();
             // The Search button is hidden for LAN search and shown for every other search state.
-            if(m_MultiState == MULTI_STATE.Search_Lan)
+            if(m_MultiState == MultiState.LAN)
 	    {
 	      butSearch.gameObject.SetActive(false);
 	    }

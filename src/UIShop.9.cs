@@ -637,13 +637,13 @@ public partial class UIShop : MonoBehaviour
 			
 			m_curSelectBankButtonType = (BankButtonType)type;
 		}
-		else if (type == (int)BankButtonType.ANTI_EXCHANGE)
+		else if (type == (int)BankButtonType.EXCHANGE_ANTI)
 		{
 			ShowBankSubMenuExchange(true);
 			
 			m_curSelectBankButtonType = (BankButtonType)type;
 		}
-		else if (type == (int)BankButtonType.ENERGY_27)
+		else if (type == (int)BankButtonType.EXCHANGE_ENERGY)
 		{
 			if (DataCache.CurrentPlayerInfo.GetRealSilicon() >= Global.energyHardPrice)
 			{

@@ -177,7 +177,7 @@ public partial class UIShop : MonoBehaviour
     private GameObject m_skillCollect;
     private UIScrollList m_skillScroll;
 
-    public SubMenuStatus m_subMenuStatus = SubMenuStatus.CLOSED;
+    public SubMenuStatus m_subMenuStatus = SubMenuStatus.NONE;
     public GameObject m_selectSkill;
     public GameObject m_selectFacilities;
     public GameObject m_SM_EquipFacilities;
@@ -755,7 +755,7 @@ public partial class UIShop : MonoBehaviour
                 }
             }
             DataCache.CurrentPlayerInfo.m_hasAutoAddSkillOnce = true;
-            DataCache.Active.Save(true);
+            DataCache.CurrentPlayerInfo.Save();
         }
         // This loop indexes skills by position in Global.AdaptableSkillForEquipments. A skill is
         // added once if any of its adaptable items is in an auto-equipping armor or weapon list;
@@ -800,7 +800,7 @@ public partial class UIShop : MonoBehaviour
             }
         }
         DataCache.CurrentPlayerInfo.m_hasAutoAddFacilityOnce = true;
-        DataCache.Active.Save(true);
+        DataCache.CurrentPlayerInfo.Save();
     }
 
     /// <summary>

@@ -85,7 +85,7 @@ public class WarningDialog : MonoBehaviour {
     }
     
 
-    public void ShowWarningDialogType1(string title,MonoBehaviour buttonTarget,string buttonMethod,string buttonParam,string MethodBackToMenu="")
+    public void ShowWarningDialogType1(string title,MonoBehaviour buttonTarget,string buttonMethod="",string buttonParam="",string MethodBackToMenu="")
     {
         ShowWarningDialogType1(title, buttonTarget, buttonMethod, buttonParam, false, MethodBackToMenu);
     }
