@@ -629,8 +629,9 @@ public partial class UIShop : MonoBehaviour
             else
             {
                 // Offline path: player data is changed locally before EquipmentUpgradeSub runs,
-                // with no JSON to apply. WeaponUpgradableLevelUp is called for outfits as well.
-                DataCache.CurrentPlayerInfo.WeaponUpgradableLevelUp(SelectCharacterType, EquipmentName);
+                // with no JSON to apply.
+                if (bWeapon) DataCache.CurrentPlayerInfo.WeaponUpgradableLevelUp(SelectCharacterType, EquipmentName);
+                else DataCache.CurrentPlayerInfo.OutfitUpgradableLevelUp(SelectCharacterType, EquipmentName);
                 EquipmentUpgradeSub(EquipmentName);
             }
         }
