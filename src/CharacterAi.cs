@@ -1341,7 +1341,7 @@ public class CharacterAi : BaseCharacterAi
         }
     }
 
-    private string GetTimeString(float timeInSecond)
+    public static string GetTimeString(float timeInSecond)
     {
         int tempTime = (int)timeInSecond;
 

@@ -371,5 +371,56 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => Global.isJustLose, 2));
 			NoScriptFailed();
 		}
+
+		static T Child<T>(Transform parent, string path) where T : Component
+		{
+			GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+			int cut = path.LastIndexOf('/');
+			go.transform.parent = cut < 0 ? parent : parent.FindChild(path.Substring(0, cut));
+			return go.AddComponent<T>();
+		}
+
+		[Fact]
+		public void MissionResultScreenMarksTheMissionBanksTheGoldAndQuitsToTheShop()
+		{
+			Scene();
+			UIShop.SELECT_MISSION_INDEX = 2;
+			new GameObject("MissionLevel").AddComponent<MissionLevel>();
+			GameObject screen = new GameObject("WaveEnd");
+			Child<SpriteText>(screen.transform, "Text_Result");
+			Child<SpriteText>(screen.transform, "Text_Gold");
+			foreach (string board in new[] { "Player1", "Player2" })
+			{
+				Child<Transform>(screen.transform, board);
+				Child<SpriteText>(screen.transform, board + "/Text_Money");
+				Child<SpriteText>(screen.transform, board + "/Text_Combo");
+				Child<Transform>(screen.transform, board + "/Perfect");
+			}
+			Child<Transform>(screen.transform, "Blueprint");
+			Child<SpriteText>(screen.transform, "Blueprint/Text_Name");
+			Child<UIButton>(screen.transform, "RestartButton");
+			MissionLevelEnd end = screen.AddComponent<MissionLevelEnd>();
+			UIButton quit = Child<UIButton>(screen.transform, "QuitButton");
+			quit.scriptWithMethodToInvoke = end;
+			quit.methodToInvoke = "TapQuit";
+			Assert.False(screen.activeSelf);
+			EngineHost.Step();
+
+			int gold = DataCache.CurrentPlayerInfo.GetRealGold();
+			LevelInfo.AddGainGlod(40);
+			end.Activate(true);
+			Assert.True(screen.activeSelf);
+			Assert.False(screen.transform.FindChild("Player2").gameObject.activeSelf);
+			Assert.Equal("40", screen.transform.FindChild("Text_Gold").GetComponent<SpriteText>().Text);
+			Assert.Equal(gold + 40, DataCache.CurrentPlayerInfo.GetRealGold());
+			Assert.Equal(0, LevelInfo.GetGainGold());
+			Assert.True(DataCache.CurrentPlayerInfo.GetMissionStatus(UICharacterSelect.SelectCharacterType, 2));
+
+			Assert.True(quit.Click());
+			EngineHost.Step();
+			Assert.Equal(Global.LoadSceneName, Application.loadedLevelName);
+			Assert.Equal(Global.ShopSceneName, UILoading.LOAD_SCENE);
+			NoScriptFailed();
+		}
 	}
 }
