@@ -35,7 +35,8 @@ public static class Program
 
 		// The game's scripts are looked up by name, as the engine does for a scene's components.
 		System.Reflection.Assembly.Load("Assembly-CSharp");
-		// The start scene: its objects and the scripts on them; no scene fields are assigned.
+		// The start scene (the build's level 0): its objects and the scripts on them; no scene fields are assigned.
+		EngineHost.StartScene = "StartScene";
 		new GameObject("UIManager").AddComponent("UIManager");
 		GameObject logo = new GameObject("UIGameLogo");
 		foreach (string script in new[] { "UIGameLogo", "Movies", "DataTables", "DataCache" })

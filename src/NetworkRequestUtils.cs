@@ -800,7 +800,10 @@ public class NetworkRequestUtils : MonoBehaviour
         {
             UIShop.Active.BattleStartIgnore = false;
         }
-        PopNetworkProcessingSpinner();
+        if(url.Equals(Url_Tutorial) == false)
+        {
+            PopNetworkProcessingSpinner();
+        }
         TimeOutTimer = 0;
         
         // whatever http request succeed or failed it should be removed. let it outside of validation.

@@ -628,10 +628,7 @@ public partial class UIShop : MonoBehaviour
             }
             else
             {
-                // Offline path: player data is changed locally before EquipmentUpgradeSub runs,
-                // with no JSON to apply.
-                if (bWeapon) DataCache.CurrentPlayerInfo.WeaponUpgradableLevelUp(SelectCharacterType, EquipmentName);
-                else DataCache.CurrentPlayerInfo.OutfitUpgradableLevelUp(SelectCharacterType, EquipmentName);
+                // Offline path: with no JSON to apply, EquipmentUpgradeSub changes player data locally.
                 EquipmentUpgradeSub(EquipmentName);
             }
         }
@@ -698,8 +695,8 @@ public partial class UIShop : MonoBehaviour
     {
         Actor.EquipEnum type = Global.GetEquipTypeWithName(EquipmentName);
         bool bWeapon = (type == Actor.EquipEnum.Weapon);
-        // nextData is read before the server JSON is applied, so it still describes the step just
-        // bought. The casts below assume it is non-null and matches the weapon/outfit type.
+        // nextData is read before the server JSON or the offline level-up is applied, so it still
+        // describes the step just bought. The casts below assume it is non-null and matches the weapon/outfit type.
         UpgradableEquipmentData nextData = Global.GetNextUpgradableEquipmentData(SelectCharacterType, EquipmentName);
 
         if (PanelUpgradingAttributeText)
@@ -724,6 +721,8 @@ public partial class UIShop : MonoBehaviour
         {
             NetworkRequestUtils.Active.SetPlayerInfoFromJson(data);
         }
+        else if (bWeapon) DataCache.CurrentPlayerInfo.WeaponUpgradableLevelUp(SelectCharacterType, EquipmentName);
+        else DataCache.CurrentPlayerInfo.OutfitUpgradableLevelUp(SelectCharacterType, EquipmentName);
         List<PlayerInfo.ExtraAttribute> newAttrs = Global.GetEquipmentExtraAttribute(EquipmentName);
         // A newly gained extra attribute is detected only by the list growing. The entry at index
         // oldAttrs.Count is taken as the new one, so this relies on new attributes being appended

@@ -13,7 +13,7 @@ public partial class UIShop : MonoBehaviour
 		//updata player character weapons using prefabIndex this weapon
 		
 		short prefabIndex = DataCache.GetPrefabIndexFromStr(this.m_curPreviewWeaponName);
-		UpgradableEquipmentData equipdata = DataTables.GetUpgradableWeaponData(prefabIndex);
+		UpgradableEquipmentData equipdata = DataTables.GetUpgradableWeaponData(prefabIndex, 1, 1);
 		// Hard currency takes precedence: if an item lists both prices, only the hard-currency
 		// spend is reported and the soft price is ignored.
 		if (equipdata.m_hardCurrency > 0)
@@ -258,7 +258,7 @@ public partial class UIShop : MonoBehaviour
 		if (NetworkRequestUtils.UsingNetworkData)
 		{
 			short prefabIndex = DataCache.GetPrefabIndexFromStr(this.m_curPreviewOutfitsName);
-			UpgradableEquipmentData equipdata = DataTables.GetUpgradableOutfitData(prefabIndex);
+			UpgradableEquipmentData equipdata = DataTables.GetUpgradableOutfitData(prefabIndex, 1, 1);
 			// Each currency counts only when its price is positive, so an item with both prices
 			// zero never sends a request.
 			if ((equipdata.m_hardCurrency > 0 && DataCache.CurrentPlayerInfo.GetRealSilicon() >= equipdata.m_hardCurrency)
@@ -294,11 +294,11 @@ public partial class UIShop : MonoBehaviour
 			bool bought = false;
 			
 			short prefabIndex = DataCache.GetPrefabIndexFromStr(this.m_curPreviewOutfitsName);
-			UpgradableEquipmentData equipdata = DataTables.GetUpgradableOutfitData(prefabIndex);
+			UpgradableEquipmentData equipdata = DataTables.GetUpgradableOutfitData(prefabIndex, 1, 1);
 			if (equipdata.m_hardCurrency > 0)
 			{
 				int price = equipdata.m_hardCurrency;
-				if (DataCache.CurrentPlayerInfo.GetRealSilicon() >= price)
+				if (DataCache.CurrentPlayerInfo.SubSilicon(price))
 				{
 					// Sets the armor status to Equipped directly, which marks the item as owned
 					// and worn in a single step.
@@ -309,7 +309,7 @@ public partial class UIShop : MonoBehaviour
 			else if (equipdata.m_softCurrency > 0)
 			{
 				int price = equipdata.m_softCurrency;
-				if (DataCache.CurrentPlayerInfo.GetRealGold() >= price)
+				if (DataCache.CurrentPlayerInfo.SubGold(price))
 				{
 					DataCache.CurrentPlayerInfo.SetArmorStatus(SelectCharacterType, ArmorIndex, m_curPreviewOutfitsName, PlayerInfo.EquipmentStatus.Equipped);
 					bought = true;
@@ -351,7 +351,7 @@ public partial class UIShop : MonoBehaviour
 		Actor.EquipEnum equipType = Global.GetEquipTypeWithName(this.m_curPreviewOutfitsName);
 		
 		short prefabIndex = DataCache.GetPrefabIndexFromStr(this.m_curPreviewOutfitsName);
-		UpgradableEquipmentData equipdata = DataTables.GetUpgradableOutfitData(prefabIndex);
+		UpgradableEquipmentData equipdata = DataTables.GetUpgradableOutfitData(prefabIndex, 1, 1);
 		if (equipdata.m_hardCurrency > 0)
 		{
 			int price = equipdata.m_hardCurrency;

@@ -51,6 +51,7 @@ namespace Game.Tests
 		// The start scene as Host/Program.cs builds it; returns its state machine.
 		static Movies BuildStartScene()
 		{
+			EngineHost.StartScene = "StartScene";
 			new GameObject("UIManager").AddComponent<UIManager>();
 			GameObject logo = new GameObject("UIGameLogo");
 			logo.AddComponent<UIGameLogo>();

@@ -23,7 +23,8 @@ namespace UnityEngine
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static int loadedLevel { get { return s_loadedLevel; } }
 
-		// The levels of this build are the ones loaded so far (no scene list exists outside Unity).
+		// The levels of this build are the start scene the host names (level 0), then the ones loaded so far
+		// (no scene list exists outside Unity).
 		public static int levelCount { get { return Math.Max(1, s_levels.Count); } }
 
 		public static void LoadLevel(string name) { Request(name, -1, false); }
@@ -53,6 +54,13 @@ namespace UnityEngine
 				}
 			}
 			return EngineLoop.RequestLevel(name, index, additive);
+		}
+
+		internal static void SetStartScene(string name)
+		{
+			s_levels.Clear();
+			s_levels.Add(name);
+			SetLoadedLevel(name, 0);
 		}
 
 		internal static void SetLoadedLevel(string name, int index)
@@ -93,6 +101,7 @@ namespace UnityEngine
 		{
 			s_loadedLevelName = "";
 			s_loadedLevel = 0;
+			s_levels.Clear();
 			s_quitRequested = false;
 		}
 	}

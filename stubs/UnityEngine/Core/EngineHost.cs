@@ -156,6 +156,9 @@ namespace UnityEngine
 			if (h != null) h(name);
 		}
 
+		// The scene the host builds itself at the start: the build's level 0, which Application.LoadLevel(0) loads.
+		public static string StartScene { set { Application.SetStartScene(value); } }
+
 		public static bool QuitRequested { get { return Application.s_quitRequested; } }
 
 		public static void Reset()
