@@ -1,15 +1,24 @@
-// The start: builds the start scene's objects with their scripts, as the engine would load them,
-// runs frames, prints the log and each scene load, and stops at the first scene load,
-// Application.Quit or the time limit.
+// The start: starts the game server's stand-in (stubs/GameServer) and points the game's server address at it,
+// builds the start scene's objects with their scripts and views, as the engine would load them, runs frames,
+// types the given user name when the user-name panel shows, prints the log and each scene load, and stops at
+// the first scene load, Application.Quit or the time limit.
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 
 public static class Program
 {
+	// The game server's host as the code names it.
+	public static readonly string GameServerHost = new Uri(NetworkRequestUtils.Url_Billing).Host;
+
 	public static int Main(string[] args)
 	{
 		int maxFrames = args.Length > 0 ? int.Parse(args[0]) : 3000;
+		string userName = args.Length > 1 ? args[1] : null;
 		string root = AppContext.BaseDirectory;
 		while (root != null && !File.Exists(Path.Combine(root, "Assembly-CSharp.csproj")))
 		{
@@ -20,8 +29,17 @@ public static class Program
 			EngineHost.ResourcesPath = Path.Combine(root, "Resources");
 		}
 		EngineHost.PlayerPrefsPath = Environment.GetEnvironmentVariable("HOST_PLAYERPREFS") ?? Path.Combine(Path.GetTempPath(), "game-host-playerprefs.txt");
-		// The game server's address the code names is pointed at this machine: HOST_MAP="host=address[:port],...".
-		foreach (string pair in (Environment.GetEnvironmentVariable("HOST_MAP") ?? "203.0.113.10=127.0.0.1").Split(','))
+		// The hosts that the code names are pointed at other addresses: HOST_MAP="host=address[:port],...";
+		// without it the game server's address goes to the stand-in, started here.
+		string map = Environment.GetEnvironmentVariable("HOST_MAP");
+		if (map == null)
+		{
+			string address;
+			Process server = StartGameServer(out address);
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
+			map = GameServerHost + "=" + address;
+		}
+		foreach (string pair in map.Split(','))
 		{
 			string[] kv = pair.Split('=');
 			if (kv.Length == 2)
@@ -33,9 +51,61 @@ public static class Program
 		string loaded = null;
 		EngineHost.SceneLoaded += name => { loaded = name; Console.WriteLine("[Scene] " + name); };
 
+		Movies movies = BuildStartScene();
+		int frame = 0;
+		while (frame < maxFrames && loaded == null && !EngineHost.QuitRequested)
+		{
+			EngineHost.Step();
+			frame++;
+			if (userName != null && EnterUserName(movies, userName))
+			{
+				Console.WriteLine("[Host] typed the user name " + userName + " and pressed Button");
+				userName = null;
+			}
+		}
+		Console.WriteLine(loaded != null ? "[Host] stopped at scene load: " + loaded + " (its target: " + UILoading.LOAD_SCENE + ")"
+			: EngineHost.QuitRequested ? "[Host] stopped: Application.Quit" : "[Host] stopped: frame limit " + maxFrames);
+		return 0;
+	}
+
+	// The game server's stand-in in its own process, on a free local port; returns once it listens.
+	public static Process StartGameServer(out string address)
+	{
+		int port = FreePort();
+		address = "127.0.0.1:" + port;
+		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+		start.ArgumentList.Add(port.ToString());
+		start.UseShellExecute = false;
+		Process server = Process.Start(start);
+		for (int i = 0; i < 100 && !server.HasExited; i++)
+		{
+			try
+			{
+				using (new TcpClient("127.0.0.1", port)) break;
+			}
+			catch (SocketException)
+			{
+				Thread.Sleep(100);
+			}
+		}
+		return server;
+	}
+
+	public static int FreePort()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return port;
+	}
+
+	// The start scene: its objects, the scripts on them, and the views its fields name (shipped in Resources/).
+	public static Movies BuildStartScene()
+	{
 		// The game's scripts are looked up by name, as the engine does for a scene's components.
 		System.Reflection.Assembly.Load("Assembly-CSharp");
-		// The start scene: its objects and the scripts on them; no scene fields are assigned.
 		new GameObject("UIManager").AddComponent("UIManager");
 		GameObject logo = new GameObject("UIGameLogo");
 		foreach (string script in new[] { "UIGameLogo", "Movies", "DataTables", "DataCache" })
@@ -43,15 +113,25 @@ public static class Program
 			logo.AddComponent(script);
 		}
 		new GameObject("NetworkRequestUtils").AddComponent("NetworkRequestUtils");
+		logo.GetComponent<UIGameLogo>().m_BlackBg = Resources.Load("LoadingNew/BlackBg") as GameObject;
+		Movies movies = logo.GetComponent<Movies>();
+		movies.m_userNamePrefab = Resources.Load("LoadingNew/UserName") as GameObject;
+		movies.m_annoucementPrefab = Resources.Load("LoadingNew/Announcement") as GameObject;
+		movies.m_annoucementItem = Resources.Load("LoadingNew/AnnouncementItem") as GameObject;
+		return movies;
+	}
 
-		int frame = 0;
-		while (frame < maxFrames && loaded == null && !EngineHost.QuitRequested)
+	// As a player at the user-name panel: taps NameBar, types the name, presses Button. False while no panel shows.
+	public static bool EnterUserName(Movies movies, string name)
+	{
+		GameObject panel = GameObject.Find(movies.m_userNamePrefab.name + "(Clone)");
+		if (panel == null)
 		{
-			EngineHost.Step();
-			frame++;
+			return false;
 		}
-		Console.WriteLine(loaded != null ? "[Host] stopped at scene load: " + loaded
-			: EngineHost.QuitRequested ? "[Host] stopped: Application.Quit" : "[Host] stopped: frame limit " + maxFrames);
-		return 0;
+		UITextField nameBar = panel.transform.FindChild("NameBar").GetComponent<UITextField>();
+		nameBar.Click();
+		nameBar.Text = name;
+		return panel.transform.FindChild("Button").GetComponent<UIButton>().Click();
 	}
 }
