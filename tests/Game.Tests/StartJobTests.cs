@@ -1,14 +1,9 @@
-// Jobs: the start scene (Movies, UIGameLogo, DataTables, DataCache, NetworkRequestUtils) signing in through the SDK
-// bridge and the game server (DES wire format) up to the scene load; the start's offline and unreachable-server waits;
+// Jobs: the start scene as the Host builds it (Movies, UIGameLogo, DataTables, DataCache, NetworkRequestUtils and their
+// views) signing in through the SDK bridge and the game server's stand-in (DES wire format), creating the user name,
+// up to the scene load; the start's offline and unreachable-server waits;
 // the scene flow through Global.LoadScene, the loading scene (UILoading) and Global.LoadNextLevel.
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
+using System.Diagnostics;
 using UnityEngine;
 using Xunit;
 
@@ -16,9 +11,6 @@ namespace Game.Tests
 {
 	public class StartJobTests : EngineTest, IDisposable
 	{
-		// The billing host the code names (NetworkRequestUtils.Url_Billing); each test points it at its own port.
-		const string BillingHost = "203.0.113.10";
-
 		string m_loaded;
 
 		public StartJobTests()
@@ -38,7 +30,7 @@ namespace Game.Tests
 		public new void Dispose()
 		{
 			EngineHost.SceneLoaded -= OnSceneLoaded;
-			EngineHost.HostMap.Remove(BillingHost);
+			EngineHost.HostMap.Remove(Program.GameServerHost);
 			NetworkRequestUtils.UsingNetworkData = true;
 			base.Dispose();
 		}
@@ -48,55 +40,43 @@ namespace Game.Tests
 			if (m_loaded == null) m_loaded = name;
 		}
 
-		// The start scene as Host/Program.cs builds it; returns its state machine.
-		static Movies BuildStartScene()
-		{
-			new GameObject("UIManager").AddComponent<UIManager>();
-			GameObject logo = new GameObject("UIGameLogo");
-			logo.AddComponent<UIGameLogo>();
-			Movies movies = logo.AddComponent<Movies>();
-			logo.AddComponent<DataTables>();
-			logo.AddComponent<DataCache>();
-			new GameObject("NetworkRequestUtils").AddComponent<NetworkRequestUtils>();
-			return movies;
-		}
-
 		[Fact]
-		public void OnlineStartSignsInThroughSdkAndServerThenLoadsTheNextScene()
+		public void OnlineStartSignsInThroughSdkAndServerCreatesTheUserNameThenLoadsTheNextScene()
 		{
-			using (FakeGameServer server = new FakeGameServer())
+			string address;
+			using (Process server = Program.StartGameServer(out address))
 			{
-				EngineHost.HostMap[BillingHost] = server.Address;
-				server.Replies["/billing/Account.php"] = "{\"server\":\"s1\",\"ip\":\"" + server.Address + "\",\"loginKey\":\"account-key\"}";
-				server.Replies["/game/Login.php"] = "{\"uuid\":\"player-0001\",\"loginKey\":\"session-key\",\"serverTime\":\"1700000000\","
-					+ "\"username\":\"Tester\",\"gold\":1234,\"lastWeekRanking\":7}";
-				Movies movies = BuildStartScene();
+				try
+				{
+					EngineHost.HostMap[Program.GameServerHost] = address;
+					Movies movies = Program.BuildStartScene();
 
-				Assert.True(EngineHost.RunUntil(() => m_loaded != null, 900), "start never loaded a scene; state " + movies.m_state);
-				Assert.Equal(Global.LoadSceneName, m_loaded);
-				Assert.Equal(Movies.GameLogoState.GOTO_GAME, movies.m_state);
-				Assert.Equal(Global.CharacterSceneName, UILoading.LOAD_SCENE);   // a new player goes to the character scene
+					// A new player: signed in, the player data loaded, the user-name panel shows. An empty name is
+					// refused and the panel says why.
+					Assert.True(EngineHost.RunUntil(() => Program.EnterUserName(movies, string.Empty), 900), "no user-name panel; state " + movies.m_state);
+					Assert.Equal(Movies.GameLogoState.CHECK_USERNAME, movies.m_state);
+					Assert.True(DataCache.m_dataLoadReady);
+					SpriteText why = GameObject.Find("UserName(Clone)/NameBar/Text_Incorrect").GetComponent<SpriteText>();
+					Assert.True(EngineHost.RunUntil(() => why.Text == DataTables.GetTextDataByID(972, TextDataEnum.INVALID), 300), "no refusal shown");
+					Assert.Null(m_loaded);
 
-				// Replies applied: session, identity, player state.
-				Assert.Equal("s1", NetworkRequestUtils.Server);
-				Assert.Equal("session-key", NetworkRequestUtils.loginKey);
-				Assert.Equal("player-0001", DataCache.CurrentUuid);
-				Assert.Equal("Tester", DataCache.UserName);
-				Assert.Equal(1234, DataCache.CurrentPlayerInfo.GetRealGold());
-				Assert.Equal(7, Global.lastWeekRanking);
-				Assert.Equal("s1", UCGameSdk.zoneName);
+					Assert.True(Program.EnterUserName(movies, "Tester"));
+					Assert.True(EngineHost.RunUntil(() => m_loaded != null, 300), "start never loaded a scene; state " + movies.m_state);
+					Assert.Equal(Global.LoadSceneName, m_loaded);
+					Assert.Equal(Movies.GameLogoState.GOTO_GAME, movies.m_state);
+					Assert.Equal(Global.CharacterSceneName, UILoading.LOAD_SCENE);   // a new player goes to the character scene
 
-				// What went over the wire, as the server decrypts it.
-				Assert.Equal(new[] { "/billing/Account.php", "/game/Login.php" }, server.Paths());
-				Dictionary<string, string> account = server.Fields("/billing/Account.php");
-				Assert.DoesNotContain("loginType", account["(raw)"]);   // names and values travel ciphered
-				Assert.Equal(Global.GetLoginType(), account["loginType"]);
-				Assert.Equal(Global.GetUserId(), account["userid"]);
-				Assert.Equal(Global.GetVersion(), account["version"]);
-				Assert.Equal(Global.Md5Sum("0" + Global.GetLoginType() + Global.GetUserId() + NetworkRequestUtils.VerifyKey), account["v_code"]);
-				Dictionary<string, string> login = server.Fields("/game/Login.php");
-				Assert.Equal("account-key", login["loginKey"]);   // the key of the account reply rides along
-				Assert.Equal(string.Empty, login["uuid"]);        // nothing stored yet on a first start
+					// Replies applied: the server's address and session, the new account, its name.
+					Assert.Equal(address, NetworkRequestUtils.Url_Ip);
+					Assert.Equal("local", UCGameSdk.zoneName);
+					Assert.NotEqual(string.Empty, NetworkRequestUtils.loginKey);
+					Assert.True(DataCache.CurrentUuid.Length >= 8);
+					Assert.Equal("Tester", DataCache.UserName);
+				}
+				finally
+				{
+					server.Kill();
+				}
 			}
 		}
 
@@ -106,7 +86,7 @@ namespace Game.Tests
 			// Offline: the tables load, a local profile is read, and with no user name Movies waits at CHECK_USERNAME.
 			NetworkRequestUtils.UsingNetworkData = false;
 			DataTables.ReadTablesOver = false;
-			Movies movies = BuildStartScene();
+			Movies movies = Program.BuildStartScene();
 			Assert.True(DataTables.ReadTablesOver);
 			Assert.NotEqual(string.Empty, DataTables.GetTextDataByID(921));
 			Assert.True(EngineHost.RunUntil(() => movies.m_state == Movies.GameLogoState.CHECK_USERNAME, 600));
@@ -122,8 +102,8 @@ namespace Game.Tests
 			NetworkRequestUtils.UsingNetworkData = true;
 			DataCache.m_dataLoadReady = false;
 			DataCache.m_dataLoading = false;
-			EngineHost.HostMap[BillingHost] = "127.0.0.1:" + FakeGameServer.FreePort();
-			movies = BuildStartScene();
+			EngineHost.HostMap[Program.GameServerHost] = "127.0.0.1:" + Program.FreePort();
+			movies = Program.BuildStartScene();
 			string failText = DataTables.GetTextDataByID(921);
 			Assert.True(EngineHost.RunUntil(() => WarningMessage._instance != null && ShowsText(failText), 900), "no failure toast");
 			EngineHost.Step(60);
@@ -173,83 +153,6 @@ namespace Game.Tests
 			Global.SelectedWave = Global.MAX_LEVEL_DOUBLE;
 			Global.LoadNextLevel(true);
 			Assert.Equal(Global.MAX_LEVEL_DOUBLE, Global.SelectedWave);
-		}
-	}
-
-	// The game server as the start uses it: answers the listed paths with their JSON reply, DES on the wire like
-	// NetworkRequestUtils, and keeps each request's decrypted form fields (the raw body under "(raw)").
-	sealed class FakeGameServer : IDisposable
-	{
-		const string Key = "DES_KEY0";
-		readonly HttpListener m_listener = new HttpListener();
-		readonly ConcurrentQueue<KeyValuePair<string, Dictionary<string, string>>> m_requests = new ConcurrentQueue<KeyValuePair<string, Dictionary<string, string>>>();
-		public readonly ConcurrentDictionary<string, string> Replies = new ConcurrentDictionary<string, string>();
-		public readonly string Address;
-
-		public FakeGameServer()
-		{
-			int port = FreePort();
-			Address = "127.0.0.1:" + port;
-			m_listener.Prefixes.Add("http://" + Address + "/");
-			m_listener.Start();
-			new Thread(Serve) { IsBackground = true }.Start();
-		}
-
-		public static int FreePort()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
-		public string[] Paths()
-		{
-			List<string> paths = new List<string>();
-			foreach (KeyValuePair<string, Dictionary<string, string>> r in m_requests) paths.Add(r.Key);
-			return paths.ToArray();
-		}
-
-		public Dictionary<string, string> Fields(string path)
-		{
-			foreach (KeyValuePair<string, Dictionary<string, string>> r in m_requests)
-				if (r.Key == path) return r.Value;
-			return null;
-		}
-
-		void Serve()
-		{
-			while (m_listener.IsListening)
-			{
-				HttpListenerContext context;
-				try { context = m_listener.GetContext(); }
-				catch (Exception) { return; }
-				string body;
-				using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
-				Dictionary<string, string> fields = new Dictionary<string, string>();
-				fields["(raw)"] = body;
-				foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
-				{
-					string[] kv = pair.Split('=');
-					fields[Des.DecryptDES(WebUtility.UrlDecode(kv[0]), Key)] = Des.DecryptDES(WebUtility.UrlDecode(kv.Length > 1 ? kv[1] : ""), Key);
-				}
-				string path = context.Request.Url.AbsolutePath;
-				m_requests.Enqueue(new KeyValuePair<string, Dictionary<string, string>>(path, fields));
-				string reply;
-				if (Replies.TryGetValue(path, out reply))
-				{
-					byte[] bytes = Encoding.UTF8.GetBytes(Des.EncryptDES(reply, Key));
-					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-				}
-				else context.Response.StatusCode = 404;
-				context.Response.Close();
-			}
-		}
-
-		public void Dispose()
-		{
-			m_listener.Close();
 		}
 	}
 }
