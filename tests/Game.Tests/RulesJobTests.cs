@@ -1,8 +1,6 @@
 // Jobs on the game's shared rules (Global, AchievementManager): daily bonus, offline achievements,
 // equipment upgrade chain and battle point.
 using System;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -195,68 +193,52 @@ namespace Game.Tests
 		[Fact]
 		public void WeaponUpgradeWalksItsChainPayingEachStep()
 		{
-			// Weapon rows of a three-step chain (Data/Rules/Txt/Weapon.txt) in place of the shipped
-			// single rows, for this test only.
-			string resources = EngineHost.ResourcesPath;
-			FieldInfo table = typeof(DataTables).GetField("UpgradableWeaponTable", BindingFlags.NonPublic | BindingFlags.Static);
-			new GameObject("Tables").AddComponent<DataTables>();
-			object shipped = table.GetValue(null);
-			try
-			{
-				table.SetValue(null, null);
-				EngineHost.ResourcesPath = Path.Combine(Path.GetDirectoryName(resources), "tests", "Game.Tests", "Data", "Rules");
-				new GameObject("Tables").AddComponent<DataTables>();
-				EngineHost.ResourcesPath = resources;
+			// The shipped rifle: rank 1 level 1 -> level 2 -> rank 2 level 1 (two material 1) -> level 2.
+			PlayerInfo player = StartOffline();
+			Global.CharIndex girl = Global.CharIndex.Gunner;
+			const string rifle = "girl_A_Rifle_1";
+			player.SetWeaponStatus(girl, rifle, PlayerInfo.EquipmentStatus.Locked);
+			player.SetGold(1100);
+			player.SetSilicon(2);
+			Assert.False(Global.CanAffordUpgradeEquipment(rifle));
 
-				PlayerInfo player = StartOffline();
-				Global.CharIndex girl = Global.CharIndex.Gunner;
-				const string rifle = "girl_A_Rifle_1";
-				player.SetWeaponStatus(girl, rifle, PlayerInfo.EquipmentStatus.Locked);
-				player.SetGold(1000);
-				player.SetSilicon(2);
-				Assert.False(Global.CanAffordUpgradeEquipment(rifle));
+			player.SetWeaponStatus(girl, rifle, PlayerInfo.EquipmentStatus.Equipped);
+			Assert.Equal(1, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
+			Assert.Equal(2, Global.GetNextUpgradableEquipmentData(girl, rifle).m_id);
+			UpgradableEquipmentData rankEnd = Global.GetMaxUpgradableEquipmentData(girl, rifle);
+			Assert.Equal(2, rankEnd.m_id);
+			Assert.Equal(3, Global.GetNextUpgradableEquipmentData(girl, rifle, rankEnd).m_id);
+			int point = Global.GetBattlePoint(girl);
+			Assert.True(Global.CanAffordUpgradeEquipment(rifle));
 
-				player.SetWeaponStatus(girl, rifle, PlayerInfo.EquipmentStatus.Equipped);
-				Assert.Equal(1, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
-				Assert.Equal(2, Global.GetNextUpgradableEquipmentData(girl, rifle).m_id);
-				UpgradableEquipmentData rankEnd = Global.GetMaxUpgradableEquipmentData(girl, rifle);
-				Assert.Equal(2, rankEnd.m_id);
-				Assert.Equal(3, Global.GetNextUpgradableEquipmentData(girl, rifle, rankEnd).m_id);
-				int point = Global.GetBattlePoint(girl);
-				Assert.True(Global.CanAffordUpgradeEquipment(rifle));
+			player.WeaponUpgradableLevelUp(girl, rifle);
+			Assert.Equal(2, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
+			Assert.Equal(800, player.GetRealGold());
 
-				player.WeaponUpgradableLevelUp(girl, rifle);
-				Assert.Equal(2, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
-				Assert.Equal(900, player.GetRealGold());
-				Assert.Equal(point + 5, Global.GetBattlePoint(girl));
+			// The rank-up also needs two material 1.
+			player.AddUpgradeMaterial(1, 1);
+			Assert.False(Global.CanAffordUpgradeEquipment(rifle));
+			player.WeaponUpgradableLevelUp(girl, rifle);
+			Assert.Equal(2, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
+			Assert.Equal(800, player.GetRealGold());
+			player.AddUpgradeMaterial(1, 1);
+			Assert.True(Global.CanAffordUpgradeEquipment(rifle));
+			player.WeaponUpgradableLevelUp(girl, rifle);
+			Assert.Equal(3, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
+			Assert.Equal(0, player.GetRealGold());
+			Assert.Equal(2, player.GetRealSilicon());
+			Assert.Equal(0, player.GetUpgradeMaterial(1));
+			Assert.Equal(point + 1, Global.GetBattlePoint(girl));
 
-				// The rank-up also needs one material 7.
-				Assert.False(Global.CanAffordUpgradeEquipment(rifle));
-				player.WeaponUpgradableLevelUp(girl, rifle);
-				Assert.Equal(2, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
-				Assert.Equal(900, player.GetRealGold());
-				player.AddUpgradeMaterial(7, 1);
-				Assert.True(Global.CanAffordUpgradeEquipment(rifle));
-				player.WeaponUpgradableLevelUp(girl, rifle);
-				Assert.Equal(3, Global.GetCurrentUpgradableEquipmentData(girl, rifle).m_id);
-				Assert.Equal(600, player.GetRealGold());
-				Assert.Equal(0, player.GetRealSilicon());
-				Assert.Equal(0, player.GetUpgradeMaterial(7));
-				Assert.Equal(point + 15, Global.GetBattlePoint(girl));
-
-				// The end of the chain.
-				player.AddUpgradeMaterial(7, 1);
-				Assert.Null(Global.GetNextUpgradableEquipmentData(girl, rifle));
-				Assert.Equal(3, Global.GetMaxUpgradableEquipmentData(girl, rifle).m_id);
-				Assert.False(Global.CanAffordUpgradeEquipment(rifle));
-				player.WeaponUpgradableLevelUp(girl, rifle);
-				Assert.Equal(600, player.GetRealGold());
-			}
-			finally
-			{
-				EngineHost.ResourcesPath = resources;
-				table.SetValue(null, shipped);
-			}
+			// The end of the chain.
+			player.SetGold(2000);
+			player.WeaponUpgradableLevelUp(girl, rifle);
+			Assert.Equal(800, player.GetRealGold());
+			Assert.Null(Global.GetNextUpgradableEquipmentData(girl, rifle));
+			Assert.Equal(4, Global.GetMaxUpgradableEquipmentData(girl, rifle).m_id);
+			Assert.False(Global.CanAffordUpgradeEquipment(rifle));
+			player.WeaponUpgradableLevelUp(girl, rifle);
+			Assert.Equal(800, player.GetRealGold());
 		}
 	}
 }
