@@ -1,6 +1,8 @@
 // Battle jobs: Spawner sends its enemies (pooled, new, looping); Enemy targets, dies, is counted, drops coins, fades
 // and goes; CollectAi brings the coins in; Mission + MissionManager win (all killed) and lose (all characters dead);
-// the Buff family (Buff.AddBuff via Actor.AddBuff, stun and its expiry, boss immunity, absorb shield, poison); Item use.
+// the Buff family (Buff.AddBuff via Actor.AddBuff, stun and its expiry, boss immunity, absorb shield, poison); Item use;
+// wave 1 and the endless run from the shipped battle content of Resources/.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -13,14 +15,18 @@ namespace Game.Tests
 		UIGameManager ui;
 		GameObject prefabs;
 
-		// A wave scene, offline, as the level has it once its characters are made.
-		void Scene()
+		// A wave scene, offline, as the level has it once its characters are made; or, given the scene to load, as the
+		// level makes them itself from the shipped content (the player's gunner, the wave's spawners and missions).
+		void Scene(string loadScene = null)
 		{
 			Global.IsNetWork = false;
 			NetworkRequestUtils.UsingNetworkData = false;
 			Global.SelectedWave = 1;
 			Global.isJustWin = Global.isJustLose = false;
 			LevelInfo.ClearGainGlod();
+			// Prefabs: objects kept out of the live scene, cloned live by Instantiate.
+			prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
 			GameObject cam = new GameObject("Main Camera");
 			cam.tag = "MainCamera";
 			cam.AddComponent<Camera>();
@@ -28,25 +34,40 @@ namespace Game.Tests
 			DataCache.LoadGameDataList();
 			new GameObject("DataCache").AddComponent<DataCache>().LoadPlayerInfo();
 
-			level = new GameObject("LevelInfo").AddComponent<LevelInfo>();
+			GameObject levelObject = new GameObject("LevelInfo");
+			levelObject.SetActive(false);
+			level = levelObject.AddComponent<LevelInfo>();
 			level.m_currentCharObjects = new List<GameObject>();
 			level.m_currentCharActors = new List<Actor>();
 			level.m_currentEnemyObjects = new List<GameObject>();
 			level.m_currentEnemyActors = new List<Actor>();
-			LevelInfo.Active = level;
-			LevelInfo.m_createDone = true;
+			UILoading.LOAD_SCENE = loadScene ?? string.Empty;
+			if (loadScene != null)
+			{
+				UICharacterSelect.SelectCharacterType = Global.CharIndex.Gunner;
+				level.m_UserSelectChararcterNum = true;
+				new GameObject("EnemyPool").AddComponent<EnemyPool>();
+				// The level's ground, which the pathfinder's grid covers.
+				new GameObject("AstarPath").AddComponent<AstarPath>().levelBounds = new Bounds(new Vector3(3, 0, 0), new Vector3(40, 2, 50));
+			}
+			levelObject.SetActive(true);
+			if (loadScene == null)
+			{
+				LevelInfo.Active = level;
+				LevelInfo.m_createDone = true;
+			}
 
 			// The HUD's views are not here: its Start stays off, the rest of it works.
 			ui = new GameObject("UIGameManager").AddComponent<UIGameManager>();
 			ui.enabled = false;
 			UIGameManager.Active = ui;
+			GameObject number = Prefab("DamageNumber");
+			number.AddComponent<EZScreenPlacement>();
+			new GameObject("Text").AddComponent<SpriteText>().transform.parent = number.transform;
+			ui.m_criticalDamagePrefab = number;
 			ui.EnableAllSkillAndItem();
 			// Not a perfect wave: the wave-clear banner is one of the absent views.
 			LevelInfo.SetPerfectLevelFailed();
-
-			// Prefabs: objects kept out of the live scene, cloned live by Instantiate.
-			prefabs = new GameObject("Prefabs");
-			prefabs.SetActive(false);
 		}
 
 		GameObject Prefab(string name)
@@ -74,7 +95,7 @@ namespace Game.Tests
 			actor.m_meshPrefab = Prefab("GirlMesh");
 			go.AddComponent<CapsuleCollider>();
 			go.AddComponent<AIFollow>();
-			// The player's AI needs its weapon's art, absent here: it stays off and the character stands.
+			// The player's AI stays off: these fights are dealt by hand, and the character stands.
 			go.AddComponent<Gunner>().enabled = false;
 			go.SetActive(true);
 			actor.Hitpoint = actor.m_hp;
@@ -369,6 +390,67 @@ namespace Game.Tests
 			EngineHost.Step();
 			Assert.Equal(Mission.MissionState.Failed, allDead.State);
 			Assert.True(EngineHost.RunUntil(() => Global.isJustLose, 2));
+			NoScriptFailed();
+		}
+
+		// The player steers the hero to the nearest enemy, as the joystick does, and lets the hero's AI fight.
+		void FightFor(Actor hero, Func<bool> done, int seconds)
+		{
+			CharacterAi ai = hero.GetComponent<CharacterAi>();
+			for (int frame = 0; frame < seconds * 30 && hero && !done(); frame++)
+			{
+				Vector3 way = Vector3.zero;
+				foreach (Actor enemy in level.m_currentEnemyActors)
+				{
+					Vector3 to = enemy.transform.position - hero.transform.position;
+					if (enemy.transform.position.y > -100 && (way == Vector3.zero || to.sqrMagnitude < way.sqrMagnitude))
+					{
+						way = to;
+					}
+				}
+				way.y = 0;
+				way = way.magnitude > 4 ? way.normalized * Time.deltaTime * hero.GetActorAttr(Attribute.AttributeEnum.MoveSpeed) : Vector3.zero;
+				ai.m_speed = new Vector2(-way.z, way.x);
+				EngineHost.Step();
+			}
+		}
+
+		[Fact]
+		public void WaveOneFromTheShippedContentMakesTheHeroFromItsTemplateSpawnsItsEnemiesAndIsWonByFighting()
+		{
+			Scene(Global.WaveName);
+			EngineHost.Step(3);
+			Actor hero = Assert.Single(level.m_currentCharActors);
+			Assert.Equal(Global.CharIndex.Gunner, hero.m_characterType);
+			Assert.Equal("girl_A_Rifle_1", hero.GetEquip(Actor.EquipEnum.Weapon).name);
+			Assert.NotNull(hero.transform.FindChild(Global.MESH_CHILD_NAME));
+			Assert.NotNull(MissionManager.Active);
+			ui.InitProgressBar();
+			Assert.Equal(5, ui.totalEnemyNum);
+			float full = hero.Hitpoint;
+
+			FightFor(hero, () => Global.isJustWin || Global.isJustLose, 60);
+			Assert.True(Global.isJustWin);
+			Assert.Equal(5, level.EnemyKillNum);
+			Assert.True(hero.Hitpoint < full);
+			NoScriptFailed();
+		}
+
+		[Fact]
+		public void EndlessRunSendsTheNextShippedWaveOnceTheLastIsFoughtOff()
+		{
+			Scene("Scene2");
+			EndlessLevel endless = new GameObject("EndlessLevel").AddComponent<EndlessLevel>();
+			EngineHost.Step(3);
+			Actor hero = Assert.Single(level.m_currentCharActors);
+			Assert.Equal(1, endless.CurrentWave);
+			Assert.Equal("wave1(Clone)", endless.m_currentSpawner.name);
+
+			FightFor(hero, () => endless.CurrentWave == 2, 60);
+			Assert.Equal(2, endless.CurrentWave);
+			Assert.Equal("wave2(Clone)", endless.m_currentSpawner.name);
+			Assert.Equal(5, hero.GetComponent<CharacterAi>().Endless_EnemyKilledNumber);
+			Assert.True(EngineHost.RunUntil(() => level.m_currentEnemyObjects.Count > 0, 90));
 			NoScriptFailed();
 		}
 
