@@ -48,9 +48,16 @@ namespace Game.Tests
 		private static int TakeDailyBonus(DateTime local)
 		{
 			SetServerTime(local);
-			DailyBonus screen = new GameObject("DailyBonus").AddComponent<DailyBonus>();
+			// The screen's own list, backdrop and title; the list shows a UI/SHOP/Item_DailyBonus per day.
+			GameObject go = new GameObject("DailyBonus");
+			UIScrollList list = new GameObject("ScrollList").AddComponent<UIScrollList>();
+			list.transform.parent = go.transform;
+			new GameObject("BG").AddComponent<SimpleSprite>().transform.parent = go.transform;
+			new GameObject("Text_Title").AddComponent<SpriteText>().transform.parent = go.transform;
+			DailyBonus screen = go.AddComponent<DailyBonus>();
 			EngineHost.Step();
 			int shown = Global.DailyBonusIndex;
+			Assert.Equal(shown < 0 ? 0 : Global.MAX_DAILY_BONUS_ELAPSED_DAY, list.Count);
 			screen.HideAndDelDailyBonus();
 			EngineHost.Step();
 			Assert.Equal(-1, Global.DailyBonusIndex);
