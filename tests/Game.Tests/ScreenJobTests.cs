@@ -8,8 +8,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class ScreenJobTests : EngineTest
+	public class ScreenJobTests : EngineTest, IDisposable
 	{
+		// The shop's level leaves its character generator set up for the next level, as across scenes.
+		public new void Dispose()
+		{
+			CreateChar.ConfigReady = false;
+			CreateChar.generator = null;
+			base.Dispose();
+		}
+
 		// A scene object with its children by path, "a/b:Type1,Type2" (":Type" is on the object itself).
 		static GameObject Scene(string name, params string[] paths)
 		{
@@ -69,7 +77,41 @@ namespace Game.Tests
 			GameObject go = new GameObject("UIShop");
 			go.SetActive(false);
 			UIShop shop = go.AddComponent<UIShop>();
-			shop.m_SelectMap = Scene("SelectMap", "Duel/ScrollList:UIScrollList,EZScreenPlacement", "Exchange/ScrollList:UIScrollList,EZScreenPlacement");
+			// The map: its wave page with the selected wave's info, and its turret loadout.
+			List<string> map = new List<string> { "Duel/ScrollList:UIScrollList,EZScreenPlacement", "Exchange/ScrollList:UIScrollList,EZScreenPlacement",
+				"LeftPanel:UIPanel", "Waves:UIPanel", "Waves/Arrow_L:EZScreenPlacement", "Waves/Arrow_R:EZScreenPlacement", "Waves/InfoBg:EZScreenPlacement",
+				"Waves/InfoBg/WaveInfo/Wave:SpriteText", "Waves/InfoBg/WaveInfo/Energy:SpriteText", "Waves/InfoBg/WaveInfo/BattlePoint:SpriteText",
+				"Waves/InfoBg/WaveInfo/CurrentBattlePoint:SpriteText", "Waves/InfoBg/Drop:EZScreenPlacement", "Waves/InfoBg/Drop/Label:SpriteText",
+				"Waves/InfoBg/Drop/MaterialIcon1:EZScreenPlacement,PackedSprite", "Waves/InfoBg/Drop/MaterialIcon2:EZScreenPlacement,PackedSprite",
+				"Waves/InfoBg/SpecialDrop:EZScreenPlacement", "Waves/InfoBg/SpecialDrop/Label:SpriteText", "Waves/InfoBg/SpecialDrop/MaterialIconSpecial:PackedSprite",
+				"Waves/InfoBg/SpecialDrop/None:SpriteText", "Waves/InfoBg/WipeOut:EZScreenPlacement", "Waves/InfoBg/WipeOut/EnergyIcon/num:SpriteText",
+				"Waves/InfoBg/WipeOut/ButtonWipeOut:UIButton", "Waves/InfoBg/WipeOut/Count:SpriteText" };
+			for (int i = 0; i < 3; i++)
+			{
+				map.AddRange(new[] { "LeftPanel/Maps/Map" + i + ":UIButton", "LeftPanel/Maps/Map" + i + "/Locked", "LeftPanel/Maps/Map" + i + "/LockedText", "LeftPanel/Maps/Map" + i + "/Frame" });
+			}
+			for (int i = 1; i <= 10; i++)
+			{
+				string wave = "Waves/Waves/ButtonWave" + i.ToString("D2");
+				map.AddRange(new[] { wave + ":UIButton,EZScreenPlacement", wave + "/WaveNumber:SpriteText", wave + "/Perfect:UIButton", wave + "/NotPerfect:UIButton",
+					wave + "/Frame", wave + "/MaterialIcon:PackedSprite" });
+			}
+			shop.m_SelectMap = Scene("SelectMap", map.ToArray());
+			shop.m_selectFacilities = Scene("SelectFacilities", ":UIPanel", "RIGHT_BG:SimpleSprite,EZScreenPlacement", "RIGHT_BG/0", "RIGHT_BG/1", "RIGHT_BG/2");
+			shop.m_SM_EquipFacilities = Scene("EquipFacilities", "ScrollList:UIScrollList");
+			// The level that makes the hero from its shipped template, the preview camera and dummy, and the backdrop
+			// whose fade lets input in.
+			GameObject level = Scene("LevelInfo");
+			level.SetActive(false);
+			LevelInfo levelInfo = level.AddComponent<LevelInfo>();
+			levelInfo.m_currentCharObjects = new List<GameObject>();
+			levelInfo.m_currentCharActors = new List<Actor>();
+			levelInfo.m_currentEnemyObjects = new List<GameObject>();
+			levelInfo.m_currentEnemyActors = new List<Actor>();
+			shop.m_levelInfoObj = level;
+			shop.m_ViewScrennCamara = Scene("ViewCamera", ":Camera").GetComponent<Camera>();
+			shop.m_dummy = Scene("Dummy", ":Actor");
+			shop.m_BeginBgPerfab = Scene("BeginBg", ":SimpleSprite");
 			shop.m_panelDuelBig = Scene("PanelDuel", ":EZScreenPlacement");
 			shop.m_MoneyAndADI = Scene("Money", "EnergyIcon/num:SpriteText", "MoneyIcon/num:SpriteText", "HardMoneyIcon/num:SpriteText", "MoneyAndADI")
 				.transform.FindChild("MoneyAndADI").gameObject;
@@ -90,8 +132,9 @@ namespace Game.Tests
 			shop.m_menuBG = Scene("MenuBG", ":SimpleSprite").GetComponent<SimpleSprite>();
 			shop.m_CharacterSwitch = Scene("CharacterSwitch");
 			shop.m_quieGameSubmenu = Scene("QuitGame");
-			shop.m_shopPageTitleText = Scene("Title", ":SpriteText");
+			shop.m_shopPageTitleText = Scene("Title", ":SpriteText,UIPanel");
 			shop.m_shopPageTitleSmallText = Scene("TitleSmall");
+			shop.m_WaveText = Scene("WaveText", ":SpriteText");
 			shop.m_LoadingObj = Scene("Loading");
 			shop.m_switchPanel = Scene("SwitchPanel", ":UIPanel", "Name:SpriteText", "Text:SpriteText", "SwitchLabel:SpriteText", "SwitchStatham",
 				"SwitchStallone", "SwitchNotification").GetComponent<UIPanel>();
@@ -142,6 +185,31 @@ namespace Game.Tests
 				}
 			}
 			Assert.Equal(labels, string.Join("|", shown));
+			Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Exception]") || line.StartsWith("[Error]"));
+		}
+
+		[Fact]
+		public void ShopGoesOnToTheMapWithTheSelectedWavesDropsAndTheTurretLoadout()
+		{
+			UIShop.Active = null;
+			Global.ShopInitState = UIShop.TapState.WEAPON;
+			UIShop shop = ShopScene();
+			shop.gameObject.SetActive(true);
+			// Input is let in once the level has made the hero and the backdrop has faded.
+			EngineHost.Step(60);
+			UIButton next = Scene("NextButton", ":UIButton").GetComponent<UIButton>();
+			next.scriptWithMethodToInvoke = shop;
+			next.methodToInvoke = "NextGroup";
+			Assert.True(next.Click());
+			EngineHost.Step();
+
+			Assert.Same(shop, UIShop.Active);
+			Transform info = shop.m_SelectMap.transform.FindChild("Waves/InfoBg");
+			Assert.Equal("Wave 10", info.FindChild("WaveInfo/Wave").GetComponent<SpriteText>().Text);
+			Assert.True(info.FindChild("Drop/MaterialIcon1").gameObject.activeSelf);
+			Assert.True(info.FindChild("SpecialDrop/MaterialIconSpecial").gameObject.activeSelf);
+			Assert.Equal(3, shop.m_SM_EquipFacilities.transform.FindChild("ScrollList").GetComponent<UIScrollList>().Count);
+			Assert.Equal(6, shop.m_selectFacilities.transform.FindChild("RIGHT_BG").childCount);
 			Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Exception]") || line.StartsWith("[Error]"));
 		}
 
