@@ -1,16 +1,30 @@
-// Jobs of a wave's end (offline): a won story wave banks its award, the gold picked up and its drops, raises the wave
-// level and pays the achievement its reveal shows; a lost one offers a revive at a gem price rising with each revive,
-// paid from the gems, and on a refusal shows the loss screen (UIGameManager, UIRevive, MissionManager); an endless run
-// revives at the level's price and ends, on a refusal, with its board (EndlessLevel, EndlessLevelEnd).
+// Jobs of a wave's end. Offline: a won story wave banks its award, the gold picked up and its drops, raises the wave
+// level and pays the achievements its reveal shows; a lost one offers a revive at a gem price rising with each revive,
+// paid from the gems, and on a refusal shows the loss screen (UIGameManager, UIRevive, MissionManager). Online: the
+// revive is asked of the game server (stubs/GameServer's Revive.php), whose revive count sets the next price. An endless
+// run revives at the level's price and ends, on a refusal, with its board (EndlessLevel, EndlessLevelEnd). The shop's
+// LAN search finds a host announcing on the loopback address and lists it to join (UIShop, LANBroadcastService).
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	public class BattleEndJobTests : BattleScene
+	public class BattleEndJobTests : BattleScene, IDisposable
 	{
+		// The shop's level leaves its character generator set up for the next level, as across scenes; the lobby's
+		// difficulty is the shop's, kept across scenes too.
+		public new void Dispose()
+		{
+			UIShop.MultiDiffLeve = 0;
+			CreateChar.ConfigReady = false;
+			CreateChar.generator = null;
+			base.Dispose();
+		}
+
 		GameObject View(string name, params string[] paths)
 		{
 			GameObject view = Scenes.Build(name, paths);
@@ -66,7 +80,7 @@ namespace Game.Tests
 			ui.InitWaveEnd();
 			ui.InitRevive();
 			typeof(UIGameManager).GetField("m_materialCollect", BindingFlags.NonPublic | BindingFlags.Instance)
-				.SetValue(ui, Object.Instantiate(Resources.Load("UI/SHOP/Icon_Material")));
+				.SetValue(ui, UnityEngine.Object.Instantiate(Resources.Load("UI/SHOP/Icon_Material")));
 		}
 
 		static Transform Live(string name)
@@ -184,6 +198,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnlineReviveIsAskedOfTheGameServerWhoseReviveCountSetsTheNextPrice()
+		{
+			string address;
+			using (Process server = Program.StartGameServer(out address))
+			{
+				try
+				{
+					Scene();
+					Global.SelectedWave = 2;
+					EndViews();
+					// Online, at the game server's address as its account reply gives it.
+					NetworkRequestUtils.UsingNetworkData = true;
+					NetworkRequestUtils.Url_Ip = address;
+					new GameObject("NetworkRequestUtils").AddComponent<NetworkRequestUtils>();
+					Actor hero = Character(Vector3.zero);
+					Mission allDead;
+					Missions(Mission.MissionType.ALL_CHARACTER_DIE, false, out allDead);
+					// Five revives already in this wave: the sixth costs 60 gems.
+					Global.reviveCount = 5;
+					DataCache.CurrentPlayerInfo.SetSilicon(60);
+					EngineHost.Step();
+
+					hero.OnApplyDamage(1000);
+					Assert.True(EngineHost.RunUntil(() => GameObject.Find("ReviveMenu(Clone)") != null, 5));
+					Assert.True(Tap(Live("ReviveMenu"), "Button_OK"));
+					Assert.DoesNotContain(hero.gameObject, level.m_currentCharObjects);
+					Assert.True(EngineHost.RunUntil(() => level.m_currentCharObjects.Contains(hero.gameObject), 3000), "no revive reply");
+					// The server counts this battle's revives (its first here) and takes the price: the client keeps both.
+					Assert.Equal(1, Global.reviveCount);
+					Assert.Equal(60, DataCache.CurrentPlayerInfo.GetRealSilicon());
+					NoScriptFailed();
+				}
+				finally
+				{
+					server.Kill();
+				}
+			}
+		}
+
+		[Fact]
 		public void EndlessRunRevivesAtTheLevelsPriceAndEndsOnARefusalWithItsBoard()
 		{
 			Scene();
@@ -243,6 +297,37 @@ namespace Game.Tests
 			EngineHost.Step();
 			Assert.Equal(Global.LoadSceneName, Application.loadedLevelName);
 			Assert.Equal("Scene2", UILoading.LOAD_SCENE);
+			NoScriptFailed();
+		}
+
+		[Fact]
+		public void LanSearchFindsAHostAnnouncingOnTheLoopbackAndListsItToJoin()
+		{
+			UIShop.Active = null;
+			Global.ShopInitState = UIShop.TapState.WEAPON;
+			UIShop shop = Scenes.Shop();
+			// The lobby's views: the waiting message, and the search list with its panels.
+			shop.m_EquipBG = Scenes.Build("EquipBG", ":UIPanel");
+			shop.m_MultiPlayer_Host = Scenes.Build("MultiPlayerHost", "Hosting/Text:SpriteText");
+			shop.m_MultiPlayer_Search = Scenes.Build("MultiPlayerSearch", "Items:UIPanel", "Items/ScrollList:UIScrollList", "Slider:UIPanel",
+				"Slider/Button_Search:UIButton");
+			shop.gameObject.SetActive(true);
+			EngineHost.Step(60);
+			DataCache.CurrentPlayerInfo.SetPlayerName("HOST");
+			UIShop.MultiDiffLeve = 2;
+
+			// The shop searches the LAN; a host on this machine announces its room meanwhile.
+			shop.ShowLanSearch();
+			new GameObject("Host").AddComponent<LANBroadcastService>().StartAnnounceBroadCasting();
+			UIScrollList list = shop.m_MultiPlayer_Search.transform.FindChild("Items/ScrollList").GetComponent<UIScrollList>();
+			Assert.True(EngineHost.RunUntil(() => list.Count > 0, 300));
+			EngineHost.Step(60);
+			Assert.Equal(1, list.Count);
+			Transform host = list.GetItem(0).transform;
+			Assert.Equal("HOST", Text(host, "Text_Name"));
+			Assert.Equal("3", Text(host, "Difficulty/Text_num"));
+			Assert.True(host.FindChild("Lock").GetComponent<PackedSprite>().IsHidden());
+			Assert.Equal("127.0.0.1|" + Global.GameListenPort + "|2|", host.FindChild("ButtonJoin").GetComponent<UIButton>().ButtonStrParam);
 			NoScriptFailed();
 		}
 	}
