@@ -68,7 +68,8 @@ public static class Program
 		return 0;
 	}
 
-	// The game server's stand-in in its own process, on a free local port; returns once it listens.
+	// The game server's stand-in in its own process, on a free local port, reading the Resources folder's tables;
+	// returns once it listens.
 	public static Process StartGameServer(out string address)
 	{
 		int port = FreePort();
@@ -76,6 +77,8 @@ public static class Program
 		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
 		start.ArgumentList.Add(port.ToString());
+		// The game's tables, from which it names the pieces that duel rivals wear.
+		start.ArgumentList.Add(EngineHost.ResourcesPath);
 		start.UseShellExecute = false;
 		Process server = Process.Start(start);
 		for (int i = 0; i < 100 && !server.HasExited; i++)

@@ -2,8 +2,11 @@
 // request the game's scripts make (NetworkRequestUtils' urls), in their wire format: each form field name and value,
 // and the reply, is Base64 DES text made with the game's own Des (src/Des.cs) and key; the reply is a JSON object.
 // Accounts live in memory. It applies no game rules (prices, drops, odds, energy): a reply carries what the account
-// holds, and the account keeps only what a request itself names (a user name, a turret slot, the last weapon).
-// Port: the first argument, else GAME_SERVER_PORT, else 8080. Prints one line per request.
+// holds, and the account keeps only what a request itself names (a user name, a turret slot, the last weapon, the
+// pieces each hero wears). The accounts that signed in are each other's duel rivals; their pieces go out as row ids of
+// the game's own tables (Txt/Weapon.txt, Txt/Outfit.txt, ResLists/perfabsList.txt of the Resources folder).
+// Port: the first argument, else GAME_SERVER_PORT, else 8080. Resources folder: the second argument, else
+// GAME_SERVER_RESOURCES. Prints one line per request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,15 +27,30 @@ static class GameServer
 		// Player-state keys as NetworkRequestUtils.SetPlayerInfoFromJson reads them.
 		public Dictionary<string, string> State = new Dictionary<string, string>();
 		public int ReviveCount;
+		// The piece each hero wears, as the client set it: "girl 0" (hero, slot) -> piece name.
+		public Dictionary<string, string> Equipped = new Dictionary<string, string>();
+	}
+
+	// A row of Weapon.txt or Outfit.txt: its id, its piece (the prefab that its equipIndex names) and slot
+	// (0 weapon, 1 hat, 2 upper, 3 pants, as the duel list orders them), and whether it is the piece's first row
+	// (rank 1, level 1).
+	sealed class Row
+	{
+		public int Id;
+		public string Piece;
+		public int Slot;
+		public bool First;
 	}
 
 	static readonly List<Account> s_accounts = new List<Account>();
+	static readonly List<Row> s_rows = new List<Row>();
 	static string s_address;
 
 	static void Main(string[] args)
 	{
 		string port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8080";
 		s_address = "127.0.0.1:" + int.Parse(port);
+		ReadRows(args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_SERVER_RESOURCES") ?? "Resources");
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add("http://" + s_address + "/");
 		listener.Start();
@@ -55,6 +73,44 @@ static class GameServer
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
 		}
+	}
+
+	static void ReadRows(string resources)
+	{
+		Dictionary<string, string> prefabs = new Dictionary<string, string>();
+		foreach (string line in File.ReadAllLines(Path.Combine(resources, "ResLists", "perfabsList.txt")))
+		{
+			string[] kv = line.Trim().Split('|');
+			if (kv.Length == 2) prefabs[kv[1]] = kv[0];
+		}
+		foreach (string table in new[] { "Weapon", "Outfit" })
+		{
+			// A header line of column names, one of types, one of comment, then the rows.
+			string[] lines = File.ReadAllLines(Path.Combine(resources, "Txt", table + ".txt"));
+			List<string> columns = new List<string>(lines[0].Trim().Split('\t'));
+			for (int i = 3; i < lines.Length; i++)
+			{
+				string[] c = lines[i].Trim().Split('\t');
+				if (c.Length < columns.Count) continue;
+				s_rows.Add(new Row { Id = int.Parse(c[columns.IndexOf("id")]), Piece = prefabs[c[columns.IndexOf("equipIndex")]],
+					Slot = table == "Weapon" ? 0 : 1 + int.Parse(c[columns.IndexOf("category")]),
+					First = c[columns.IndexOf("rank")] == "1" && c[columns.IndexOf("level")] == "1" });
+			}
+		}
+	}
+
+	// The row ids of the four pieces a hero wears, "weapon,hat,upper,pants". The stand-in keeps no levels: a piece
+	// goes out as its first row. A slot the client never set goes out as the hero's basic piece, the first row of
+	// that slot in the table.
+	static string Equipment(Account account, string hero)
+	{
+		List<string> ids = new List<string>();
+		for (int slot = 0; slot < 4; slot++)
+		{
+			string piece = Field(account.Equipped, hero + " " + slot, null);
+			ids.Add(s_rows.Find(r => r.First && r.Slot == slot && (piece == null ? r.Piece.StartsWith(hero + "_") : r.Piece == piece)).Id.ToString());
+		}
+		return string.Join(",", ids);
 	}
 
 	static string Field(Dictionary<string, string> fields, string name, string otherwise = "")
@@ -164,12 +220,31 @@ static class GameServer
 				reply["kill"] = 0;
 				break;
 			case "GetLeaderboardBonusInfo":
-				// Bonus tiers are game rules: none here.
-				reply["data"] = new List<object>();
+				// Bonus tiers are game rules, not known here: the stand-in shows three plain tiers (a single rank, a
+				// range, an open end), and pays none of them (Login sends no last-week bonus).
+				reply["data"] = new List<object> { Tier(1, 1, 100, 10000), Tier(2, 10, 50, 5000), Tier(11, -1, 10, 1000) };
+				break;
+			case "SetWeaponStatus":
+			case "SetArmorStatus":
+				// targetStatus 3 is PlayerInfo.EquipmentStatus.Equipped: the hero now wears the piece in its slot.
+				string named = Field(f, "weaponName", Field(f, "armorName"));
+				Row piece = s_rows.Find(r => r.Piece == named);
+				if (piece != null && Field(f, "targetStatus") == "3")
+				{
+					account.Equipped[named.Split('_')[0] + " " + piece.Slot] = named;
+				}
 				break;
 			case "GetDuelPlayers":
-				// The duel and credit economy is game rules: every count, price and time is 0, and no rival is listed
-				// (their equipment is not known here).
+				// The duel and credit economy is game rules: every count, price and time is 0. The rivals are the
+				// other accounts, ranked as on the leaderboard, with what their heroes wear.
+				List<object> rivals = new List<object>();
+				foreach (Account a in s_accounts)
+				{
+					if (a == account) continue;
+					rivals.Add(new Dictionary<string, object> { { "uuid", a.Uuid }, { "username", Field(a.State, "username") },
+						{ "ranking", s_accounts.IndexOf(a) + 1 }, { "equipped_girl", Equipment(a, "girl") }, { "equipped_explode", Equipment(a, "explode") } });
+				}
+				reply["data"] = rivals;
 				foreach (string key in new[] { "duelDailyCount", "duelPrice", "duelCount", "duelTime", "credit", "creditMax",
 					"creditUpdateTime", "creditRestore", "creditWin", "creditLose", "gemCreditPrice",
 					"gemCreditExchangeDailyCount", "gemCreditExchangeCount", "gemCreditExchangeTime" })
@@ -177,7 +252,6 @@ static class GameServer
 					reply[key] = 0;
 				}
 				reply["myRanking"] = s_accounts.IndexOf(account) + 1;
-				reply["data"] = new List<object>();
 				break;
 			case "CreditExchange":
 				reply["result"] = "ok";
@@ -190,10 +264,15 @@ static class GameServer
 			case "DuelEnd":
 				reply["tempKey"] = Guid.NewGuid().ToString("N");
 				break;
-			// Login, Tutorial, BuyEnergy, EquipSkill, UnequipSkill, SkillLevelUp, FacilityLevelUp, SetWeaponStatus,
-			// SetArmorStatus, LevelUpWeapon, LevelUpArmor, GetDailyBonus, ExchangeCurrency, GetAchievementReward,
+			// Login, Tutorial, BuyEnergy, EquipSkill, UnequipSkill, SkillLevelUp, FacilityLevelUp, LevelUpWeapon,
+			// LevelUpArmor, GetDailyBonus, ExchangeCurrency, GetAchievementReward,
 			// WipeOut, Gacha, RefreshExtraAttribute, Cheat: the account as it stands.
 		}
 		return reply;
+	}
+
+	static Dictionary<string, object> Tier(int start, int end, int gems, int gold)
+	{
+		return new Dictionary<string, object> { { "rankingStart", start }, { "rankingEnd", end }, { "gemNumber", gems }, { "goldNumber", gold } };
 	}
 }
