@@ -368,7 +368,7 @@ public partial class UIShop : MonoBehaviour
 
 			// The purchased outfit becomes the equipped one, and the list is refreshed to show it.
 			this.m_curEquipOutfitsName = this.m_curPreviewOutfitsName;
-			UpdateOutfitesList(this.m_curPreviewOutfitsName);
+			UpdateEquippedList();
 			if(this.m_selectCharacterCopy)
 			{
 				Actor actor_copy = this.m_selectCharacterCopy.GetComponent<Actor>();
@@ -391,7 +391,7 @@ public partial class UIShop : MonoBehaviour
 			
 			
 			this.m_curEquipOutfitsName = this.m_curPreviewOutfitsName;
-			UpdateOutfitesList(this.m_curPreviewOutfitsName);				
+			UpdateEquippedList();				
 
 			FlurryManager.LogEventWithPara(
 				FlurryManager.FlurryEventName.SpendCoins,

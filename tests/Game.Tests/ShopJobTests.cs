@@ -1,0 +1,229 @@
+// Jobs of the shop scene (UIShop with its views, offline unless said): gear bought, equipped, upgraded along its
+// chain and refused when money is short.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class ShopJobTests : EngineTest, IDisposable
+	{
+		PlayerInfo player;
+
+		public new void Dispose()
+		{
+			CreateChar.ConfigReady = false;
+			CreateChar.generator = null;
+			NetworkRequestUtils.UsingNetworkData = true;
+			base.Dispose();
+		}
+
+		// The shop scene opened on a tab, with the player's money, once input is let in.
+		UIShop Open(UIShop.TapState tab, params Action<UIShop>[] views)
+		{
+			UIShop.Active = null;
+			Global.ShopInitState = tab;
+			UIShop shop = Scenes.Shop();
+			foreach (Action<UIShop> view in views) view(shop);
+			player = DataCache.CurrentPlayerInfo;
+			player.SetGold(10000);
+			player.SetSilicon(100);
+			shop.gameObject.SetActive(true);
+			EngineHost.Step(60);
+			return shop;
+		}
+
+		// A button the scene wires to a shop method, pressed; a submenu's button is on the foreground layer.
+		static void Press(UIShop shop, string method, string str = "", int number = 0, int layer = 0)
+		{
+			UIButton button = Scenes.Build(method, ":UIButton").GetComponent<UIButton>();
+			button.gameObject.layer = layer;
+			button.scriptWithMethodToInvoke = shop;
+			button.methodToInvoke = method;
+			button.strParam = str;
+			button.ButtonParam = number;
+			Assert.True(button.Click());
+		}
+
+		// A button of a view, which the shop's code has pointed at its method, pressed.
+		static void Click(GameObject view, string path)
+		{
+			Assert.True(view.transform.FindChild(path).GetComponent<UIButton>().Click(), string.Join("\n", EngineHost.Log));
+		}
+
+		static string Text(GameObject view, string path)
+		{
+			return view.transform.FindChild(path).GetComponent<SpriteText>().Text;
+		}
+
+		static bool Toast(string text)
+		{
+			return Array.Exists(UnityEngine.Object.FindObjectsOfType(typeof(SpriteText)), o => ((SpriteText)o).Text == text);
+		}
+
+		// The weapon tab's cards, one label a card: the name shown.
+		static string Cards(UIShop shop)
+		{
+			List<string> names = new List<string>();
+			UIScrollList list = shop.m_ShopPanel.transform.FindChild("ScrollList").GetComponent<UIScrollList>();
+			for (int i = 0; i < list.Count; i++)
+			{
+				foreach (Transform card in list.GetItem(i).transform) names.Add(card.FindChild("Name").GetComponent<SpriteText>().Text);
+			}
+			return string.Join("|", names);
+		}
+
+		static GameObject Card(UIShop shop, int index)
+		{
+			UIScrollList list = shop.m_ShopPanel.transform.FindChild("ScrollList").GetComponent<UIScrollList>();
+			List<GameObject> cards = new List<GameObject>();
+			for (int i = 0; i < list.Count; i++)
+			{
+				foreach (Transform card in list.GetItem(i).transform) cards.Add(card.gameObject);
+			}
+			return cards[index];
+		}
+
+		static void NoScriptFailed()
+		{
+			Assert.True(!EngineHost.Log.Exists(line => line.StartsWith("[Exception]")), string.Join("\n", EngineHost.Log));
+		}
+
+		// A piece's name, rank stars, level and attributes, as the info and replace panels show them.
+		static IEnumerable<string> PieceInfo(string root, bool rerollButtons)
+		{
+			List<string> paths = new List<string> { root + "NameLevel/Name:SpriteText", root + "NameLevel/Level:SpriteText",
+				root + "BaseAttribute/Title:SpriteText", root + "BaseAttribute/AttackSpeed:SpriteText", root + "BaseAttribute/AttackPower:SpriteText",
+				root + "Special/Title:SpriteText", root + "Special/Description:SpriteText", root + "ExtraAttribute/Title:SpriteText" };
+			for (int i = 1; i <= 5; i++)
+			{
+				paths.Add(root + "NameLevel/Stars/Star" + i + ":EZScreenPlacement");
+				if (i == 5) break;
+				paths.Add(root + "ExtraAttribute/Attribute" + i + ":SpriteText");
+				if (rerollButtons) paths.AddRange(new[] { root + "ExtraAttribute/Button" + i + "/Text:SpriteText", root + "ExtraAttribute/Button" + i + "/Button:UIButton" });
+			}
+			return paths;
+		}
+
+		// A submenu as the scene holds it: on the foreground layer, where the shop lets input in while a submenu
+		// shows, and its buttons pointed at the shop.
+		static GameObject Submenu(UIShop shop, GameObject view)
+		{
+			foreach (Transform t in view.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = Global.UIFG_Layer;
+			foreach (UIButton button in view.GetComponentsInChildren<UIButton>(true)) button.scriptWithMethodToInvoke = shop;
+			return view;
+		}
+
+		static string[] Stars(string root)
+		{
+			string[] paths = new string[5];
+			for (int i = 0; i < 5; i++) paths[i] = root + "Star" + (i + 1) + ":EZScreenPlacement";
+			return paths;
+		}
+
+		// The scene's equipment panels: the preview with its buy button, the piece's info, and beside it the
+		// level-up panel (cost and upgrade button) or the replace carousel (its markers and equip button).
+		static void EquipmentPanels(UIShop shop)
+		{
+			List<string> preview = new List<string> { ":UIPanel", "ButtonBuy:UIButton", "Money/MoneyIcon:PackedSprite,EZScreenPlacement",
+				"Money/HardMoneyIcon:PackedSprite,EZScreenPlacement", "Money/MoneyNumText:SpriteText,Animation", "Name:SpriteText",
+				"WeaponIcon_girl:PackedSprite", "WeaponIcon_explode:PackedSprite", "ViewScreen:SimpleSprite", "OutfitIconBg/OutfitIcon_girl:PackedSprite",
+				"OutfitIconBg/OutfitIcon_explode:PackedSprite", "OutfitBg", "Text_Locked:SpriteText", "ButtonUpgrade:UIButton,EZScreenPlacement",
+				"ButtonUpgrade/UpgradeText:SpriteText", "Text_Max:SpriteText", "ButtonEquip:UIButton,EZScreenPlacement", "BattleIntensity/Label:SpriteText",
+				"Text_Level:SpriteText" };
+			for (int i = 0; i < 5; i++)
+			{
+				preview.Add("BattleIntensity/IntensityIcon" + (i + 1) + ":EZScreenPlacement");
+				if (i < 3) preview.AddRange(new[] { "Attribute" + i + ":EZScreenPlacement", "Attribute" + i + "/Title:SpriteText", "Attribute" + i + "/Number:SpriteText" });
+			}
+			preview.AddRange(Stars("Stars/"));
+			shop.m_equipmentPreveiwSubmenu = Submenu(shop, Scenes.Build("EquipmentPreview", preview.ToArray()));
+
+			List<string> info = new List<string> { ":UIPanel", "Icon/Icon:MeshRenderer,PackedSprite", "Resource/Money/MoneyNumText:SpriteText",
+				"Resource/Material/MaterialIcon:PackedSprite", "Resource/Material/MaterialNumText:SpriteText" };
+			info.AddRange(PieceInfo("", true));
+			shop.m_equipmentInfo = Submenu(shop, Scenes.Build("EquipmentInfo", info.ToArray()));
+
+			List<string> side = new List<string> { ":UIPanel", "Upgrade/Max/Text:SpriteText", "Upgrade/LevelUp/Level/Num1:SpriteText",
+				"Upgrade/LevelUp/Level/Num2:SpriteText", "Upgrade/LevelUp/Attribute/Num1:SpriteText", "Upgrade/LevelUp/Attribute/Num2:SpriteText",
+				"Upgrade/LevelUp/Tip:SpriteText", "Upgrade/StarUp/Attribute/Num1:SpriteText", "Upgrade/StarUp/Attribute/Num2:SpriteText",
+				"Upgrade/StarUp/Special/Title:SpriteText", "Upgrade/StarUp/Special/Special/Num1:SpriteText", "Upgrade/StarUp/Special/Special/Num2:SpriteText",
+				"Upgrade/StarUp/Tip:SpriteText", "Upgrade/General/Money/MoneyNumText:SpriteText", "Upgrade/General/Material/MaterialIcon:PackedSprite",
+				"Upgrade/General/Material/MaterialNumText:SpriteText", "Upgrade/General/Material/Tip:SpriteText", "Upgrade/General/Button/Button:UIButton",
+				"Upgrade/General/Button/Text:SpriteText", "Replace/Button/Text:SpriteText", "Replace/Button/Button:UIButton",
+				"Replace/Icons/Arrow_L/Arrow:UIButton,MeshRenderer,BoxCollider", "Replace/Icons/Arrow_R/Arrow:UIButton,MeshRenderer,BoxCollider",
+				"ReplaceNone/Text:SpriteText" };
+			side.AddRange(Stars("Upgrade/LevelUp/Stars/"));
+			side.AddRange(Stars("Upgrade/StarUp/Star/StarsOld/"));
+			side.AddRange(Stars("Upgrade/StarUp/Star/StarsNew/"));
+			side.AddRange(PieceInfo("Replace/", false));
+			for (int i = 0; i < 5; i++) side.Add("Replace/Icons/Slots/Slot" + i + ":EZScreenPlacement");
+			shop.m_equipmentNewInfo = Submenu(shop, Scenes.Build("EquipmentNewInfo", side.ToArray()));
+			// The upgrade button is wired in the scene.
+			shop.m_equipmentNewInfo.transform.FindChild("Upgrade/General/Button/Button").GetComponent<UIButton>().methodToInvoke = "EquipmentUpgrade";
+			foreach (Transform slot in shop.m_equipmentNewInfo.transform.FindChild("Replace/Icons/Slots")) shop.m_equipmentReplaceInfoIconPos.Add(slot.gameObject);
+		}
+
+		[Fact]
+		public void GearIsBoughtEquippedUpgradedToItsChainsEndAndRefusedWhenMoneyIsShort()
+		{
+			UIShop shop = Open(UIShop.TapState.WEAPON, EquipmentPanels);
+			Global.CharIndex gunner = Global.CharIndex.Gunner;
+			GameObject side = shop.m_equipmentNewInfo;
+
+			// The rifle's card opens its level-up panel; each press takes one step of its chain.
+			Click(Card(shop, 0), "ButtonLevelUp");
+			Click(side, "Upgrade/General/Button/Button");
+			Assert.Equal(9700, player.GetRealGold());
+			Assert.True(Toast("Level Up successful!"));
+			Click(side, "Upgrade/General/Button/Button");
+			Assert.True(Toast("Not enough materials."));
+			player.AddUpgradeMaterial(1, 2);
+			Click(side, "Upgrade/General/Button/Button");
+			Assert.True(Toast("Rank Up successful!"));
+			Click(side, "Upgrade/General/Button/Button");
+			Assert.Equal(4, player.GetWeaponUpgradableLevelId(gunner, "girl_A_Rifle_1"));
+			Assert.Equal(10000 - 300 - 800 - 1200, player.GetRealGold());
+			Assert.True(Toast("Level Up successful!"));
+			Assert.Equal("Fully upgraded", Text(side, "Upgrade/Max/Text"));
+			NoScriptFailed();
+
+			// A weapon and an outfit previewed and bought: paid, worn, on the cards and in the top bar.
+			GameObject preview = shop.m_equipmentPreveiwSubmenu;
+			Press(shop, "HideEquipmentLevelUp", layer: Global.UIFG_Layer);
+			Press(shop, "ShowEquipmentPreviewOld", "girl_A_Laser_3");
+			Click(preview, "ButtonBuy");
+			Assert.Equal(70, player.GetRealSilicon());
+			Assert.Equal("girl_A_Laser_3", player.GetCurrentWeapon(gunner));
+			Assert.True(AchievementManager.IsHaveAchievement(AchievementManager.Achievement.Achievement_BuyIntensity3Weapon));
+			Press(shop, "ShowEquipmentPreviewOld", "girl_combat_hat");
+			Click(preview, "ButtonBuy");
+			Assert.Equal(6200, player.GetRealGold());
+			Assert.Equal("girl_combat_hat", player.GetCurrentArmor(gunner, Armor.Category.Hat));
+			Assert.Equal("[#3c9bff]Laser Gun|[#3cdc3c]Combat Helmet|[#ffffff]Basic Jacket|[#ffffff]Basic Trousers", Cards(shop));
+			GameObject topBar = shop.m_MoneyAndADI.transform.parent.gameObject;
+			Assert.Equal("6200", Text(topBar, "MoneyIcon/num"));
+			Assert.Equal("70", Text(topBar, "HardMoneyIcon/num"));
+			NoScriptFailed();
+
+			// The rifle put back on from the weapon card's replace carousel.
+			Press(shop, "HideEquipmentPreviewOld", layer: Global.UIFG_Layer);
+			Click(Card(shop, 0), "ButtonEquip");
+			Click(side, "Replace/Button/Button");
+			Assert.Equal("girl_A_Rifle_1", player.GetCurrentWeapon(gunner));
+			Assert.True(Toast("Equip successful!"));
+			Assert.Equal("[#3cdc3c]Rifle|[#3cdc3c]Combat Helmet|[#ffffff]Basic Jacket|[#ffffff]Basic Trousers", Cards(shop));
+
+			// Too little gold for the shotgun: nothing is bought, the bank opens.
+			Press(shop, "HideEquipmentReplace", layer: Global.UIFG_Layer);
+			player.SetGold(1000);
+			Press(shop, "ShowEquipmentPreviewOld", "girl_B_Shotgun_2");
+			Click(preview, "ButtonBuy");
+			Assert.Equal(1000, player.GetRealGold());
+			Assert.False(Global.IsOwned(player.GetEquipStatus("girl_B_Shotgun_2")));
+			Assert.Equal("Bank", shop.m_TapNameText.GetComponent<SpriteText>().Text);
+			NoScriptFailed();
+		}
+	}
+}
