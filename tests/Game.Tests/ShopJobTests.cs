@@ -74,15 +74,23 @@ namespace Game.Tests
 			return string.Join("|", names);
 		}
 
-		static GameObject Card(UIShop shop, int index)
+		// The open tab's rows (cards), in order.
+		static List<GameObject> Rows(UIShop shop)
 		{
 			UIScrollList list = shop.m_ShopPanel.transform.FindChild("ScrollList").GetComponent<UIScrollList>();
-			List<GameObject> cards = new List<GameObject>();
+			List<GameObject> rows = new List<GameObject>();
 			for (int i = 0; i < list.Count; i++)
 			{
-				foreach (Transform card in list.GetItem(i).transform) cards.Add(card.gameObject);
+				foreach (Transform row in list.GetItem(i).transform) rows.Add(row.gameObject);
 			}
-			return cards[index];
+			return rows;
+		}
+
+		// The row whose button names the skill or turret.
+		static GameObject Row(UIShop shop, string skill, int turret = 0)
+		{
+			return Rows(shop).Find(row => row.transform.FindChild("Button").GetComponent<UIButton>().strParam == skill
+				&& row.transform.FindChild("Button").GetComponent<UIButton>().ButtonParam == turret);
 		}
 
 		static void NoScriptFailed()
@@ -120,6 +128,51 @@ namespace Game.Tests
 			string[] paths = new string[5];
 			for (int i = 0; i < 5; i++) paths[i] = root + "Star" + (i + 1) + ":EZScreenPlacement";
 			return paths;
+		}
+
+		// The panels the scene holds under the shop, whose prefab buttons name a shop method and find it there.
+		static void Under(UIShop shop, params GameObject[] views)
+		{
+			foreach (GameObject view in views) view.transform.parent = shop.transform;
+		}
+
+		// A skill's or turret's upgrade submenu: its icon, name, level, description, cost, upgrade button and
+		// up to four rows of values now and next.
+		static GameObject UpgradeSubmenu(UIShop shop, string name)
+		{
+			List<string> paths = new List<string> { ":UIPanel", "ButtonMoreCoins", "ButtonMoreRocks", "BGBlack/ScrollList:UIScrollList",
+				"BGBlack/ScrollList/Mover/DescribeTxt:SpriteText", "BGBlack/ICON:PackedSprite", "BGBlack/ICON/LevelTxt:SpriteText", "NameTxt:SpriteText",
+				"MaxText:SpriteText", "ButtonLevelUp:UIButton", "ButtonLevelUp/UpgradeText:SpriteText", "Money/MoneyNumText:SpriteText,Animation",
+				"Money/MoneyIcon:PackedSprite,EZScreenPlacement" };
+			for (int i = 1; i <= 4; i++)
+			{
+				foreach (string row in new[] { "Arrow/DOWN_ICON:PackedSprite,EZScreenPlacement", "Arrow/UP_ICON:PackedSprite,EZScreenPlacement",
+					"TITLE_TEXT:SpriteText,EZScreenPlacement", "Num1_TEXT:SpriteText,EZScreenPlacement", "Num2_TEXT:SpriteText,EZScreenPlacement" })
+				{
+					paths.Add("Recoder" + i + "/" + row);
+				}
+			}
+			return Submenu(shop, Scenes.Build(name, paths.ToArray()));
+		}
+
+		// The skill tab's upgrade submenu, and the skill loadout (the list of skills over the slots).
+		static void SkillPanels(UIShop shop)
+		{
+			shop.m_skillSubMenu = UpgradeSubmenu(shop, "SkillSubMenu");
+			shop.m_skillSubMenu.transform.FindChild("ButtonLevelUp").GetComponent<UIButton>().methodToInvoke = "SkillLevelUp";
+			shop.m_WaveText.AddComponent<UIPanel>();
+			shop.returnGroupButton = Scenes.Build("ReturnGroup", ":UIButton");
+			shop.m_selectSkill = Scenes.Build("SelectSkill", ":UIPanel", "BG/ScrollList:UIScrollList", "ScrollListDown:UIScrollList");
+			Under(shop, shop.m_ShopPanel.gameObject, shop.m_skillPanel.gameObject, shop.m_selectSkill);
+		}
+
+		// The turret tab's upgrade submenu, and the turret loadout (its slots and the list of turrets).
+		static void TurretPanels(UIShop shop)
+		{
+			shop.m_facilitiesSubMenu = UpgradeSubmenu(shop, "FacilitiesSubMenu");
+			shop.m_facilitiesSubMenu.transform.FindChild("ButtonLevelUp").GetComponent<UIButton>().methodToInvoke = "FacilitiesUpgrade";
+			shop.m_EquipBG = Scenes.Build("EquipBG", ":UIPanel");
+			Under(shop, shop.m_ShopPanel.gameObject, shop.m_facilityPanel.gameObject, shop.m_selectFacilities, shop.m_SM_EquipFacilities);
 		}
 
 		// The scene's equipment panels: the preview with its buy button, the piece's info, and beside it the
@@ -173,7 +226,7 @@ namespace Game.Tests
 			GameObject side = shop.m_equipmentNewInfo;
 
 			// The rifle's card opens its level-up panel; each press takes one step of its chain.
-			Click(Card(shop, 0), "ButtonLevelUp");
+			Click(Rows(shop)[0], "ButtonLevelUp");
 			Click(side, "Upgrade/General/Button/Button");
 			Assert.Equal(9700, player.GetRealGold());
 			Assert.True(Toast("Level Up successful!"));
@@ -209,7 +262,7 @@ namespace Game.Tests
 
 			// The rifle put back on from the weapon card's replace carousel.
 			Press(shop, "HideEquipmentPreviewOld", layer: Global.UIFG_Layer);
-			Click(Card(shop, 0), "ButtonEquip");
+			Click(Rows(shop)[0], "ButtonEquip");
 			Click(side, "Replace/Button/Button");
 			Assert.Equal("girl_A_Rifle_1", player.GetCurrentWeapon(gunner));
 			Assert.True(Toast("Equip successful!"));
@@ -223,6 +276,85 @@ namespace Game.Tests
 			Assert.Equal(1000, player.GetRealGold());
 			Assert.False(Global.IsOwned(player.GetEquipStatus("girl_B_Shotgun_2")));
 			Assert.Equal("Bank", shop.m_TapNameText.GetComponent<SpriteText>().Text);
+			NoScriptFailed();
+		}
+
+		[Fact]
+		public void TurretIsUpgradedThenPlacedInAndTakenFromTheLoadoutSlots()
+		{
+			UIShop shop = Open(UIShop.TapState.FACILITIES, TurretPanels);
+			int turret = (int)FacilitiesManager.Facilities.TURRET_2;
+			Click(Row(shop, "", turret), "Button");
+			Click(shop.m_facilitiesSubMenu, "ButtonLevelUp");
+			Assert.Equal(2, player.GetFacilitiesLevel(turret));
+			Assert.Equal(9000, player.GetRealGold());
+			Assert.True(Toast("Upgrade successful!"));
+			Assert.Equal("Lv.2", Text(Row(shop, "", turret), "LV_TEXT"));
+			NoScriptFailed();
+
+			// The loadout: a slot tapped opens the turret list, a turret tapped goes into it, its cancel button empties it.
+			Press(shop, "HideFacilitiesUpgrade", layer: Global.UIFG_Layer);
+			Click(shop.m_facilityPanel.gameObject, "Button");
+			EngineHost.Step(60);
+			Transform slot = Array.Find(shop.m_selectFacilities.GetComponentsInChildren<UIButton>(), b => b.name == "Button" && b.ButtonParam == 1).transform.parent;
+			Assert.True(slot.FindChild("Button").GetComponent<UIButton>().Click());
+			UIScrollList turrets = shop.m_SM_EquipFacilities.transform.FindChild("ScrollList").GetComponent<UIScrollList>();
+			UIButton pick = Array.Find(turrets.GetComponentsInChildren<UIButton>(), b => b.ButtonParam == turret);
+			Assert.True(pick.Click());
+			Assert.Equal(turret, player.GetFacilitiesPosType(1));
+			Assert.False(slot.FindChild("Icon").GetComponent<PackedSprite>().IsHidden());
+			Assert.True(slot.FindChild("CancelButton").GetComponent<UIButton>().Click());
+			Assert.Equal(-1, player.GetFacilitiesPosType(1));
+			Assert.True(slot.FindChild("Icon").GetComponent<PackedSprite>().IsHidden());
+			NoScriptFailed();
+		}
+
+		// The loadout's button of a skill.
+		static UIButton Pick(Transform loadout, string skill)
+		{
+			UIScrollList list = loadout.FindChild("BG/ScrollList").GetComponent<UIScrollList>();
+			for (int i = 0; i < list.Count; i++)
+			{
+				foreach (UIButton button in list.GetItem(i).gameObject.GetComponentsInChildren<UIButton>(true))
+				{
+					if (button.strParam == skill) return button;
+				}
+			}
+			return null;
+		}
+
+		string Equipped()
+		{
+			return string.Join("|", player.GetEquippedSkill().ConvertAll(DataCache.GetPrefabStrFromIndex));
+		}
+
+		[Fact]
+		public void SkillIsLevelledUpThenEquippedAndUnequippedInTheLoadoutSlots()
+		{
+			UIShop shop = Open(UIShop.TapState.SKILLS, SkillPanels);
+			Click(Row(shop, "common_Valkyrie"), "Button");
+			Click(shop.m_skillSubMenu, "ButtonLevelUp");
+			Assert.Equal(2, player.GetSkillLevel((int)Skill.SKILL_TYPE.VALKYRIE));
+			Assert.Equal(9500, player.GetRealGold());
+			Assert.True(Toast("Upgrade successful!"));
+			Assert.Equal("Lv.2", Text(Row(shop, "common_Valkyrie"), "LV_TEXT"));
+			NoScriptFailed();
+
+			// The loadout: a skill tapped goes into the highlighted slot, a slot's cancel button empties it.
+			Press(shop, "HideSkillUpdrade", layer: Global.UIFG_Layer);
+			Click(shop.m_skillPanel.gameObject, "Button");
+			EngineHost.Step(60);
+			Transform loadout = shop.m_selectSkill.transform;
+			Assert.True(Pick(loadout, "common_Valkyrie").Click());
+			Assert.True(Pick(loadout, "common_FastReload").Click());
+			Assert.Equal("common_Valkyrie|common_FastReload", Equipped());
+			Assert.False(Pick(loadout, "common_Valkyrie").controlIsEnabled);
+			UIScrollList slots = loadout.FindChild("ScrollListDown").GetComponent<UIScrollList>();
+			Assert.True(slots.GetItem(0).transform.FindChild("CancelButton").GetComponent<UIButton>().Click());
+			Assert.Equal("common_FastReload", Equipped());
+			Assert.True(Pick(loadout, "common_Valkyrie").controlIsEnabled);
+			Assert.True(Pick(loadout, "common_Valkyrie").Click());
+			Assert.Equal("common_FastReload|common_Valkyrie", Equipped());
 			NoScriptFailed();
 		}
 	}
