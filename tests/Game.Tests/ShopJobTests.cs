@@ -2,6 +2,7 @@
 // chain and refused when money is short.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,7 @@ namespace Game.Tests
 		{
 			CreateChar.ConfigReady = false;
 			CreateChar.generator = null;
+			EngineHost.HostMap.Remove(Program.GameServerHost);
 			NetworkRequestUtils.UsingNetworkData = true;
 			base.Dispose();
 		}
@@ -23,6 +25,7 @@ namespace Game.Tests
 		UIShop Open(UIShop.TapState tab, params Action<UIShop>[] views)
 		{
 			UIShop.Active = null;
+			UILoading.LOAD_SCENE = string.Empty;
 			Global.ShopInitState = tab;
 			UIShop shop = Scenes.Shop();
 			foreach (Action<UIShop> view in views) view(shop);
@@ -175,6 +178,63 @@ namespace Game.Tests
 			Under(shop, shop.m_ShopPanel.gameObject, shop.m_facilityPanel.gameObject, shop.m_selectFacilities, shop.m_SM_EquipFacilities);
 		}
 
+		// The map's wave and wipe-out buttons pointed at the shop, as the scene wires them; the start button, and the
+		// mission map's list of missions over their description.
+		static void MapPanels(UIShop shop)
+		{
+			foreach (UIButton button in shop.m_SelectMap.GetComponentsInChildren<UIButton>(true))
+			{
+				button.scriptWithMethodToInvoke = shop;
+				button.methodToInvoke = button.name == "ButtonWipeOut" ? "WipeOut" : button.name.StartsWith("Map") ? "SelectMap" : "SelectWave";
+			}
+			shop.startGroupButton = Scenes.Build("StartButton", ":UIPanel,UIButton");
+			shop.startGroupButton.GetComponent<UIButton>().methodToInvoke = "PressStartButton";
+			shop.m_EquipBG = Scenes.Build("EquipBG", ":UIPanel");
+			shop.m_MissionSelectMap = Scenes.Build("MissionSelect", "Up:UIPanel", "Up/ScrollList:UIScrollList", "Down:UIPanel", "Down/CheckMark1:PackedSprite",
+				"Down/CheckMark2:PackedSprite", "Down/Text_AllClear:SpriteText", "Down/Text_Description:SpriteText", "Down/Text_Description2:SpriteText",
+				"Down/Text_Mission1:SpriteText", "Down/Text_Mission2:SpriteText", "Down/Text_Title:SpriteText");
+			Under(shop, shop.startGroupButton, shop.m_MissionSelectMap);
+		}
+
+		// The bank's purchase indicator and its gems-to-gold submenu (amount buttons and the exchange button).
+		static void BankPanels(UIShop shop)
+		{
+			shop.m_bankLoading = Scenes.Build("BankLoading");
+			shop.m_bankExchangeSubMenu = Submenu(shop, Scenes.Build("BankExchange", ":UIPanel", "TitleText:SpriteText", "Content/IconLeft/IconLeftNum:SpriteText",
+				"Content/IconRight/IconLRightNum:SpriteText", "Add:UIButton", "Exchange:UIButton"));
+			UIButton add = shop.m_bankExchangeSubMenu.transform.FindChild("Add").GetComponent<UIButton>();
+			add.methodToInvoke = "AddExchangeNum";
+			add.strParam = "10";
+			shop.m_bankExchangeSubMenu.transform.FindChild("Exchange").GetComponent<UIButton>().methodToInvoke = "ExchangeHardToSoft";
+			Under(shop, shop.m_ShopPanel.gameObject);
+		}
+
+		// The bank row that buys a kind of pack.
+		static GameObject BankRow(UIShop shop, UIShop.BankButtonType type)
+		{
+			return Rows(shop).Find(row => row.transform.FindChild("Button/Button").GetComponent<UIButton>().ButtonParam == (int)type);
+		}
+
+		// Online: the shop signs in to the game server (its Start loads the player data) before it opens; the map's
+		// duel page with its frame and rows, and the rows of the credit exchange.
+		static void Online(UIShop shop)
+		{
+			new GameObject("NetworkRequestUtils").AddComponent<NetworkRequestUtils>();
+			NetworkRequestUtils.UsingNetworkData = true;
+			DataCache.m_dataLoadReady = DataCache.m_dataLoading = false;
+			shop.m_SelectMap.transform.FindChild("Duel").gameObject.AddComponent<UIPanel>();
+			shop.m_SelectMap.transform.FindChild("Exchange").gameObject.AddComponent<UIPanel>();
+			shop.m_panelDuelBig = Scenes.Build("PanelDuel", ":EZScreenPlacement", "Fg:UIPanel", "Fg/Text:SpriteText", "Fg/Credit:SpriteText",
+				"Fg/ButtonExchange:UIButton", "Fg/ButtonRank:UIButton");
+			UIButton exchange = shop.m_panelDuelBig.transform.FindChild("Fg/ButtonExchange").GetComponent<UIButton>();
+			exchange.scriptWithMethodToInvoke = shop;
+			exchange.methodToInvoke = "ShowCreditExchange";
+			shop.m_duelItemBig = Scenes.Build("DuelItem", ":EZScreenPlacement", "NameText:SpriteText", "RankingText:SpriteText", "Bg", "BgSelf",
+				"MyRankingText", "RestoreText:SpriteText", "StathamBattlePointText:SpriteText", "StalloneBattlePointText:SpriteText", "ButtonDuel:UIButton");
+			shop.m_exchangeItem = Scenes.Build("ExchangeItem", ":EZScreenPlacement", "Name:SpriteText", "Icon:PackedSprite", "IconGem", "Num:SpriteText",
+				"Cost:SpriteText", "ExchangeText:SpriteText", "ButtonExchange:UIButton", "ButtonText");
+		}
+
 		// The scene's equipment panels: the preview with its buy button, the piece's info, and beside it the
 		// level-up panel (cost and upgrade button) or the replace carousel (its markers and equip button).
 		static void EquipmentPanels(UIShop shop)
@@ -307,6 +367,141 @@ namespace Game.Tests
 			Assert.Equal(-1, player.GetFacilitiesPosType(1));
 			Assert.True(slot.FindChild("Icon").GetComponent<PackedSprite>().IsHidden());
 			NoScriptFailed();
+		}
+
+		[Fact]
+		public void MapSweepsAWaveRefusesAStartShortOfEnergyThenStartsAWaveAndAMission()
+		{
+			UIShop shop = Open(UIShop.TapState.WEAPON, MapPanels);
+			Press(shop, "NextGroup");
+			EngineHost.Step();
+			GameObject map = shop.m_SelectMap;
+			GameObject dialog = WarningDialog.Active.gameObject;
+
+			// Wave 9 selected, then swept: its energy taken, its coins and drops given.
+			Click(map, "Waves/Waves/ButtonWave09/NotPerfect");
+			int energy = player.GetEnergy();
+			Click(map, "Waves/InfoBg/WipeOut/ButtonWipeOut");
+			Assert.Equal(energy - 5, player.GetEnergy());
+			Assert.Equal(10100, player.GetRealGold());
+			Assert.InRange(player.GetUpgradeMaterial(1), 1, 2);
+			Assert.Equal("Sweep Complete", Text(dialog, "Type2/Text_Title"));
+			Assert.Equal("Wave 9 swept.", Text(dialog, "Type2/Text_Description"));
+			Click(dialog, "ReturnButton");
+
+			// Short of energy, a tap on the selected wave asks to go to the shop instead of starting it.
+			player.SetEnergy(4);
+			Click(map, "Waves/Waves/ButtonWave09/NotPerfect");
+			Assert.Equal("Not enough energy. Get more in the shop?", Text(dialog, "Type1/Text_Description"));
+			Assert.Equal("", UILoading.LOAD_SCENE);
+			Click(dialog, "ReturnButton");
+
+			player.SetEnergy(30);
+			Click(map, "Waves/Waves/ButtonWave09/NotPerfect");
+			Assert.Equal(Global.WaveName, UILoading.LOAD_SCENE);
+			Assert.Equal(9, Global.SelectedWave);
+			NoScriptFailed();
+
+			// The shop of the mission map (a scene that sets its map to missions): Next goes on to the missions,
+			// the newest open one is shown, a tap picks another, Start loads its scene.
+			EngineHost.Step();
+			shop = Open(UIShop.TapState.WEAPON, MapPanels, missions => missions.m_MapSelectState = UIShop.MapSelectState.MISSION_MAP_1);
+			Press(shop, "NextGroup");
+			EngineHost.Step();
+			Press(shop, "NextGroup");
+			EngineHost.Step();
+			Assert.Equal(1, UIShop.SELECT_MISSION_INDEX);
+			GameObject first = shop.m_MissionSelectMap.transform.FindChild("Up/ScrollList").GetComponent<UIScrollList>().GetItem(0).gameObject;
+			Click(first, "Difficulty_Up/BG");
+			Assert.Equal(0, UIShop.SELECT_MISSION_INDEX);
+			Assert.Equal(DataTables.GetTextDataByID(423), Text(shop.m_MissionSelectMap, "Down/Text_Description"));
+			Assert.True(shop.startGroupButton.GetComponent<UIButton>().Click());
+			Assert.Equal("Scene3_1", UILoading.LOAD_SCENE);
+			NoScriptFailed();
+		}
+
+		[Fact]
+		public void BankPackStaysUnpaidGemsBuyGoldAndEnergyAndOnlineADrawAndACreditExchangeGoOut()
+		{
+			UIShop shop = Open(UIShop.TapState.BANK, BankPanels);
+			GameObject dialog = WarningDialog.Active.gameObject;
+
+			// A gem pack goes to the billing SDK, which never pays: the shop waits, then says so, and no gem is added.
+			Press(shop, "SelectBankTab", "1");
+			Click(BankRow(shop, UIShop.BankButtonType.HARD_1), "Button/Button");
+			Assert.True(shop.m_bankLoading.activeSelf);
+			EngineHost.Step(2);
+			Assert.False(shop.m_bankLoading.activeSelf);
+			Assert.Equal("Purchase failed. Please try again.", Text(dialog, "Type1/Text_Description"));
+			Assert.Equal(100, player.GetRealSilicon());
+			Click(dialog, "ReturnButton");
+
+			// Gems to gold: 10 gems picked, 1000 gold given.
+			Press(shop, "SelectBankTab", "2");
+			Click(BankRow(shop, UIShop.BankButtonType.EXCHANGE), "Button/Button");
+			Click(shop.m_bankExchangeSubMenu, "Add");
+			Assert.Equal("1000", Text(shop.m_bankExchangeSubMenu, "Content/IconRight/IconLRightNum"));
+			Click(shop.m_bankExchangeSubMenu, "Exchange");
+			Assert.Equal(90, player.GetRealSilicon());
+			Assert.Equal(11000, player.GetRealGold());
+
+			// Gems to energy, confirmed in a dialog.
+			player.SetEnergy(5);
+			Click(BankRow(shop, UIShop.BankButtonType.EXCHANGE_ENERGY), "Button/Button");
+			Click(dialog, "Button");
+			Assert.Equal(80, player.GetRealSilicon());
+			Assert.Equal(15, player.GetEnergy());
+			Assert.Equal("80", Text(shop.m_MoneyAndADI.transform.parent.gameObject, "HardMoneyIcon/num"));
+			NoScriptFailed();
+
+			// Gacha and credit exchange are the game server's (here its stand-in, which applies no rules): the shop
+			// scene again, online.
+			Global.LoadScene(Global.ShopSceneName, UIShop.TapState.BANK);
+			EngineHost.Step();
+			string address;
+			using (Process server = Program.StartGameServer(out address))
+			{
+				try
+				{
+					EngineHost.HostMap[Program.GameServerHost] = address;
+					shop = Open(UIShop.TapState.BANK, BankPanels, Online);
+					Assert.True(EngineHost.RunUntil(() => UIShop.Active == shop, 900), "the shop never signed in");
+					player = DataCache.CurrentPlayerInfo;
+					NetworkRequestUtils requests = NetworkRequestUtils.Active;
+
+					// No free draw left today and too few gems: refused. With the price in gems, the draw goes out
+					// and its reply is applied.
+					Global.gacha1FreeTime = Global.GetServerTime();
+					Global.gacha1FreeCount = Global.gacha1FreeDailyCount;
+					player.SetSilicon(Global.gacha1Price - 1);
+					Press(shop, "SelectBankTab", "0");
+					Click(Rows(shop)[0], "ButtonGacha");
+					Assert.True(Toast("Not enough gems."));
+					Assert.Equal(0, requests.GetCurrentRequestNumber());
+					player.SetSilicon(Global.gacha1Price);
+					Click(Rows(shop)[0], "ButtonGacha");
+					Global.ServerDateTime = "0";
+					Assert.True(EngineHost.RunUntil(() => requests.GetCurrentRequestNumber() == 0, 900));
+					Assert.NotEqual("0", Global.ServerDateTime);
+
+					// The map's duel page, then its credit exchange: a material bought with credit, the server's count applied.
+					Press(shop, "NextGroup");
+					Press(shop, "SelectMap", "1");
+					Assert.True(EngineHost.RunUntil(() => requests.GetCurrentRequestNumber() == 0, 900));
+					Click(shop.m_panelDuelBig, "Fg/ButtonExchange");
+					Global.credit = 50;
+					UIScrollList rows = shop.m_SelectMap.transform.FindChild("Exchange/ScrollList").GetComponent<UIScrollList>();
+					Click(rows.GetItem(1).gameObject, "ExchangeItem(Clone)/ButtonExchange");
+					Assert.True(EngineHost.RunUntil(() => requests.GetCurrentRequestNumber() == 0, 900));
+					Assert.Equal(0, Global.credit);
+					Assert.Equal("Credits 0/0", Text(shop.m_panelDuelBig, "Fg/Credit"));
+					NoScriptFailed();
+				}
+				finally
+				{
+					server.Kill();
+				}
+			}
 		}
 
 		// The loadout's button of a skill.
