@@ -316,7 +316,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void UsingAnItemSpendsOneAndPutsItsBuffOnTheCharacter()
+		public void UsingAnItemSpendsOneAndPutsItsBuffOnTheCharacterOrHealsIt()
 		{
 			Scene();
 			Actor gunner = Character(Vector3.zero);
@@ -333,12 +333,17 @@ namespace Game.Tests
 			magnet.m_num = 1;
 			magnet.m_isPassive = true;
 			magnet.m_careParam = 5;
+			Item kit = Prefab<Item>("MediKit");
+			kit.m_type = Item.ItemType.MEDI_KIT;
+			kit.UI_NAME = "ItemMediKit";
+			kit.m_num = 1;
 			GameObject pack = new GameObject("UserPack");
 			pack.SetActive(false);
 			UserPack userPack = pack.AddComponent<UserPack>();
 			userPack.m_ItemListPerfab = new GameObject[9];
 			userPack.m_ItemListPerfab[(int)Item.ItemType.ADRENALINE] = adrenaline.gameObject;
 			userPack.m_ItemListPerfab[(int)Item.ItemType.AUTO_PICKUP] = magnet.gameObject;
+			userPack.m_ItemListPerfab[(int)Item.ItemType.MEDI_KIT] = kit.gameObject;
 			pack.SetActive(true);
 			EngineHost.Step();
 			Assert.Equal(10, gunner.GetActorAttr(Attribute.AttributeEnum.AttackPower));
@@ -349,6 +354,11 @@ namespace Game.Tests
 			ui.UseItem("ItemAdrenaline");
 			Assert.False(UserPack.UserItem(Item.ItemType.ADRENALINE, gunner.gameObject));
 			Assert.Equal(0, UserPack.GetItem("ItemAdrenaline").GetItemNum());
+
+			// A medical kit heals by its table row.
+			gunner.Hitpoint = 20;
+			ui.UseItem("ItemMediKit");
+			Assert.Equal(70, gunner.Hitpoint);
 
 			// A passive item is never used up; it answers its care while held.
 			ui.UseItem("ItemMagnet");

@@ -1,5 +1,7 @@
-// Jobs of the shop scene (UIShop with its views, offline unless said): gear bought, equipped, upgraded along its
-// chain and refused when money is short.
+// Jobs of the shop scene (UIShop with its views, offline unless said): gear previewed, bought, equipped, upgraded along
+// its chain and refused when money is short; skills levelled up and put in and out of the loadout slots; turrets
+// upgraded and placed; the bank (a pack through the billing SDK, gems to gold and energy, and online a draw and a
+// credit exchange); the map (a sweep, a start refused for energy, a wave and a mission started).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -52,7 +54,7 @@ namespace Game.Tests
 		// A button of a view, which the shop's code has pointed at its method, pressed.
 		static void Click(GameObject view, string path)
 		{
-			Assert.True(view.transform.FindChild(path).GetComponent<UIButton>().Click(), string.Join("\n", EngineHost.Log));
+			Assert.True(view.transform.FindChild(path).GetComponent<UIButton>().Click());
 		}
 
 		static string Text(GameObject view, string path)
@@ -63,18 +65,6 @@ namespace Game.Tests
 		static bool Toast(string text)
 		{
 			return Array.Exists(UnityEngine.Object.FindObjectsOfType(typeof(SpriteText)), o => ((SpriteText)o).Text == text);
-		}
-
-		// The weapon tab's cards, one label a card: the name shown.
-		static string Cards(UIShop shop)
-		{
-			List<string> names = new List<string>();
-			UIScrollList list = shop.m_ShopPanel.transform.FindChild("ScrollList").GetComponent<UIScrollList>();
-			for (int i = 0; i < list.Count; i++)
-			{
-				foreach (Transform card in list.GetItem(i).transform) names.Add(card.FindChild("Name").GetComponent<SpriteText>().Text);
-			}
-			return string.Join("|", names);
 		}
 
 		// The open tab's rows (cards), in order.
@@ -89,6 +79,12 @@ namespace Game.Tests
 			return rows;
 		}
 
+		// The names the weapon tab's cards show.
+		static string Cards(UIShop shop)
+		{
+			return string.Join("|", Rows(shop).ConvertAll(card => Text(card, "Name")));
+		}
+
 		// The row whose button names the skill or turret.
 		static GameObject Row(UIShop shop, string skill, int turret = 0)
 		{
@@ -98,7 +94,7 @@ namespace Game.Tests
 
 		static void NoScriptFailed()
 		{
-			Assert.True(!EngineHost.Log.Exists(line => line.StartsWith("[Exception]")), string.Join("\n", EngineHost.Log));
+			Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Exception]"));
 		}
 
 		// A piece's name, rank stars, level and attributes, as the info and replace panels show them.
