@@ -306,14 +306,16 @@ namespace Game.Tests
 			Assert.Equal(70, player.GetRealSilicon());
 			Assert.Equal("girl_A_Laser_3", player.GetCurrentWeapon(gunner));
 			Assert.True(AchievementManager.IsHaveAchievement(AchievementManager.Achievement.Achievement_BuyIntensity3Weapon));
+			Assert.Equal("[#3c9bff]Laser Gun|[#ffffff]Basic Cap|[#ffffff]Basic Jacket|[#ffffff]Basic Trousers", Cards(shop));
+			GameObject topBar = shop.m_MoneyAndADI.transform.parent.gameObject;
+			Assert.Equal("70", Text(topBar, "HardMoneyIcon/num"));
+			NoScriptFailed();
 			Press(shop, "ShowEquipmentPreviewOld", "girl_combat_hat");
 			Click(preview, "ButtonBuy");
 			Assert.Equal(6200, player.GetRealGold());
 			Assert.Equal("girl_combat_hat", player.GetCurrentArmor(gunner, Armor.Category.Hat));
 			Assert.Equal("[#3c9bff]Laser Gun|[#3cdc3c]Combat Helmet|[#ffffff]Basic Jacket|[#ffffff]Basic Trousers", Cards(shop));
-			GameObject topBar = shop.m_MoneyAndADI.transform.parent.gameObject;
 			Assert.Equal("6200", Text(topBar, "MoneyIcon/num"));
-			Assert.Equal("70", Text(topBar, "HardMoneyIcon/num"));
 			NoScriptFailed();
 
 			// The rifle put back on from the weapon card's replace carousel.
