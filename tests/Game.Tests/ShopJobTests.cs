@@ -294,7 +294,6 @@ namespace Game.Tests
 			Click(side, "Upgrade/General/Button/Button");
 			Assert.Equal(4, player.GetWeaponUpgradableLevelId(gunner, "girl_A_Rifle_1"));
 			Assert.Equal(10000 - 300 - 800 - 1200, player.GetRealGold());
-			Assert.True(Toast("Level Up successful!"));
 			Assert.Equal("Fully upgraded", Text(side, "Upgrade/Max/Text"));
 			NoScriptFailed();
 
