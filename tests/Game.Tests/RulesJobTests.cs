@@ -27,7 +27,7 @@ namespace Game.Tests
 		}
 
 		// The start scene's data objects, offline: tables, lists and a fresh local profile.
-		private static PlayerInfo StartOffline()
+		internal static PlayerInfo StartOffline()
 		{
 			GameObject start = new GameObject("UIGameLogo");
 			start.AddComponent<DataTables>();
