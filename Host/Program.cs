@@ -72,27 +72,35 @@ public static class Program
 	// returns once it listens.
 	public static Process StartGameServer(out string address)
 	{
-		int port = FreePort();
-		address = "127.0.0.1:" + port;
-		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
-		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
-		start.ArgumentList.Add(port.ToString());
-		// The game's tables, from which it names the pieces that duel rivals wear.
-		start.ArgumentList.Add(EngineHost.ResourcesPath);
-		start.UseShellExecute = false;
-		Process server = Process.Start(start);
-		for (int i = 0; i < 100 && !server.HasExited; i++)
+		for (int attempt = 1; ; attempt++)
 		{
-			try
+			int port = FreePort();
+			address = "127.0.0.1:" + port;
+			ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+			start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+			start.ArgumentList.Add(port.ToString());
+			// The game's tables, from which it names the pieces that duel rivals wear.
+			start.ArgumentList.Add(EngineHost.ResourcesPath);
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			// Its lines are passed on; the first one says it listens (a slow start under load is waited for).
+			ManualResetEventSlim listening = new ManualResetEventSlim();
+			Process server = new Process { StartInfo = start };
+			server.OutputDataReceived += (sender, e) =>
 			{
-				using (new TcpClient("127.0.0.1", port)) break;
-			}
-			catch (SocketException)
+				if (e.Data == null) return;
+				Console.WriteLine(e.Data);
+				listening.Set();
+			};
+			server.Start();
+			server.BeginOutputReadLine();
+			while (!listening.Wait(100) && !server.HasExited) { }
+			// Another program may take the port between the probe and the server's start: then another one is tried.
+			if (listening.IsSet || attempt == 5)
 			{
-				Thread.Sleep(100);
+				return server;
 			}
 		}
-		return server;
 	}
 
 	public static int FreePort()

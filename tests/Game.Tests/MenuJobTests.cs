@@ -313,7 +313,8 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialAndShopGuideStepsWaitTheirReadingTimeEndOnATapAndAreKept()
 		{
-			// The shop scene, whose guide starts with the shop (offline); its views as the scene holds them.
+			// The shop scene, whose guide starts with the shop (offline), on its weapon tab; its views as the scene holds them.
+			Global.ShopInitState = UIShop.TapState.WEAPON;
 			UIShop shop = Scenes.Shop();
 			new GameObject("NetworkRequestUtils").AddComponent<NetworkRequestUtils>();
 			ShopGuideManager guide = new GameObject("ShopGuideManager").AddComponent<ShopGuideManager>();
