@@ -30,13 +30,8 @@ namespace Game.Tests
 			DataCache.LoadGameDataList();
 			new GameObject("DataCache").AddComponent<DataCache>().LoadPlayerInfo();
 
-			GameObject levelObject = new GameObject("LevelInfo");
-			levelObject.SetActive(false);
-			level = levelObject.AddComponent<LevelInfo>();
-			level.m_currentCharObjects = new List<GameObject>();
-			level.m_currentCharActors = new List<Actor>();
-			level.m_currentEnemyObjects = new List<GameObject>();
-			level.m_currentEnemyActors = new List<Actor>();
+			level = Scenes.Level();
+			GameObject levelObject = level.gameObject;
 			UILoading.LOAD_SCENE = loadScene ?? string.Empty;
 			if (loadScene != null)
 			{

@@ -125,14 +125,7 @@ namespace Game.Tests
 			GameObject cam = Scenes.Build("Main Camera", ":Camera,Animation");
 			cam.tag = "MainCamera";
 			new GameObject("NetworkRequestUtils").AddComponent<NetworkRequestUtils>();
-			GameObject level = new GameObject("LevelInfo");
-			level.SetActive(false);
-			LevelInfo levelInfo = level.AddComponent<LevelInfo>();
-			levelInfo.m_currentCharObjects = new List<GameObject>();
-			levelInfo.m_currentCharActors = new List<Actor>();
-			levelInfo.m_currentEnemyObjects = new List<GameObject>();
-			levelInfo.m_currentEnemyActors = new List<Actor>();
-			level.SetActive(true);
+			Scenes.Level().gameObject.SetActive(true);
 			return cam.GetComponent<Camera>();
 		}
 

@@ -8,6 +8,19 @@ namespace Game.Tests
 {
 	static class Scenes
 	{
+		// The level object as a scene holds it, off until the caller turns it on, with its empty character and enemy lists.
+		public static LevelInfo Level()
+		{
+			GameObject level = new GameObject("LevelInfo");
+			level.SetActive(false);
+			LevelInfo levelInfo = level.AddComponent<LevelInfo>();
+			levelInfo.m_currentCharObjects = new List<GameObject>();
+			levelInfo.m_currentCharActors = new List<Actor>();
+			levelInfo.m_currentEnemyObjects = new List<GameObject>();
+			levelInfo.m_currentEnemyActors = new List<Actor>();
+			return levelInfo;
+		}
+
 		// A scene object with its children by path, "a/b:Type1,Type2" (":Type" is on the object itself).
 		public static GameObject Build(string name, params string[] paths)
 		{
@@ -91,13 +104,7 @@ namespace Game.Tests
 			shop.m_SM_EquipFacilities = Build("EquipFacilities", "ScrollList:UIScrollList");
 			// The level that makes the hero from its shipped template, the preview camera and dummy, and the backdrop
 			// whose fade lets input in.
-			GameObject level = Build("LevelInfo");
-			level.SetActive(false);
-			LevelInfo levelInfo = level.AddComponent<LevelInfo>();
-			levelInfo.m_currentCharObjects = new List<GameObject>();
-			levelInfo.m_currentCharActors = new List<Actor>();
-			levelInfo.m_currentEnemyObjects = new List<GameObject>();
-			levelInfo.m_currentEnemyActors = new List<Actor>();
+			GameObject level = Level().gameObject;
 			shop.m_levelInfoObj = level;
 			shop.m_ViewScrennCamara = Build("ViewCamera", ":Camera").GetComponent<Camera>();
 			shop.m_dummy = Build("Dummy", ":Actor");

@@ -76,11 +76,8 @@ namespace Game.Tests
 		public void BattlePassesComboFiveAndTheEnemyKilledByThatBlowDies()
 		{
 			Scenes.Offline();
-			LevelInfo level = new GameObject("LevelInfo").AddComponent<LevelInfo>();
-			level.m_currentCharObjects = new List<GameObject>();
-			level.m_currentCharActors = new List<Actor>();
-			level.m_currentEnemyObjects = new List<GameObject>();
-			level.m_currentEnemyActors = new List<Actor>();
+			LevelInfo level = Scenes.Level();
+			level.gameObject.SetActive(true);
 			LevelInfo.Active = level;
 			LevelInfo.m_createDone = true;
 			level.ClearCombos();
