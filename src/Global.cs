@@ -151,6 +151,7 @@ public static class Global
 	public const string LevelSelectSceneName = "LevelSelectScene";
 	public const string ResultSceneName = "ResultScene";
 	public const string DuelSceneName = "DuelScene";
+	public const string EndingSceneName = "EndingScene";
 	private const string Scene2Name = "Scene2";
 	// One mission map scene per mission (row of MissionData).
 	public static readonly string[] Scene3Array = 

@@ -5,7 +5,8 @@ using UnityEngine;
 /// A push button. A press shows it ACTIVE and a release shows it NORMAL again; a tap calls
 /// scriptWithMethodToInvoke's methodToInvoke (see AutoSpriteControlBase.InvokeByName for which form
 /// and argument), then the value-changed delegates. The customised build adds strParam (also named
-/// ButtonStrParam), ButtonParam, m_buttonType and SetDisableForActiveAnimation.
+/// ButtonStrParam), ButtonParam, m_buttonType (a button of a type acts on it instead) and
+/// SetDisableForActiveAnimation.
 /// </summary>
 public class UIButton : AutoSpriteControlBase
 {
@@ -17,7 +18,7 @@ public class UIButton : AutoSpriteControlBase
 		DISABLED
 	}
 
-	/// <summary>Customised build: what a button is for, kept as set by the game.</summary>
+	/// <summary>Customised build: what a button is for; see ActOnType.</summary>
 	public enum ButtonType
 	{
 		NONE,
@@ -75,6 +76,40 @@ public class UIButton : AutoSpriteControlBase
 		m_controlIsEnabled = false;
 	}
 
+	/// <summary>
+	/// Customised build: a wave-end button plays on (the next wave after a win, the same one after a loss) or opens
+	/// the store; when the ending is due it is marked seen and played first, and goes on by the same action.
+	/// </summary>
+	void ActOnType()
+	{
+		Ending.EndingAction action = m_buttonType == ButtonType.WAVE_END_STORE ? Ending.EndingAction.Enter_Store
+			: Global.isJustWin ? Ending.EndingAction.Enter_NextWave : Ending.EndingAction.Enter_Retry;
+		if (Ending.NeedShowEnding())
+		{
+			Ending.m_action = action;
+			if (NetworkRequestUtils.UsingNetworkData)
+			{
+				NetworkRequestUtils.Active.Request(NetworkRequestUtils.Url_EndStatus, EndStatusDone, DataCache.CurrentUuid, ((int)action).ToString());
+				return;
+			}
+			DataCache.CurrentPlayerInfo.SetEndStatus(true);
+			Global.LoadScene(Global.EndingSceneName, UIShop.TapState.WEAPON);
+		}
+		else if (action == Ending.EndingAction.Enter_Store)
+			Global.LoadScene(Global.ShopSceneName, UIShop.TapState.WEAPON);
+		else
+			Global.LoadNextLevel(Global.isJustWin);
+	}
+
+	void EndStatusDone(bool done, string result, System.Collections.Generic.Dictionary<string, string> parameters)
+	{
+		if (done)
+		{
+			NetworkRequestUtils.Active.SetPlayerInfoFromJson(LitJson.JsonMapper.ToObject(result));
+			Global.LoadScene(Global.EndingSceneName, UIShop.TapState.WEAPON);
+		}
+	}
+
 	protected override void HandleInput(ref POINTER_INFO ptr)
 	{
 		switch (ptr.evt)
@@ -88,7 +123,10 @@ public class UIButton : AutoSpriteControlBase
 				break;
 			case POINTER_INFO.INPUT_EVENT.TAP:
 				m_ctrlState = CONTROL_STATE.NORMAL;
-				InvokeByName(scriptWithMethodToInvoke, methodToInvoke, strParam, ButtonParam);
+				if (m_buttonType == ButtonType.NONE)
+					InvokeByName(scriptWithMethodToInvoke, methodToInvoke, strParam, ButtonParam);
+				else
+					ActOnType();
 				CallChangeDelegate();
 				break;
 		}

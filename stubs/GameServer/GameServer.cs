@@ -3,7 +3,7 @@
 // and the reply, is Base64 DES text made with the game's own Des (src/Des.cs) and key; the reply is a JSON object.
 // Accounts live in memory. It applies no game rules (prices, drops, odds, energy): a reply carries what the account
 // holds, and the account keeps only what a request itself names (a user name, a turret slot, the last weapon, the
-// pieces each hero wears). The accounts that signed in are each other's duel rivals; their pieces go out as row ids of
+// pieces each hero wears, the ending seen). The accounts that signed in are each other's duel rivals; their pieces go out as row ids of
 // the game's own tables (Txt/Weapon.txt, Txt/Outfit.txt, ResLists/perfabsList.txt of the Resources folder).
 // Port: the first argument, else GAME_SERVER_PORT, else 8080. Resources folder: the second argument, else
 // GAME_SERVER_RESOURCES. Prints one line per request.
@@ -181,6 +181,10 @@ static class GameServer
 				break;
 			case "BattleEnd":
 				reply["lastWeaponId"] = account.State["lastWeaponId"] = Field(f, "weaponId");
+				break;
+			case "EndStatus":
+				// The ending has been seen (whichever action the client goes on by).
+				reply["endStatus"] = account.State["endStatus"] = "1";
 				break;
 			case "Revive":
 				reply["reviveCount"] = ++account.ReviveCount;

@@ -1,6 +1,7 @@
 // Jobs of a wave's end. Offline: a won story wave banks its award, the gold picked up and its drops, raises the wave
 // level and pays the achievements its reveal shows; a lost one offers a revive at a gem price rising with each revive,
-// paid from the gems, and on a refusal shows the loss screen (UIGameManager, UIRevive, MissionManager). Online: the
+// paid from the gems, and on a refusal shows the loss screen (UIGameManager, UIRevive, MissionManager); its buttons play
+// on (the next wave after a win, the same after a loss) or open the shop. Online: the
 // revive is asked of the game server (stubs/GameServer's Revive.php), whose revive count sets the next price. An endless
 // run revives at the level's price and ends, on a refusal, with its board (EndlessLevel, EndlessLevelEnd). The shop's
 // LAN search finds a host announcing on the loopback address and lists it to join (UIShop, LANBroadcastService).
@@ -144,6 +145,13 @@ namespace Game.Tests
 			}
 			Assert.True(EngineHost.RunUntil(() => !end.FindChild("NextButton").GetComponent<UIButton>().IsHidden(), 60));
 			Assert.False(end.FindChild("Text_ShopTip").gameObject.activeSelf);
+			// The left button plays on: the next wave, through the loading scene.
+			Assert.Equal("Play On", Text(end, "RetryButton/Text"));
+			Assert.True(Tap(end, "RetryButton"));
+			EngineHost.Step();
+			Assert.Equal(Global.LoadSceneName, Application.loadedLevelName);
+			Assert.Equal(Global.WaveName, UILoading.LOAD_SCENE);
+			Assert.Equal(2, Global.SelectedWave);
 			NoScriptFailed();
 		}
 
@@ -194,6 +202,12 @@ namespace Game.Tests
 			ui.enabled = true;
 			Assert.True(EngineHost.RunUntil(() => end.FindChild("Text_ShopTip").gameObject.activeSelf, 300));
 			Assert.False(end.FindChild("RetryButton").GetComponent<UIButton>().IsHidden());
+			// The left button plays the same wave again; the right one opens the shop instead.
+			Assert.True(Tap(end, "RetryButton"));
+			Assert.Equal(Global.WaveName, UILoading.LOAD_SCENE);
+			Assert.Equal(2, Global.SelectedWave);
+			Assert.True(Tap(end, "NextButton"));
+			Assert.Equal(Global.ShopSceneName, UILoading.LOAD_SCENE);
 			NoScriptFailed();
 		}
 

@@ -1,5 +1,5 @@
 // Screen jobs that need no view from another scene: the cheat menu behind its two-corner gate (Cheat), the ending
-// credits (Ending), the profile select (UIDataSelect) and the warning dialog (WarningDialog).
+// credits played once from the wave end's button (Ending, UIButton), the profile select (UIDataSelect) and the warning dialog (WarningDialog).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,6 +21,7 @@ namespace Game.Tests
 		{
 			EngineHost.SceneLoaded -= OnSceneLoaded;
 			NetworkRequestUtils.UsingNetworkData = true;
+			Global.isJustWin = false;
 			base.Dispose();
 		}
 
@@ -74,16 +75,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EndingIsDueOnceAndShowsItsThreeCreditsThenGoesToTheStore()
+		public void EndingIsPlayedOnceFromTheWaveEndAfterTheLastWaveWithItsThreeCreditsThenGoesOnByTheTappedButton()
 		{
 			PlayerInfo player = RulesJobTests.StartOffline();
 			player.SetWaveLevel(Global.MAX_LEVEL_DOUBLE);
 			Global.SelectedWave = Global.MAX_LEVEL_DOUBLE;
 			Global.isJustWin = true;
 			Assert.True(Ending.NeedShowEnding());
-			player.SetEndStatus(true);
+
+			// The wave end's play-on button, as UIGameManager.StartWaveEnd types it: the ending is marked seen and loads
+			// first.
+			UIButton playOn = new GameObject("RetryButton").AddComponent<UIButton>();
+			playOn.m_buttonType = UIButton.ButtonType.WAVE_END_NEXT;
+			Assert.True(playOn.Click());
 			Assert.False(Ending.NeedShowEnding());
-			Global.isJustWin = false;
+			Assert.Equal(Global.EndingSceneName, UILoading.LOAD_SCENE);
+			EngineHost.Step();
+			m_loaded = null;
 
 			// The ending scene's object and the children the script looks up.
 			GameObject scene = new GameObject("Ending");
@@ -94,11 +102,9 @@ namespace Game.Tests
 			GameObject logo = new GameObject("GameLogo");
 			logo.transform.parent = scene.transform;
 			logo.AddComponent<EZScreenPlacement>();
-			Ending.m_action = Ending.EndingAction.Enter_Store;
-			UILoading.LOAD_SCENE = string.Empty;
 			scene.AddComponent<Ending>();
 
-			// Eight seconds (240 frames) each.
+			// Eight seconds (240 frames) each, then the wave, as the button chose.
 			foreach (int id in new[] { 282, 283, 116 })
 			{
 				string credit = DataTables.GetTextDataByID(id, Global.LanguageType);
@@ -108,7 +114,8 @@ namespace Game.Tests
 			}
 			Assert.Null(m_loaded);
 			Assert.True(EngineHost.RunUntil(() => m_loaded != null, 30));
-			Assert.Equal(Global.ShopSceneName, UILoading.LOAD_SCENE);
+			Assert.Equal(Global.WaveName, UILoading.LOAD_SCENE);
+			Assert.Equal(Global.MAX_LEVEL_DOUBLE, Global.SelectedWave);
 		}
 
 		[Fact]
