@@ -125,7 +125,8 @@ public static class Program
 		{
 			logo.AddComponent(script);
 		}
-		new GameObject("NetworkRequestUtils").AddComponent("NetworkRequestUtils");
+		NetworkRequestUtils network = (NetworkRequestUtils)new GameObject("NetworkRequestUtils").AddComponent("NetworkRequestUtils");
+		network.NetworkProcessingPrefab = Resources.Load("LoadingNew/NetworkProcessing") as GameObject;
 		logo.GetComponent<UIGameLogo>().m_BlackBg = Resources.Load("LoadingNew/BlackBg") as GameObject;
 		Movies movies = logo.GetComponent<Movies>();
 		movies.m_userNamePrefab = Resources.Load("LoadingNew/UserName") as GameObject;
