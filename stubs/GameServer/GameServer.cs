@@ -3,8 +3,10 @@
 // and the reply, is Base64 DES text made with the game's own Des (src/Des.cs) and key; the reply is a JSON object.
 // Accounts live in memory. It applies no game rules (prices, drops, odds, energy): a reply carries what the account
 // holds, and the account keeps only what a request itself names (a user name, a turret slot, the last weapon, the
-// pieces each hero wears). The accounts that signed in are each other's duel rivals; their pieces go out as row ids of
-// the game's own tables (Txt/Weapon.txt, Txt/Outfit.txt, ResLists/perfabsList.txt of the Resources folder).
+// pieces each hero wears, that the first game is played, the tutorial and shop-guide steps done, the enemies killed);
+// its credit stays 0 (no duel economy), so a credit exchange is refused. The accounts that signed in are each other's
+// duel rivals; their pieces go out as row ids of the game's own tables (Txt/Weapon.txt, Txt/Outfit.txt,
+// ResLists/perfabsList.txt of the Resources folder).
 // Port: the first argument, else GAME_SERVER_PORT, else 8080. Resources folder: the second argument, else
 // GAME_SERVER_RESOURCES. Prints one line per request.
 using System;
@@ -175,12 +177,31 @@ static class GameServer
 				}
 				break;
 			case "FirstGame":
+				// The first game is played: from now on the account is past it.
+				reply["firstToGame"] = account.State["firstToGame"] = "0";
+				goto case "BattleStart";
 			case "BattleStart":
 				account.ReviveCount = 0;
 				reply["battleTempKey"] = Guid.NewGuid().ToString("N");
 				break;
 			case "BattleEnd":
 				reply["lastWeaponId"] = account.State["lastWeaponId"] = Field(f, "weaponId");
+				// The kills of the battle add to the account's, which the leaderboards show.
+				int kills = int.Parse(Field(account.State, "enemyKill", "0")) + int.Parse(Field(f, "enemyKillNum"));
+				reply["enemyKill"] = account.State["enemyKill"] = kills.ToString();
+				break;
+			case "Tutorial":
+				// Type 0 is the battle tutorial, 1 the shop guide; index names the steps done ("a|b|c"), kept as '1' at
+				// each step's place, as PlayerInfo reads them back.
+				string guide = Field(f, "type") == "0" ? "tutorial" : "shopGuide";
+				StringBuilder steps = new StringBuilder(Field(account.State, guide));
+				foreach (string step in Field(f, "index").Split('|', StringSplitOptions.RemoveEmptyEntries))
+				{
+					int at = int.Parse(step);
+					while (steps.Length <= at) steps.Append('0');
+					steps[at] = '1';
+				}
+				reply[guide] = account.State[guide] = steps.ToString();
 				break;
 			case "Revive":
 				reply["reviveCount"] = ++account.ReviveCount;
@@ -211,13 +232,13 @@ static class GameServer
 				{
 					Account a = s_accounts[i];
 					rows.Add(new Dictionary<string, object> { { "uuid", a.Uuid }, { "email", string.Empty },
-						{ "username", Field(a.State, "username") }, { "enemyKill", 0 }, { "lastWeaponId", Field(a.State, "lastWeaponId", "0") } });
+						{ "username", Field(a.State, "username") }, { "enemyKill", Field(a.State, "enemyKill", "0") }, { "lastWeaponId", Field(a.State, "lastWeaponId", "0") } });
 				}
 				reply["data"] = rows;
 				reply["ranking"] = s_accounts.IndexOf(account) + 1;
 				reply["offset"] = offset;
 				reply["end"] = end >= s_accounts.Count;
-				reply["kill"] = 0;
+				reply["kill"] = Field(account.State, "enemyKill", "0");
 				break;
 			case "GetLeaderboardBonusInfo":
 				// Bonus tiers are game rules, not known here: the stand-in shows three plain tiers (a single rank, a
@@ -254,17 +275,14 @@ static class GameServer
 				reply["myRanking"] = s_accounts.IndexOf(account) + 1;
 				break;
 			case "CreditExchange":
-				reply["result"] = "ok";
-				foreach (string key in new[] { "credit", "creditUpdateTime", "gemCreditExchangeCount", "gemCreditExchangeTime" })
-				{
-					reply[key] = 0;
-				}
+				// The account's credit, which the stand-in keeps at 0 (no duel economy), buys nothing.
+				reply["result"] = "no enough credit.";
 				break;
 			case "DuelStart":
 			case "DuelEnd":
 				reply["tempKey"] = Guid.NewGuid().ToString("N");
 				break;
-			// Login, Tutorial, BuyEnergy, EquipSkill, UnequipSkill, SkillLevelUp, FacilityLevelUp, LevelUpWeapon,
+			// Login, BuyEnergy, EquipSkill, UnequipSkill, SkillLevelUp, FacilityLevelUp, LevelUpWeapon,
 			// LevelUpArmor, GetDailyBonus, ExchangeCurrency, GetAchievementReward,
 			// WipeOut, Gacha, RefreshExtraAttribute, Cheat: the account as it stands.
 		}

@@ -1,7 +1,7 @@
 // Jobs of the shop scene (UIShop with its views, offline unless said): gear previewed, bought, equipped, upgraded along
 // its chain and refused when money is short; skills levelled up and put in and out of the loadout slots; turrets
 // upgraded and placed; the bank (a pack through the billing SDK, gems to gold and energy, and online a draw and a
-// credit exchange); the map (a sweep, a start refused for energy, a wave and a mission started).
+// credit exchange refused); the map (a sweep, a start refused for energy, a wave and a mission started).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -481,7 +481,8 @@ namespace Game.Tests
 					Assert.True(EngineHost.RunUntil(() => requests.GetCurrentRequestNumber() == 0, 900));
 					Assert.NotEqual("0", Global.ServerDateTime);
 
-					// The map's duel page, then its credit exchange: a material bought with credit, the server's count applied.
+					// The map's duel page, then its credit exchange: the server keeps no credit and refuses it, the
+					// client's credit stays.
 					Press(shop, "NextGroup");
 					Press(shop, "SelectMap", "1");
 					Assert.True(EngineHost.RunUntil(() => requests.GetCurrentRequestNumber() == 0, 900));
@@ -490,8 +491,8 @@ namespace Game.Tests
 					UIScrollList rows = shop.m_SelectMap.transform.FindChild("Exchange/ScrollList").GetComponent<UIScrollList>();
 					Click(rows.GetItem(1).gameObject, "ExchangeItem(Clone)/ButtonExchange");
 					Assert.True(EngineHost.RunUntil(() => requests.GetCurrentRequestNumber() == 0, 900));
-					Assert.Equal(0, Global.credit);
-					Assert.Equal("Credits 0/0", Text(shop.m_panelDuelBig, "Fg/Credit"));
+					Assert.True(Toast(DataTables.GetTextDataByID(961) + DataTables.GetTextDataByID(1032)));
+					Assert.Equal(50, Global.credit);
 					NoScriptFailed();
 				}
 				finally
