@@ -1805,7 +1805,7 @@ public class Actor : Attribute
                 else
                 {
                     Enemy bcaGameObject = gameObject.GetComponent<Enemy>();
-                    if (bcaGameObject && bcaGameObject.Attacker)
+                    if (bcaGameObject)
                     {
                         if (bcaGameObject.Attacker)
                         {

@@ -289,6 +289,24 @@ namespace Game.Tests
 			NoScriptFailed();
 		}
 
+		[Fact]
+		public void InANetworkGameAnEnemyDownedWithNoAttackerRecordedDies()
+		{
+			Scene();
+			Character(new Vector3(12, 0, 0));
+			SpawnerOf(new GameObject[] { EnemyPrefab(50, 0) }, new int[] { 1 }, false, 0);
+			Assert.True(EngineHost.RunUntil(() => level.m_currentEnemyObjects.Count == 1, 40));
+			Actor enemy = level.m_currentEnemyActors[0];
+			EngineHost.Step();
+
+			// A blow no character is recorded for, on a networked game's host.
+			Global.IsNetWork = true;
+			enemy.OnApplyDamage(1000);
+			Global.IsNetWork = false;
+			Assert.Equal(Actor.State.Die, enemy.ActorState);
+			NoScriptFailed();
+		}
+
 		// The player steers the hero to the nearest enemy, as the joystick does, and lets the hero's AI fight.
 		void FightFor(Actor hero, Func<bool> done, int seconds)
 		{
