@@ -112,7 +112,6 @@ public class AudioManager : MonoBehaviour
 	{
 		if(m_audioSource && sound && AudioListener.volume != 0)
 		{
-			m_audioSource.volume = volumeValue;
 			m_audioSource.PlayOneShot(sound, volumeValue);
 		}
 	}
