@@ -460,11 +460,11 @@ public class Bullet : MonoBehaviour
         else if (m_targetLastPos != Actor.INVALID_POS)
         {
             Vector3 targetPos = m_targetLastPos;
-            // Arrival is tested without Z, so only the X and Y separation counts. A squared
+            // Arrival is tested without Y, so only the X and Z separation counts. A squared
             // distance under 0.25 means within 0.5 units.
-            targetPos.z = 0;
+            targetPos.y = 0;
             Vector3 currentPos = m_lastPos;
-            currentPos.z = 0;
+            currentPos.y = 0;
 
             if ((targetPos - currentPos).sqrMagnitude < 0.25f)
             {
@@ -684,6 +684,7 @@ public class Bullet : MonoBehaviour
         m_ownerOrbIndex = orb;
 
         m_ownerHitRate = 0;
+        m_skillSendBuff.Clear();
 
         if (m_owner)
         {
