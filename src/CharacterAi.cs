@@ -456,8 +456,8 @@ public class CharacterAi : BaseCharacterAi
         {
             bool isNearTargetPlayer = false;
             // The connect effect is created in Start only when an endless or mission level
-            // supplies its prefab. m_connectEffect and m_connectAnim are dereferenced here without
-            // null checks.
+            // supplies its prefab, so m_connectEffect and m_connectAnim are checked for null
+            // before use here.
             if (LevelInfo.Active != null && LevelInfo.Active.m_currentCharObjects.Count > 1)
             {
                 for (int i = 0; i < LevelInfo.Active.m_currentCharObjects.Count; i++)
@@ -470,13 +470,17 @@ public class CharacterAi : BaseCharacterAi
                         {
                             isNearTargetPlayer = true;
 
-                            if (!m_isConnected)
+                            if (!m_isConnected && m_connectEffect != null)
                             {
                                 m_connectEffect.SetActive(true);
-                                m_connectAnim.wrapMode = WrapMode.Loop;
-                                m_connectAnim.Play();
+                                if (m_connectAnim != null)
+                                {
+                                    m_connectAnim.wrapMode = WrapMode.Loop;
+                                    m_connectAnim.Play();
+                                }
                             }
-                            m_connectEffect.transform.position = m_Actor.LastPos;
+                            if (m_connectEffect != null)
+                                m_connectEffect.transform.position = m_Actor.LastPos;
 
                             m_isConnected = true;
 
@@ -516,9 +520,10 @@ public class CharacterAi : BaseCharacterAi
 
             if (!isNearTargetPlayer)
             {
-                if (m_isConnected)
+                if (m_isConnected && m_connectEffect != null)
                 {
-                    m_connectAnim.Stop();
+                    if (m_connectAnim != null)
+                        m_connectAnim.Stop();
                     m_connectEffect.SetActive(false);
                 }
                 m_isConnected = false;
