@@ -521,7 +521,7 @@ public class DataCache : MonoBehaviour
 							m_stringWeapon[i].Add(str.Replace("\r", string.Empty));
 						}
 					}
-					else if (strings[0] == "enemy")
+					else if (strings[0] == "enemy" && i == 0)
 					{
 						m_stringEnemyWeapon.Add(str.Replace("\r", string.Empty));
 					}
