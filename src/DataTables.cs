@@ -59,6 +59,8 @@ public class DataTables : MonoBehaviour
 	/// </summary>
 	void Awake()
 	{
+		System.Globalization.CultureInfo previousCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		if (CharacterTable == null)
 		{
 			ReadCharacterTable();
@@ -122,6 +124,7 @@ public class DataTables : MonoBehaviour
 		{
 			ReadUpgradeMaterialTable();
 		}
+		System.Threading.Thread.CurrentThread.CurrentCulture = previousCulture;
 		// Set even if some tables failed to load, because every reader swallows its own
 		// exceptions. This flag means the load was attempted, not that every table is complete.
 		ReadTablesOver = true;
@@ -156,6 +159,10 @@ public class DataTables : MonoBehaviour
 				{
 					itemtxt[i + IndexOffSet] = itemtxt[i + IndexOffSet].Replace("\r", string.Empty);
 					
+					if (string.IsNullOrEmpty(itemtxt[i + IndexOffSet]))
+					{
+						continue;
+					}
 					CharacterTable[i] = new CharacterData();
 					string[] data = itemtxt[i + IndexOffSet].Split('\t');
 					CharacterTable[i].m_id = int.Parse(data[0]);
@@ -167,8 +174,9 @@ public class DataTables : MonoBehaviour
 				}
 			}
 		}
-		catch
+		catch (System.Exception ex)
 		{
+			Debug.LogError(ex);
 		}
 	}
 
@@ -183,7 +191,7 @@ public class DataTables : MonoBehaviour
 			int characterType = (int)type;
 			for (int i = 0; i < CharacterTable.Length; i++)
 			{
-				if (CharacterTable[i].m_characterType == characterType && CharacterTable[i].m_level == level)
+				if (CharacterTable[i] != null && CharacterTable[i].m_characterType == characterType && CharacterTable[i].m_level == level)
 				{
 					return CharacterTable[i];
 				}
@@ -311,7 +319,7 @@ public class DataTables : MonoBehaviour
 		{
 			for (int i = 0; i < MissionWaveTable.Length; i++)
 			{
-				if (MissionWaveTable[i].m_level == level)
+				if (MissionWaveTable[i] != null && MissionWaveTable[i].m_level == level)
 				{
 					return MissionWaveTable[i];
 				}
@@ -374,7 +382,8 @@ public class DataTables : MonoBehaviour
 			int weapon = (int)weaponType;
 			for (int i = 0; i < WeaponSystemTable.Length; i++)
 			{
-				if (	WeaponSystemTable[i].m_characterType == characterType && 
+				if (	WeaponSystemTable[i] != null &&
+				    	WeaponSystemTable[i].m_characterType == characterType && 
 				    	WeaponSystemTable[i].m_level == level && 
 				    	WeaponSystemTable[i].m_weaponType == weapon)
 				{
@@ -920,7 +929,7 @@ public class DataTables : MonoBehaviour
 			for (int i = 0; i < SkillInfoTable.Length; i++)
 			{
 				// Compares the prefab name exactly, using string.Equals, which is case-sensitive.
-				if (SkillInfoTable[i].m_prefab.Equals(prefab))
+				if (SkillInfoTable[i] != null && SkillInfoTable[i].m_prefab != null && SkillInfoTable[i].m_prefab.Equals(prefab))
 				{
 					return SkillInfoTable[i];
 				}
@@ -1178,7 +1187,7 @@ public class DataTables : MonoBehaviour
 		{
 			for (int i = 0; i < ItemTable.Length; i++)
 			{
-				if (ItemTable[i].m_Type == itemType && ItemTable[i].m_Level == itemLevel)
+				if (ItemTable[i] != null && ItemTable[i].m_Type == itemType && ItemTable[i].m_Level == itemLevel)
 				{
 					return ItemTable[i];
 				}
