@@ -426,6 +426,9 @@ public class DoubleLaserLauncher : LaserLauncher
 
 			GameObject bullet = GetBullet( );
 
+			if( !bullet )
+				return;
+
 
 
 			bullet.transform.position = pos;
