@@ -173,13 +173,14 @@ public class Duel : MonoBehaviour
 					// Walk speed is 4.5 units per second, projected onto the ground plane. At 60
 					// fps one step is about 0.075 units, so the final step snaps to the target to
 					// avoid overshoot.
-					Vector3 newOffset = (targetPos - actor.transform.position).normalized * 4.5f * Time.deltaTime;
-					newOffset.y = 0.0f;
+					Vector3 toTarget = targetPos - actor.transform.position;
+					toTarget.y = 0.0f;
+					Vector3 newOffset = toTarget.normalized * 4.5f * Time.deltaTime;
 					
 					// When the remaining distance is no longer than one step, the actor is placed
 					// exactly on its end marker. Otherwise it would jitter around the target and
 					// done would never become true.
-					if (newOffset.magnitude < Vector3.Distance(targetPos, actor.transform.position))
+					if (newOffset.magnitude < toTarget.magnitude)
 					{
 						bool isWalking = AnimationManager.IsPlaying(go.transform, Global.Animation_Walk);
 						if (!isWalking)
@@ -204,10 +205,11 @@ public class Duel : MonoBehaviour
 					Actor actor = go.GetComponent<Actor>();
 					
 					Vector3 targetPos = EnemyEndPos[(int)actor.m_characterType].position;
-					Vector3 newOffset = (targetPos - actor.transform.position).normalized * 4.5f * Time.deltaTime;
-					newOffset.y = 0.0f;
+					Vector3 toTarget = targetPos - actor.transform.position;
+					toTarget.y = 0.0f;
+					Vector3 newOffset = toTarget.normalized * 4.5f * Time.deltaTime;
 					
-					if (newOffset.magnitude < Vector3.Distance(targetPos, actor.transform.position))
+					if (newOffset.magnitude < toTarget.magnitude)
 					{
 						bool isWalking = AnimationManager.IsPlaying(go.transform, Global.Animation_Walk);
 						if (!isWalking)

@@ -374,14 +374,14 @@ namespace Game.Tests
 			NoScriptFailed();
 		}
 
-		// One mark per hero kind (Global.CharIndex), a line at x.
-		static List<Transform> Marks(float x)
+		// One mark per hero kind (Global.CharIndex), a line at x, at height y.
+		static List<Transform> Marks(float x, float y = 0)
 		{
 			List<Transform> marks = new List<Transform>();
 			for (int i = 0; i < 4; i++)
 			{
 				marks.Add(Scenes.Build("Mark").transform);
-				marks[i].position = new Vector3(x, 0, 2 * i - 3);
+				marks[i].position = new Vector3(x, y, 2 * i - 3);
 			}
 			return marks;
 		}
@@ -433,14 +433,15 @@ namespace Game.Tests
 			Assert.Equal(new[] { 5, 5, 9, 17 }, Duel.enemyGunner);
 			Assert.Equal(new[] { 13, 25, 33, 41 }, Duel.enemyExplode);
 
-			// The duel scene: the heroes and copies of them in the rival's gear walk in, and the countdown runs.
+			// The duel scene: the heroes and copies of them in the rival's gear walk in, the heroes up onto a step, and the
+			// countdown runs.
 			Camera cam = Level();
 			GameObject go = new GameObject("Duel");
 			go.SetActive(false);
 			Duel duel = go.AddComponent<Duel>();
 			duel.MainCamera = cam;
 			duel.MyselfStartPos = Marks(-8);
-			duel.MyselfEndPos = Marks(-3);
+			duel.MyselfEndPos = Marks(-3, 0.5f);
 			duel.EnemyStartPos = Marks(8);
 			duel.EnemyEndPos = Marks(3);
 			duel.m_countdown_1 = Scenes.Build("1");
