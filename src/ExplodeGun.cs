@@ -96,6 +96,13 @@ public class ExplodeGun : Gun
         if (m_FireEffectTimer > 0) return;
         m_FireEffectTimer = m_FireEffectTime;
 
+        if (m_projectileEffect.Length < m_multiShotNumber)
+        {
+            GameObject[] effects = new GameObject[m_multiShotNumber];
+            m_projectileEffect.CopyTo(effects, 0);
+            m_projectileEffect = effects;
+        }
+
         for (int i = 0; i < m_multiShotNumber; i++)
         {
             if (m_projectileEffect[i])
