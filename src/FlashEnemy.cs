@@ -532,7 +532,10 @@ public class FlashEnemy : Enemy
             {
                 // SendMessage needs a receiver on each victim, and victims destroyed since they
                 // were hit stay in the dictionary.
-                o.SendMessage("OnApplyHeal", m_damagedObjects[o] * m_returnLifeProportion);
+                if (o != null)
+                {
+                    o.SendMessage("OnApplyHeal", m_damagedObjects[o] * m_returnLifeProportion);
+                }
             }
         }
         // 返还偷取的血量
