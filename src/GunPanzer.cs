@@ -117,7 +117,10 @@ public class GunPanzer : Launcher
             }
         }
 
-        RotateTowards();
+        if (m_target)
+        {
+            RotateTowards();
+        }
     }
 
     /// <summary>
