@@ -187,7 +187,7 @@ public abstract class Launcher : Enemy
             case State.Accumulate:
                 UpdateAccumulate();
                 // Accumulate ends when its animation stops playing, not after a fixed time.
-                if (!AnimationManager.IsPlaying(transform, Animation_Accumulate))
+                if (m_state == State.Accumulate && !AnimationManager.IsPlaying(transform, Animation_Accumulate))
                 {
                     LaserState = State.LockDirection;
                 }
