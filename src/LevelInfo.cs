@@ -841,6 +841,7 @@ public class LevelInfo : MonoBehaviour {
     public void AddCombos(int number)
     {
         Combo += number;
+        MaxCombo = Combo;
 
         if ((bool)TutorialManager.Active && Combo >= 3)
         {

@@ -125,6 +125,13 @@ namespace Game.Tests
 			// The combo reward flies to the hero, who is kept from harm meanwhile.
 			Assert.NotNull(GameObject.Find("GetBuff(Clone)"));
 			Assert.True(level.m_myActor.isImmortal());
+
+			// The next blow the hero takes ends the combo, and its five are kept as the player's best.
+			level.m_myActor.Hitpoint = 100;
+			Assert.True(EngineHost.RunUntil(() => !level.m_myActor.isImmortal(), 300));
+			level.m_myActor.OnApplyDamage(1);
+			Assert.Equal(0, LevelInfo.Combo);
+			Assert.Equal(5, DataCache.CurrentPlayerInfo.GetCombos());
 			Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Exception]"));
 		}
 	}
