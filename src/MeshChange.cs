@@ -29,7 +29,7 @@ public class MeshChange : MonoBehaviour {
 		Mesh targetMesh = target.GetComponent<SkinnedMeshRenderer>().sharedMesh;
 		
 		Vector3[] newOrg = new Vector3[orgMesh.vertexCount];
-		Vector3[] newTarget = new Vector3[targetMesh.vertexCount];
+		Vector3[] newTarget = (Vector3[])targetVectors.Clone();
 		
 		if(orgMesh)
 		{
