@@ -75,8 +75,8 @@ public class MissionManager : MonoBehaviour
             return;
         }
 
-        // Success is checked before loss and both can fire in one frame. End sets IsEnding, but
-        // the lose branch below still runs in that same Update.
+        // Success is checked before loss and both can fire in one frame. A success ends the
+        // mission and skips the lose branch for that Update.
         bool hasSuccess = CheckSuccess();
         if (hasSuccess)
         {
@@ -86,6 +86,7 @@ public class MissionManager : MonoBehaviour
             }
 
             End(true, m_finishHangingTime);
+            return;
         }
 
         bool hasLose = CheckLose();

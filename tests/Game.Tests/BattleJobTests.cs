@@ -307,6 +307,31 @@ namespace Game.Tests
 			NoScriptFailed();
 		}
 
+		[Fact]
+		public void MissionWonInTheFrameItTimesOutEndsAsAWin()
+		{
+			Scene();
+			Character(new Vector3(12, 0, 0));
+			GameObject go = new GameObject("MissionManager");
+			go.SetActive(false);
+			MissionManager manager = go.AddComponent<MissionManager>();
+			Mission survive = new GameObject("Survive").AddComponent<Mission>();
+			survive.m_type = Mission.MissionType.SURVIVE_TIME;
+			Mission timeOut = new GameObject("TimeOut").AddComponent<Mission>();
+			timeOut.m_type = Mission.MissionType.TIME_OUT;
+			survive.m_time = timeOut.m_time = 1;
+			manager.m_successSet1 = new GameObject[] { survive.gameObject };
+			manager.m_loseSet1 = new GameObject[] { timeOut.gameObject };
+			manager.m_successSet2 = manager.m_successSet3 = manager.m_loseSet2 = manager.m_loseSet3 = new GameObject[0];
+			go.SetActive(true);
+
+			Assert.True(EngineHost.RunUntil(() => Global.isJustWin || Global.isJustLose, 90));
+			EngineHost.Step(3);
+			Assert.True(Global.isJustWin);
+			Assert.False(Global.isJustLose);
+			NoScriptFailed();
+		}
+
 		// The player steers the hero to the nearest enemy, as the joystick does, and lets the hero's AI fight.
 		void FightFor(Actor hero, Func<bool> done, int seconds)
 		{
