@@ -281,7 +281,7 @@ public class ParallelShotEnemy : Enemy {
 	private void DestroyBulletPool() {
 		if (m_BulletPool != null) {
 			for (int i = 0; i < m_BulletPool.Length; ++i) {
-				if (!m_BulletPool[i].active) {
+				if (m_BulletPool[i] && !m_BulletPool[i].active) {
 					GameObject.Destroy(m_BulletPool[i]);
 				}
 			}
