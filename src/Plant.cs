@@ -20,6 +20,7 @@ public class Plant : MultiShotEnemy {
 	private string Animation_Hide = "hide";
 	private string Animation_Attack_Idle = "attack_idle";
 	private float timer;
+	private bool m_hideDone = true;
 
 	private State m_state = State.Hide;
 	
@@ -76,6 +77,7 @@ public class Plant : MultiShotEnemy {
 		case State.Hide:
 			AnimationManager.PlayAnimation(transform, Animation_Hide);
 			timer = AnimationManager.GetRealLength( transform, Animation_Hide );
+			m_hideDone = false;
 			// Halfway through the hide animation the plant turns into a trigger and is marked
 			// invalid. Hide then waits out the full timer before trying to appear again.
 			Invoke( "MakeInvalid", timer * 0.5f );
@@ -183,8 +185,9 @@ public class Plant : MultiShotEnemy {
 			break;
 		case State.Hide:
 			timer -= Time.deltaTime;
-			if (timer <= 0) {
+			if (timer <= 0 && !m_hideDone) {
 				timer = 0;
+				m_hideDone = true;
 				LeaveBulletAura();
 				ChangeState(State.TryToAppear);
 			}
