@@ -3101,7 +3101,7 @@ public class PlayerInfo
 			for(int i = 0; i < DataCache.m_stringWeapon[(int)chartype].Count; i++)
 			{
                 short iPName = DataCache.GetPrefabIndexFromStr(DataCache.m_stringWeapon[(int)chartype][i]);
-                if (iPName != -1)
+                if (iPName != -1 && m_weaponStatus[(int)chartype].ContainsKey(iPName))
                 {
                     if (m_weaponStatus[(int)chartype][iPName] == EquipmentStatus.Equipped
                     || m_weaponStatus[(int)chartype][iPName] == EquipmentStatus.Prepared)
@@ -3314,7 +3314,7 @@ public class PlayerInfo
                     {
                         if (SubUpgradeMaterial(data.m_materialId, data.m_materialCount))
                         {
-                            if (SubGold(data.m_softCurrency))
+                            if (data.m_softCurrency == 0 || SubGold(data.m_softCurrency))
                             {
                                 if (SubSilicon(data.m_hardCurrency))
                                 {
@@ -3486,7 +3486,8 @@ public class PlayerInfo
 		for(int i = 0; i < DataCache.m_stringArmor[(int)chartype, (int)armorpart].Count; i++)
 		{            
             short iPName = DataCache.GetPrefabIndexFromStr(DataCache.m_stringArmor[(int)chartype, (int)armorpart][i]);
-            if (m_outfitStatus[(int)chartype, (int)armorpart][iPName] == EquipmentStatus.Equipped)
+            if (m_outfitStatus[(int)chartype, (int)armorpart].ContainsKey(iPName)
+                && m_outfitStatus[(int)chartype, (int)armorpart][iPName] == EquipmentStatus.Equipped)
             {
                 m_outfitStatus[(int)chartype, (int)armorpart][iPName] = EquipmentStatus.Owned;
             }
@@ -3758,7 +3759,7 @@ public class PlayerInfo
                     {
                         if (SubUpgradeMaterial(data.m_materialId, data.m_materialCount))
                         {
-                            if (SubGold(data.m_softCurrency))
+                            if (data.m_softCurrency == 0 || SubGold(data.m_softCurrency))
                             {
                                 if (SubSilicon(data.m_hardCurrency))
                                 {
@@ -4630,6 +4631,11 @@ public class PlayerInfo
                 {
                     ci = (Global.CharIndex)j;
                 }
+            }
+            if (DataCache.m_stringTrinket.Contains(name))
+            {
+                m_trinketStatus.Add(eName, (EquipmentStatus)data.m_status);
+                continue;
             }
             switch ((Actor.EquipEnum)data.m_equipType)
             {
