@@ -105,7 +105,7 @@ public class UIGameLogo : MonoBehaviour
         int nSaveLanguageType = DataCache.GetLanguage();
         if (nSaveLanguageType == -1)
         {
-            LanguageType = TextDataEnum.CHINESE;
+            LanguageType = TextDataEnum.ENGLISH;
             if (Utility.GetLanguage() == Utility.LanguageId.Chinese)
             {
                 LanguageType = TextDataEnum.CHINESE;
