@@ -400,6 +400,8 @@ public class UIGameManager : MonoBehaviour
 						// waves pause first and may show dialog before the intro.
 						if (EndlessLevel.Active) {
 							InitWaveStart (1);
+							m_hasPlayedWaveStart = true;
+							EnableJoystick ();
 						} else if (MissionLevel.Active) {
 							InitWaveStart (UIShop.SELECT_MISSION_INDEX);
 						} else {
@@ -421,10 +423,11 @@ public class UIGameManager : MonoBehaviour
 		void Update ()
 		{
 				// Retried every frame until a local character with skills exists. The delayed
-				// collider enlargement is scheduled on each retry.
+				// collider enlargement is scheduled once, when a retry succeeds.
 				if (!m_InitSkill) {
 						InitSkillCollect ();
-						Invoke ("ModifySkillBoxcollider", 1.0f);
+						if (m_InitSkill)
+								Invoke ("ModifySkillBoxcollider", 1.0f);
 				}
 				
 				UpdateWaveStartAnimation();
@@ -943,8 +946,8 @@ public class UIGameManager : MonoBehaviour
 		}
 		
 		/// <summary>
-		/// Enlarges the skill touch areas by a further 30%. It runs 1 s after each InitSkillCollect
-		/// attempt, which has already applied 1.3, so sizes compound.
+		/// Enlarges the skill touch areas by a further 30%. It runs 1 s after InitSkillCollect
+		/// succeeds, which has already applied 1.3.
 		/// </summary>
 		private void ModifySkillBoxcollider()
 		{
@@ -2887,10 +2890,10 @@ public class UIGameManager : MonoBehaviour
 		
 				GameObject playerObj = null;
 				// Picks the last non-null local character. For a remote one it continues, and a
-				// null entry is dereferenced before its null check.
+				// null entry is skipped.
 				for (int i = 0; i < LevelInfo.Active.m_currentCharObjects.Count; i++) {
 						playerObj = LevelInfo.Active.m_currentCharObjects [i];
-						if (Global.IsNetWork && !playerObj.networkView.isMine)
+						if (playerObj != null && Global.IsNetWork && !playerObj.networkView.isMine)
 								continue;
 						if (playerObj != null) {	
 								break;
