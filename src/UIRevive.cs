@@ -321,6 +321,7 @@ public class UIRevive : MonoBehaviour
 
     public void HideConnectingIAP(bool succeeded)
     {
+        timer = 0;
         m_loadingObject.SetActive(false);
         ShowResult(succeeded);
     }
