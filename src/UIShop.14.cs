@@ -227,6 +227,8 @@ public partial class UIShop : MonoBehaviour
 			else
 			{
                 MaxText.Hide(true);
+                upCost.Hide(false);
+                upCostIcon.Hide(false);
                 // When the player can't afford the upgrade, the upgrade button is replaced by the
                 // more-coins button and the cost blinks in red.
                 if (DataCache.CurrentPlayerInfo.GetRealGold() < nextData.m_upgrade_cost)
