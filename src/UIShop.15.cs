@@ -644,16 +644,16 @@ public partial class UIShop : MonoBehaviour {
 	
     void InputNameLostFouces(IKeyFocusable control)
     {
-        // Stores the typed text in the field "name", not the local used elsewhere. An empty entry
-        // restores the previous name in the control, but the empty value is still what is saved
-        // below.
-        name = control.Content;
+        // Stores the typed text in a local. An empty entry restores the previous name in the
+        // control, and that previous name is what is saved below.
+        string name = control.Content;
         if(name == null ||name == string.Empty)
         {
             // SetInputText takes the caret position by ref; 0 is passed because the returned value
             // is not used.
             int a = 0;
             control.SetInputText(m_lastInputName, ref a);
+            name = m_lastInputName;
         }
 
         DataCache.CurrentPlayerInfo.SetPlayerName(name);	
