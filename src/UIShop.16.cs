@@ -692,7 +692,7 @@ public partial class UIShop : MonoBehaviour
         else if (m_MultiState == MultiState.WAN)
         {
             //Host the game so people can connect
-            Network.incomingPassword = string.Empty;
+            Network.incomingPassword = Global.RoomPassword;
             m_lastEffectPassword = Global.RoomPassword;
             NetworkConnectionError error = Network.InitializeServer(Global.MAX_NETWORK_PLAYER_NUM - 1, Global.GameListenPort, true);
             if (error == NetworkConnectionError.NoError)
