@@ -836,11 +836,12 @@ public partial class UIShop : MonoBehaviour
 						else
 						{
 							// The half-price time has run out, so the shown prices are doubled
-							// back. This branch leaves ButtonParam at 1.
+							// back and ButtonParam is cleared.
 							component2.Text = string.Empty + int.Parse(component2.Text) * 2;
 							component3.Text = string.Empty + int.Parse(component3.Text) * 2;
 							component4.SetHideForScroll(true);
 							component5.SetHideForScroll(true);
+							component.ButtonParam = 0;
 						}
 					}
 					else if (component.ButtonParam == 1)
