@@ -625,16 +625,23 @@ public partial class UIShop : MonoBehaviour
 			IUIListObject item = m_facilitiesScroll.GetItem(i);
 			if (item != null)
 			{
-				UIButton button = item.gameObject.transform.FindChild("Button").GetComponent<UIButton>();
-				GameObject Unlock = item.gameObject;
+				UIButton button = null;
+				foreach (UIButton b in item.gameObject.GetComponentsInChildren<UIButton>(true))
+				{
+					if (b.name == "Button" && b.ButtonParam == type)
+					{
+						button = b;
+					}
+				}
+				GameObject Unlock = button != null ? button.transform.parent.gameObject : item.gameObject;
 				if (button != null && button.ButtonParam == type)
 				{
-					PackedSprite moneyIcon = Unlock.transform.FindChild("MoneyIcon").GetComponent<PackedSprite>();
+					PackedSprite moneyIcon = Unlock.transform.FindChild("Button/IconMoney").GetComponent<PackedSprite>();
 					EZScreenPlacement MoneyPosition = moneyIcon.GetComponent<EZScreenPlacement>();
 					SpriteText lvText = Unlock.transform.FindChild("LV_TEXT").GetComponent<SpriteText>();
-					SpriteText MaxText = Unlock.transform.FindChild("MaxText").GetComponent<SpriteText>(); 
-					SpriteText UpGradeText = Unlock.transform.FindChild("UpGradeText").GetComponent<SpriteText>(); 
-					SpriteText MoneyText = Unlock.transform.FindChild("MoneyText").GetComponent<SpriteText>();
+					SpriteText MaxText = Unlock.transform.FindChild("Button/MaxText").GetComponent<SpriteText>(); 
+					SpriteText UpGradeText = Unlock.transform.FindChild("Button/UpgradeText").GetComponent<SpriteText>(); 
+					SpriteText MoneyText = Unlock.transform.FindChild("Button/MoneyNumText").GetComponent<SpriteText>();
 
 					//more information
 					int fLevel = DataCache.CurrentPlayerInfo.GetFacilitiesLevel(type);
