@@ -111,6 +111,7 @@ public partial class UIShop : MonoBehaviour {
 					{
 						PlayBeginBGAnimation();
 					}
+					break;
 				}
 			}
 		}
