@@ -212,8 +212,10 @@ public class UserControlPlay : MonoBehaviour
         //遍历当前移动围绕的角色  
         if (LevelInfo.Active != null && LevelInfo.Active.m_currentCharObjects.Count > 0)
         {
+            Vector2 joystickDir = targetDir;
             for (int i = 0; i < LevelInfo.Active.m_currentCharObjects.Count; i++)
             {
+                targetDir = joystickDir;
                 if (LevelInfo.Active.m_currentCharObjects[i] != null)
                 {
                     CharacterAi characterAi = LevelInfo.Active.m_currentCharObjects[i].GetComponent<CharacterAi>();
