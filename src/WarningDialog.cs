@@ -127,8 +127,9 @@ public class WarningDialog : MonoBehaviour {
             btn.methodToInvoke = buttonMethod;
         }
 
-        // With the close button hidden, the previous target and back-to-menu method are kept
-        // rather than overwritten, so a later hide may still invoke the old callback.
+        // The target and back-to-menu method are stored whether or not the close button is shown.
+        m_warningDialogTarget = buttonTarget;
+        m_warningDialogMethodBackToMenu = MethodBackToMenu;
         if (hideCloseButton)
         {
             gameObject.transform.FindChild("ReturnButton").gameObject.SetActive(false);
@@ -136,8 +137,6 @@ public class WarningDialog : MonoBehaviour {
         else
         {
             gameObject.transform.FindChild("ReturnButton").gameObject.SetActive(true);
-            m_warningDialogTarget = buttonTarget;
-            m_warningDialogMethodBackToMenu = MethodBackToMenu;
         }
     }
     
@@ -368,8 +367,8 @@ public class WarningDialog : MonoBehaviour {
             btn.methodToInvoke = buttonMethod;
         }
         
-        // Unlike Type1, the target and back-to-menu method are always stored here, because the
-        // close button is always shown.
+        // As in Type1, the target and back-to-menu method are always stored here; the close
+        // button is always shown.
         m_warningDialogTarget = buttonTarget;
         m_warningDialogMethodBackToMenu = MethodBackToMenu;
     }
