@@ -31,6 +31,7 @@ public class WarningMessage: MonoBehaviour {
 
     private List<GameObject> m_messages = new List<GameObject>();
     private List<float> m_messageTimer = new List<float>();
+    private List<float> m_messageDurations = new List<float>();
 
     private float m_messageFadeInDuration = 0.3f;
     private float m_messageFadeOutDuration = 1.0f;
@@ -59,6 +60,7 @@ public class WarningMessage: MonoBehaviour {
                 if (newMessage == null) {
                     newMessage = m_messages[i];
                     m_messageTimer[i] = duration;
+                    m_messageDurations[i] = duration;
                 }
             } else {
                 EZScreenPlacement placement = m_messages[i].GetComponent<EZScreenPlacement>();
@@ -72,6 +74,7 @@ public class WarningMessage: MonoBehaviour {
             
             m_messages.Add(newMessage);
             m_messageTimer.Add(duration);
+            m_messageDurations.Add(duration);
         }
 
         newMessage.SetActive(true);
@@ -89,8 +92,8 @@ public class WarningMessage: MonoBehaviour {
     }
 
     /// <summary>
-    /// Fade-in and fade-out thresholds are measured against the 4-second default, so a custom
-    /// duration shorter than 1.3 seconds skips straight into fade-out.
+    /// Fade-in and fade-out thresholds are measured against each message's own duration; fade-out
+    /// takes precedence when the two windows overlap.
     /// </summary>
     private void UpdateMessages() {
         for (int i = 0; i < m_messages.Count; i++) {
@@ -102,9 +105,9 @@ public class WarningMessage: MonoBehaviour {
                 } else if (m_messageTimer[i] <= m_messageFadeOutDuration) {
                     SpriteText text = m_messages[i].GetComponent<SpriteText>();
                     text.SetColor(new Color(text.color.r, text.color.g, text.color.b, m_messageTimer[i] / m_messageFadeOutDuration));
-                } else if (m_messageTimer[i] >= m_messageDuration - m_messageFadeInDuration) {
+                } else if (m_messageTimer[i] >= m_messageDurations[i] - m_messageFadeInDuration) {
                     SpriteText text = m_messages[i].GetComponent<SpriteText>();
-                    text.SetColor(new Color(text.color.r, text.color.g, text.color.b, (m_messageDuration - m_messageTimer[i]) / m_messageFadeInDuration));
+                    text.SetColor(new Color(text.color.r, text.color.g, text.color.b, (m_messageDurations[i] - m_messageTimer[i]) / m_messageFadeInDuration));
                 }
             }
         }
