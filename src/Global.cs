@@ -169,10 +169,10 @@ public static class Global
 	#region caps and fixed prices
 	
 	public const int MAX_LEVEL = 50;			// base waves; the spawner prefabs wrap every 50
-	public const int MAX_LEVEL_DOUBLE = 95;		// last wave (value named in UIShop.7)
+	public const int MAX_LEVEL_DOUBLE = 95;		// last wave (value named in UIShop.ExchangeAndWaveSelect)
 	public const int MAX_MISSION_LEVEL_NUM = 10;	// missions of the mission map (0..9)
 	public const int MAX_ENEMY_NUM = 30;		// enemy hp bars shown at once (choice)
-	public const int MAX_ENERGY = 30;			// energy cap (value named in UIShop.9)
+	public const int MAX_ENERGY = 30;			// energy cap (value named in UIShop.TabsAndBankBuy)
 	public const int RESTORE_INTEVAL = 300;		// seconds per regenerated energy point (choice)
 	public const int DefaultGold = 1000;		// choice
 	public const int MAX_WEAPON_LEVEL = 10;		// choice
