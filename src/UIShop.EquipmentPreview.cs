@@ -4,13 +4,13 @@ using LitJson;
 using UnityEngine;
 
 /// <summary>
-/// 罘뜳죭릶ｂ틦꿔꺂
+/// Equipment level-up info and the old equipment preview.
 /// </summary>
 public partial class UIShop : MonoBehaviour
 {
-    #region 綾杰랬렛랬륜깊
+    #region Equipment level-up info and preview
     /// <summary>
-    /// 鞫刻광강綾燁潼匡퓛斤鸚곕겵밟
+    /// Shows the equipment level-up info panel.
     /// </summary>
     private void ShowEquipmentLevelUpInfo(string EquipmentName)
     {
@@ -25,7 +25,7 @@ public partial class UIShop : MonoBehaviour
         RefreshEquipmentLevelUpInfo(EquipmentName);
     }
     /// <summary>
-    /// 綾燁潼匡퓛斤鸚곕겵밟
+    /// Refreshes the equipment level-up info panel.
     /// </summary>
     private void RefreshEquipmentLevelUpInfo(string EquipmentName)
     {
@@ -65,7 +65,6 @@ public partial class UIShop : MonoBehaviour
             {
                 general.SetActive(true);
 
-                //덈땷
                 SpriteText moneyNum = general.transform.FindChild("Money/MoneyNumText").GetComponent<SpriteText>();
                 moneyNum.Text = nextData.m_softCurrency.ToString();
                 // Cost turns red when the player's gold is below it; an equal amount counts as
@@ -79,7 +78,6 @@ public partial class UIShop : MonoBehaviour
                     moneyNum.SetColor(MenuColorRed);
                 }
 
-                //꽇쥸
                 PackedSprite matIcon = m_materialCollect.transform.FindChild(DataTables.GetUpgradableMaterialIcon(nextData.m_materialId)).GetComponent<PackedSprite>();
                 PackedSprite matIconCopy = general.transform.FindChild("Material/MaterialIcon").GetComponent<PackedSprite>();
                 matIconCopy.SetUVs(matIcon.GetUVs());
@@ -96,7 +94,6 @@ public partial class UIShop : MonoBehaviour
                     matNum.SetColor(MenuColorRed);
                 }
 
-                //緞샌눗
                 SpriteText tip1 = general.transform.FindChild("Material/Tip").GetComponent<SpriteText>();
                 UpgradeMaterialData matData = DataTables.GetUpgradableMaterialData(nextData.m_materialId);
                 // A material type other than 1 or 2 leaves the tip text as it was from the
@@ -117,7 +114,6 @@ public partial class UIShop : MonoBehaviour
                     tip1.Text = string.Empty;
                 }
 
-                //객큰객큼
                 general.transform.FindChild("Button/Button").GetComponent<UIButton>().ButtonStrParam = EquipmentName;
 
                 // A higher rank in the next entry means this step raises the star rank rather than
@@ -141,7 +137,6 @@ public partial class UIShop : MonoBehaviour
                     // bounds both ranks shown here to five.
                     for (int i = 1; i <= 5; i++)
                     {
-                        //劤
                         bool activeOld = (i <= curData.m_rank);
                         EZScreenPlacement starOld = starup.transform.FindChild("Star/StarsOld/Star" + i).GetComponent<EZScreenPlacement>();
                         starOld.gameObject.SetActive(activeOld);
@@ -152,7 +147,6 @@ public partial class UIShop : MonoBehaviour
                             // = -30.
                             starOld.PositionOnScreen(new Vector3((1 - curData.m_rank) * starWidth / 2 + (i - 1) * starWidth, 0, -5f));
                         }
-                        //劤
                         bool activeNew = (i <= nextData.m_rank);
                         EZScreenPlacement starNew = starup.transform.FindChild("Star/StarsNew/Star" + i).GetComponent<EZScreenPlacement>();
                         starNew.gameObject.SetActive(activeNew);
@@ -164,7 +158,6 @@ public partial class UIShop : MonoBehaviour
                         }
                     }
 
-                    //魈솥
                     if (isPreviewWeapon)
                     {
                         starup.transform.FindChild("Attribute/Num1").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(339) + " " + ((UpgradableWeaponData)curData).m_attackPower.ToString("0.0");
@@ -176,7 +169,6 @@ public partial class UIShop : MonoBehaviour
                         starup.transform.FindChild("Attribute/Num2").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(8) + " " + ((UpgradableOutfitData)nextData).m_hitpoint;
                     }
 
-                    //景岑橙
                     int[] prefixArray;
                     if (isPreviewWeapon)
                     {
@@ -194,7 +186,6 @@ public partial class UIShop : MonoBehaviour
                     starup.transform.FindChild("Special/Special/Num1").GetComponent<SpriteText>().Text = ((string)"")+System.Convert.ToInt32(curData.m_attributeNumber * 100) + "%";
                     starup.transform.FindChild("Special/Special/Num2").GetComponent<SpriteText>().Text = ((string)"")+System.Convert.ToInt32(nextData.m_attributeNumber * 100) + "%";
 
-                    //緞샌눗
                     starup.transform.FindChild("Tip").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(992);
                 }
                 else
@@ -219,11 +210,9 @@ public partial class UIShop : MonoBehaviour
                         }
                     }
 
-                    //된섬
                     rankup.transform.FindChild("Level/Num1").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(93) + " " + curData.m_level;
                     rankup.transform.FindChild("Level/Num2").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(93) + " " + nextData.m_level;
 
-                    //魈솥
                     if (isPreviewWeapon)
                     {
                         rankup.transform.FindChild("Attribute/Num1").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(339) + " " + ((UpgradableWeaponData)curData).m_attackPower.ToString("0.0");
@@ -235,7 +224,6 @@ public partial class UIShop : MonoBehaviour
                         rankup.transform.FindChild("Attribute/Num2").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(8) + " " + ((UpgradableOutfitData)nextData).m_hitpoint;
                     }
 
-                    //늆綾灌뫖땃
                     UpgradableEquipmentData maxData = Global.GetMaxUpgradableEquipmentData(SelectCharacterType, EquipmentName);
                     UpgradableEquipmentData maxnextData = Global.GetNextUpgradableEquipmentData(SelectCharacterType, EquipmentName, maxData);
                     if (maxnextData != null)
@@ -252,7 +240,7 @@ public partial class UIShop : MonoBehaviour
     }
 
     /// <summary>
-    /// 塘藁綾燁潼匡퓛斤鸚곕겵밟
+    /// Hides the equipment level-up info panel.
     /// </summary>
     private void HideEquipmentLevelUpInfo()
     {
@@ -260,7 +248,7 @@ public partial class UIShop : MonoBehaviour
     }
 
     /// <summary>
-    /// 鸚땍綾杰랬렛랬륜깊
+    /// Shows the old equipment preview.
     /// </summary>
     public void ShowEquipmentPreviewOld(string EquipmentName)
     {
@@ -269,7 +257,6 @@ public partial class UIShop : MonoBehaviour
 
         PlayerInfo.EquipmentStatus status = DataCache.CurrentPlayerInfo.GetEquipStatus(EquipmentName);
         PlayShowSubMenuAnimation(m_equipmentPreveiwSubmenu);
-        //塘糠
         if(isPreviewWeapon)
         {
             FlurryManager.LogEventWithPara("PreviewWeapon", EquipmentName, "WeaponName");
@@ -279,7 +266,6 @@ public partial class UIShop : MonoBehaviour
             FlurryManager.LogEventWithPara("PreviewOutfit", EquipmentName, "OutfitName");
         }
 
-        //삔（돨景綱陋구）
         short equipId = DataCache.GetPrefabIndexFromStr(EquipmentName);
         UpgradableEquipmentData oldData = null;
         if (previewEquipmentType == Actor.EquipEnum.Weapon)
@@ -324,7 +310,6 @@ public partial class UIShop : MonoBehaviour
 
         m_equipmentPreveiwSubmenu.SetActive(true);
 
-        //멧
         UIButton buyBtn = m_equipmentPreveiwSubmenu.transform.FindChild("ButtonBuy").GetComponent<UIButton>();
         GameObject money = m_equipmentPreveiwSubmenu.transform.FindChild("Money").gameObject;
         if (Global.IsOwned(status))
@@ -334,7 +319,6 @@ public partial class UIShop : MonoBehaviour
         else
         {
             money.SetActive(true);
-            //종좆斤口
             PackedSprite goldIcon = m_equipmentPreveiwSubmenu.transform.FindChild("Money/MoneyIcon").GetComponent<PackedSprite>();
             PackedSprite silIcon = m_equipmentPreveiwSubmenu.transform.FindChild("Money/HardMoneyIcon").GetComponent<PackedSprite>();
             SpriteText priceTxt = m_equipmentPreveiwSubmenu.transform.FindChild("Money/MoneyNumText").GetComponent<SpriteText>();
@@ -397,7 +381,6 @@ public partial class UIShop : MonoBehaviour
             }
         }
 
-        //츰냔
         SpriteText equipName = m_equipmentPreveiwSubmenu.transform.FindChild("Name").GetComponent<SpriteText>();
         equipName.Text = DataTables.GetTextDataByID(oldData.m_name);
 
@@ -462,7 +445,6 @@ public partial class UIShop : MonoBehaviour
             m_ViewScrennCamara.enabled = false;
         }
 
-        //覺윱橙
         List<string> equipIncreasedAttributesStr = new List<string>();
         List<string> equipIncreasedExplainsStr = new List<string>();
         GetIncreasedAttributes(curData, (UpgradableEquipmentData)null, isPreviewWeapon, ref equipIncreasedAttributesStr, ref equipIncreasedExplainsStr);
@@ -491,7 +473,6 @@ public partial class UIShop : MonoBehaviour
 
         int waveLevel = DataCache.CurrentPlayerInfo.GetWaveLevel();
         bool isOpen = false;
-        //珂옹孝맣숩疳瘻煉景露
         if (oldData.m_unlockLevel <= waveLevel || Global.IsOwned(status))
         {
             isOpen = true;
@@ -501,7 +482,6 @@ public partial class UIShop : MonoBehaviour
         SpriteText btnUpgradeText = m_equipmentPreveiwSubmenu.transform.FindChild("ButtonUpgrade/UpgradeText").GetComponent<SpriteText>();
         SpriteText textMax = m_equipmentPreveiwSubmenu.transform.FindChild("Text_Max").GetComponent<SpriteText>();
         UIButton btnEquip = m_equipmentPreveiwSubmenu.transform.FindChild("ButtonEquip").GetComponent<UIButton>();
-        //켉綾빈櫓，끋뫄뫘夔煉/綾替빈/죗깊綾昑矜
         if (status == PlayerInfo.EquipmentStatus.Owned)
         {
             btnEquip.gameObject.SetActive(true);
@@ -536,11 +516,9 @@ public partial class UIShop : MonoBehaviour
             pos = btnUpgrade.GetComponent<EZScreenPlacement>();
             pos.PositionOnScreen(new Vector3(110, pos.screenPos.y, pos.screenPos.z));
         }
-        //꼇角綾빈櫓
         else
         {
             btnEquip.gameObject.SetActive(false);
-            //꼇왠喇덈쑹빈/멧륜劤懃鑒
             if (!isOpen)
             {
                 textLock.Text = DataTables.GetTextDataByID(42) + " " + oldData.m_unlockLevel + " " + DataTables.GetTextDataByID(43);
@@ -552,7 +530,6 @@ public partial class UIShop : MonoBehaviour
             else
             {
                 textLock.Hide(true);
-                //뎠槨홍몸뫘夔景，데於槨겜땷헨홧션쩌
                 if(!Global.IsOwned(status))
                 {
                     buyBtn.gameObject.SetActive(true);
@@ -567,7 +544,6 @@ public partial class UIShop : MonoBehaviour
                     else
                         nextData = DataTables.GetUpgradableOutfitData(curData.m_nextDataId);
 
-                    //켉속왯홍몸먹槨렝坤쥣댔튬（뺌헨홧션쩌）
                     if (nextData == null)
                     {
                         textMax.gameObject.SetActive(true);
@@ -575,7 +551,6 @@ public partial class UIShop : MonoBehaviour
                         buyBtn.gameObject.SetActive(false);
                         btnUpgrade.gameObject.SetActive(false);
                     }
-                    //뗍혤완섬景돨劤
                     else
                     {
                         textMax.gameObject.SetActive(false);
@@ -606,7 +581,6 @@ public partial class UIShop : MonoBehaviour
             }
         }
 
-        //攣횅똥덜
         SpriteText battleIntensity = m_equipmentPreveiwSubmenu.transform.FindChild("BattleIntensity/Label").GetComponent<SpriteText>();
         if (isPreviewWeapon)
         {
@@ -628,7 +602,6 @@ public partial class UIShop : MonoBehaviour
             }
         }
 
-        //된섬
         Transform levelTxt = m_equipmentPreveiwSubmenu.transform.FindChild("Text_Level");
         for (int i = 1; i <= Global.EquipmentMaxRank; i++)
         {
@@ -644,11 +617,10 @@ public partial class UIShop : MonoBehaviour
         }
         levelTxt.GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(46) + " " + curData.m_level;
 
-        //罘뜳휑퍅긍쯤
         m_subMenuStatus = SubMenuStatus.WEAPON_PREVIEW;
     }
     /// <summary>
-    /// 塘藁綾杰랬렛랬륜깊
+    /// Hides the old equipment preview.
     /// </summary>
     private void HideEquipmentPreviewOld()
     {
