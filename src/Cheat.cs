@@ -5,7 +5,7 @@ public class Cheat : MonoBehaviour {
 	#region FIELDS
 	public static bool isCheat;
 	private bool isCheatSubmenu;
-	private bool p1, p2, p3, p4;
+	private bool topLeftPressed, topRightPressed, bottomRightPressed, bottomLeftPressed;
 
 	public static bool IsCanSelectLevel = false;
 	
@@ -23,15 +23,15 @@ public class Cheat : MonoBehaviour {
 	void Update () 
 	{
 		// Toggling the menu needs a press in the top-left 300px corner and then one in the
-		// top-right (y < 300 in GameInput's coordinates), in either order. p3 and p4 are set but
-		// never read.
+		// top-right (y < 300 in GameInput's coordinates), in either order. bottomRightPressed and
+		// bottomLeftPressed are set but never read.
 		if (GameInput.OnPressed(0))
 		{
 			if (GameInput.GetMousePoint(0).x < 300)
 			{
 				if (GameInput.GetMousePoint(0).y < 300)
 				{
-					p1 = true;
+					topLeftPressed = true;
 				}
 			}
 			
@@ -39,7 +39,7 @@ public class Cheat : MonoBehaviour {
 			{
 				if (GameInput.GetMousePoint(0).y < 300)
 				{
-					p2 = true;
+					topRightPressed = true;
 				}
 			}
 			
@@ -47,7 +47,7 @@ public class Cheat : MonoBehaviour {
 			{
 				if (GameInput.GetMousePoint(0).y > Screen.height - 300)
 				{
-					p3 = true;
+					bottomRightPressed = true;
 				}
 			}
 			
@@ -55,17 +55,17 @@ public class Cheat : MonoBehaviour {
 			{
 				if (GameInput.GetMousePoint(0).y > Screen.height - 300)
 				{
-					p4 = true;
+					bottomLeftPressed = true;
 				}
 			}
 		}
 		
 		// Both flags reset after toggling, so each toggle needs two fresh corner presses.
-		if (p1 && p2)
+		if (topLeftPressed && topRightPressed)
 		{
 			isCheat = !isCheat;
-			p1 = false;
-			p2 = false;
+			topLeftPressed = false;
+			topRightPressed = false;
 		}
 	}
 	

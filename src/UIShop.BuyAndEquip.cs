@@ -585,45 +585,45 @@ public partial class UIShop : MonoBehaviour
                 int atkvalue = curLevelData.m_attackPow;
                 float atkIntervalvalue = curLevelData.m_attackInterval;
                 float radiusvalue = curLevelData.m_radius;
-                // At max level, each "gap" value is the current value, so every row shows no
+                // At max level, each "Next" value is the current value, so every row shows no
                 // change.
-                int hpgap = hpvalue;
-                int atknumgap = atknumvalue;
-                int atkgap = atkvalue;
-                float atkIntervalgap = atkIntervalvalue;
-                float radiusgap = radiusvalue;
+                int hpNext = hpvalue;
+                int atkNumNext = atknumvalue;
+                int atkNext = atkvalue;
+                float atkIntervalNext = atkIntervalvalue;
+                float radiusNext = radiusvalue;
                 if (nextLevelData != null)
                 {
-                    hpgap = nextLevelData.m_hp;
-                    atknumgap = nextLevelData.m_attackNum;
-                    atkgap = nextLevelData.m_attackPow;
-                    atkIntervalgap = nextLevelData.m_attackInterval;
-                    radiusgap = nextLevelData.m_radius;
+                    hpNext = nextLevelData.m_hp;
+                    atkNumNext = nextLevelData.m_attackNum;
+                    atkNext = nextLevelData.m_attackPow;
+                    atkIntervalNext = nextLevelData.m_attackInterval;
+                    radiusNext = nextLevelData.m_radius;
                 }
                 int index = 0;
                 if (hpvalue > 0 && index < lines.Count)
                 {
-                    processRecodeShow(lines[index], DataTables.GetTextDataByID(8), hpvalue, hpgap, false, string.Empty);
+                    processRecodeShow(lines[index], DataTables.GetTextDataByID(8), hpvalue, hpNext, false, string.Empty);
                     index++;
                 }
                 if (atknumvalue > 0 && index < lines.Count)
                 {
-                    processRecodeShow(lines[index], DataTables.GetTextDataByID(54), atknumvalue, atknumgap, false, string.Empty);
+                    processRecodeShow(lines[index], DataTables.GetTextDataByID(54), atknumvalue, atkNumNext, false, string.Empty);
                     index++;
                 }
                 if (atkvalue > 0 && index < lines.Count)
                 {
-                    processRecodeShow(lines[index], DataTables.GetTextDataByID(41), atkvalue, atkgap, false, string.Empty);
+                    processRecodeShow(lines[index], DataTables.GetTextDataByID(41), atkvalue, atkNext, false, string.Empty);
                     index++;
                 }
 				if (atkIntervalvalue > 0 && index < lines.Count)
 				{
-					processRecodeShow(lines[index], DataTables.GetTextDataByID(55), atkIntervalvalue, atkIntervalgap, false, string.Empty);
+					processRecodeShow(lines[index], DataTables.GetTextDataByID(55), atkIntervalvalue, atkIntervalNext, false, string.Empty);
 					index++;
 				}
                 if (radiusvalue > 0 && index < lines.Count)
                 {
-                    processRecodeShow(lines[index], DataTables.GetTextDataByID(56), radiusvalue, radiusgap, false, string.Empty);
+                    processRecodeShow(lines[index], DataTables.GetTextDataByID(56), radiusvalue, radiusNext, false, string.Empty);
                     index++;
                 }
                 // Rows with no stat assigned are hidden, so no stale values remain from another
