@@ -887,9 +887,9 @@ public class PlayerInfo
 	public int GetWipeOutCount()
 	{
 		int iWipeOutHasUsedCount = 0;
-		System.DateTime dt = Global.GetServerDateTime();
-		System.DateTime dt1 = Global.GetStartDate().AddSeconds(m_wipeOutTime);
-		if(m_wipeOutTime == 0 || dt.DayOfYear != dt1.DayOfYear)
+		System.DateTime now = Global.GetServerDateTime();
+		System.DateTime lastWipeOutDate = Global.GetStartDate().AddSeconds(m_wipeOutTime);
+		if(m_wipeOutTime == 0 || now.DayOfYear != lastWipeOutDate.DayOfYear)
 		{
 			iWipeOutHasUsedCount = 0;
 		}
@@ -931,9 +931,9 @@ public class PlayerInfo
 	
 	public int GetDuelCount()
 	{
-		System.DateTime dt = Global.GetServerDateTime();
-		System.DateTime dt1 = Global.GetStartDate().AddSeconds(m_duelTime);
-		if(m_duelTime == 0 || dt.DayOfYear != dt1.DayOfYear)
+		System.DateTime now = Global.GetServerDateTime();
+		System.DateTime lastDuelDate = Global.GetStartDate().AddSeconds(m_duelTime);
+		if(m_duelTime == 0 || now.DayOfYear != lastDuelDate.DayOfYear)
 		{
 			return 0;
 		}

@@ -1788,14 +1788,14 @@ public class UICharacterSelect : MonoBehaviour {
             if (DataCache.GetPrefabStrFromIndex(wdata.m_equipIndex).Contains(Global.CharString[(int)Global.CharIndex.Gunner]))
             {
                 weaponIcon.GetComponent<MeshRenderer>().material = GirlWeaponMaterial;
-                PackedSprite data2 = GirlWeaponIconCollect.transform.FindChild(wdata.m_icon).GetComponent<PackedSprite>();
-                weaponIcon.GetComponent<PackedSprite>().SetUVs(data2.GetUVs());
+                PackedSprite iconSprite = GirlWeaponIconCollect.transform.FindChild(wdata.m_icon).GetComponent<PackedSprite>();
+                weaponIcon.GetComponent<PackedSprite>().SetUVs(iconSprite.GetUVs());
             }
             else if (DataCache.GetPrefabStrFromIndex(wdata.m_equipIndex).Contains(Global.CharString[(int)Global.CharIndex.Explode]))
             {
                 weaponIcon.GetComponent<MeshRenderer>().material = ExplodeWeaponMaterial;
-                PackedSprite data2 = ExplodeWeaponIconCollect.transform.FindChild(wdata.m_icon).GetComponent<PackedSprite>();
-                weaponIcon.GetComponent<PackedSprite>().SetUVs(data2.GetUVs());
+                PackedSprite iconSprite = ExplodeWeaponIconCollect.transform.FindChild(wdata.m_icon).GetComponent<PackedSprite>();
+                weaponIcon.GetComponent<PackedSprite>().SetUVs(iconSprite.GetUVs());
             }
         }
     }
@@ -2210,24 +2210,24 @@ public class UICharacterSelect : MonoBehaviour {
 
     void RefreshAchievementBadge()
     {
-        int num1 = AchievementManager.CountRewardNumber(true);
-        int num2 = AchievementManager.CountRewardNumber(false);
+        int dailyRewardCount = AchievementManager.CountRewardNumber(true);
+        int rewardCount = AchievementManager.CountRewardNumber(false);
         // The false count drives the achievement tab badge, and the true count drives the daily
         // tab badge.
-        if (num2 > 0)
+        if (rewardCount > 0)
         {
             m_achievementSubmenu.transform.FindChild("AchievementTitle/Notification").gameObject.SetActive(true);
-            m_achievementSubmenu.transform.FindChild("AchievementTitle/Notification/Text").GetComponent<SpriteText>().Text = num2.ToString();
+            m_achievementSubmenu.transform.FindChild("AchievementTitle/Notification/Text").GetComponent<SpriteText>().Text = rewardCount.ToString();
         }
         else
         {
             m_achievementSubmenu.transform.FindChild("AchievementTitle/Notification").gameObject.SetActive(false);
         }
 
-        if (num1 > 0)
+        if (dailyRewardCount > 0)
         {
             m_achievementSubmenu.transform.FindChild("AchievementTitleDaily/Notification").gameObject.SetActive(true);
-            m_achievementSubmenu.transform.FindChild("AchievementTitleDaily/Notification/Text").GetComponent<SpriteText>().Text = num1.ToString();
+            m_achievementSubmenu.transform.FindChild("AchievementTitleDaily/Notification/Text").GetComponent<SpriteText>().Text = dailyRewardCount.ToString();
         }
         else
         {

@@ -1139,17 +1139,17 @@ public class UIGameManager : MonoBehaviour
 				m_finishedBg = (GameObject)Instantiate (m_finishedBgPerfab);
 				m_failBg = (GameObject)Instantiate (m_failBgPerfab);
 				
-				PackedSprite ps1 = m_pauseBg.GetComponent<PackedSprite> ();
-				ps1.Start ();
-				ps1.PixelSize = new Vector2 (Screen.width + 10, Screen.height + 10);
+				PackedSprite pauseBgSprite = m_pauseBg.GetComponent<PackedSprite> ();
+				pauseBgSprite.Start ();
+				pauseBgSprite.PixelSize = new Vector2 (Screen.width + 10, Screen.height + 10);
 				
-				PackedSprite ps2 = m_finishedBg.GetComponent<PackedSprite> ();
-				ps2.Start ();
-				ps2.PixelSize = new Vector2 (Screen.width + 10, Screen.height + 10);
+				PackedSprite finishedBgSprite = m_finishedBg.GetComponent<PackedSprite> ();
+				finishedBgSprite.Start ();
+				finishedBgSprite.PixelSize = new Vector2 (Screen.width + 10, Screen.height + 10);
 				
-				PackedSprite ps3 = m_failBg.GetComponent<PackedSprite> ();
-				ps3.Start ();
-				ps3.PixelSize = new Vector2 (Screen.width + 10, Screen.height + 10);
+				PackedSprite failBgSprite = m_failBg.GetComponent<PackedSprite> ();
+				failBgSprite.Start ();
+				failBgSprite.PixelSize = new Vector2 (Screen.width + 10, Screen.height + 10);
 		
 				m_pauseBg.SetActive (false);
 				m_finishedBg.SetActive (false);

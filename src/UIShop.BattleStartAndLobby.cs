@@ -651,8 +651,8 @@ public partial class UIShop : MonoBehaviour {
         {
             // SetInputText takes the caret position by ref; 0 is passed because the returned value
             // is not used.
-            int a = 0;
-            control.SetInputText(m_lastInputName, ref a);
+            int insert = 0;
+            control.SetInputText(m_lastInputName, ref insert);
             name = m_lastInputName;
         }
 

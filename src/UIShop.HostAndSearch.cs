@@ -578,15 +578,15 @@ public partial class UIShop : MonoBehaviour
 
         if (name == null || name == string.Empty)
         {
-            int id = 0;
+            int insert = 0;
 
             if (m_isSearchName)
             {
-                control.SetInputText(m_lastSearchName, ref id);// 空值返回上一個值                                          
+                control.SetInputText(m_lastSearchName, ref insert);// 空值返回上一個值                                          
             }
             else
             {
-                control.SetInputText(m_lastPasswordName, ref id);// 空值返回上一個值  
+                control.SetInputText(m_lastPasswordName, ref insert);// 空值返回上一個值  
             }
         }
         else
