@@ -462,9 +462,8 @@ public class FourfoldLaserLauncher : LaserLauncher
 	}
 	private Vector3 GetDirection(int idx, int num, float angle)
 	{
-		// 0.0174532924 converts degrees to radians; bullets are spread evenly as 360/num steps
-		// from the start offset.
-		return base.transform.TransformDirection(new Vector3(Mathf.Sin((360f / num * idx + angle) * 0.0174532924f), 0f, Mathf.Cos((360f / num * idx + angle) * 0.0174532924f)));
+		// Bullets are spread evenly as 360/num steps from the start offset.
+		return base.transform.TransformDirection(new Vector3(Mathf.Sin((360f / num * idx + angle) * Mathf.Deg2Rad), 0f, Mathf.Cos((360f / num * idx + angle) * Mathf.Deg2Rad)));
 	}
 	public override void EndAttack()
 	{

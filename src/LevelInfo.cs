@@ -265,7 +265,7 @@ public class LevelInfo : MonoBehaviour {
                 if (spawner)
                 {
                     GameObject spawnNow = (GameObject)Instantiate(spawner);
-                    if ((bool)missionManager)
+                    if (missionManager)
                     {
                         GameObject missionNow = (GameObject)Instantiate(missionManager);
                         Global.InitMissionManger(missionNow, spawnNow);
@@ -344,64 +344,64 @@ public class LevelInfo : MonoBehaviour {
             List<GameObject> listBase = new List<GameObject>();
             List<GameObject> listTorso = new List<GameObject>();
 
-            if ((bool)m_createWarrior)
+            if (m_createWarrior)
             {
                 Actor recordActor = m_createWarrior.GetComponent<Actor>();
-                if ((bool)recordActor)
+                if (recordActor)
                 {
-                    if ((bool)(recordActor.m_meshPrefab))
+                    if (recordActor.m_meshPrefab)
                     {
                         listBase.Add(recordActor.m_meshPrefab);
                     }
-                    if ((bool)(recordActor.m_meshTorso))
+                    if (recordActor.m_meshTorso)
                     {
                         listTorso.Add(recordActor.m_meshTorso);
                     }
                 }
             }
 
-            if ((bool)m_createMedic)
+            if (m_createMedic)
             {
                 Actor recordActor = m_createMedic.GetComponent<Actor>();
-                if ((bool)recordActor)
+                if (recordActor)
                 {
-                    if ((bool)(recordActor.m_meshPrefab))
+                    if (recordActor.m_meshPrefab)
                     {
                         listBase.Add(recordActor.m_meshPrefab);
                     }
-                    if ((bool)(recordActor.m_meshTorso))
+                    if (recordActor.m_meshTorso)
                     {
                         listTorso.Add(recordActor.m_meshTorso);
                     }
                 }
             }
 
-            if ((bool)m_createGunner)
+            if (m_createGunner)
             {
                 Actor recordActor = m_createGunner.GetComponent<Actor>();
-                if ((bool)recordActor)
+                if (recordActor)
                 {
-                    if ((bool)(recordActor.m_meshPrefab))
+                    if (recordActor.m_meshPrefab)
                     {
                         listBase.Add(recordActor.m_meshPrefab);
                     }
-                    if ((bool)(recordActor.m_meshTorso))
+                    if (recordActor.m_meshTorso)
                     {
                         listTorso.Add(recordActor.m_meshTorso);
                     }
                 }
             }
 
-            if ((bool)m_createExplode)
+            if (m_createExplode)
             {
                 Actor recordActor = m_createExplode.GetComponent<Actor>();
-                if ((bool)recordActor)
+                if (recordActor)
                 {
-                    if ((bool)(recordActor.m_meshPrefab))
+                    if (recordActor.m_meshPrefab)
                     {
                         listBase.Add(recordActor.m_meshPrefab);
                     }
-                    if ((bool)(recordActor.m_meshTorso))
+                    if (recordActor.m_meshTorso)
                     {
                         listTorso.Add(recordActor.m_meshTorso);
                     }
@@ -440,7 +440,7 @@ public class LevelInfo : MonoBehaviour {
             if (Application.loadedLevelName.Contains(Global.WaveName) && DataCache.CurrentPlayerInfo != null)
             {
                 int waveLevel = DataCache.CurrentPlayerInfo.GetWaveLevel();
-                if ((bool)m_tutorialManager && m_tutorialObject == null && waveLevel == 1)
+                if (m_tutorialManager && m_tutorialObject == null && waveLevel == 1)
                 {
                     m_tutorialObject = (GameObject)Instantiate(m_tutorialManager);
                 }
@@ -537,7 +537,7 @@ public class LevelInfo : MonoBehaviour {
             return;
         }
 
-        if ((bool)UIGameManager.Active)
+        if (UIGameManager.Active)
         {
             float yOffset = UnityEngine.Random.Range(-10.0f, 10.0f);
 
@@ -627,7 +627,7 @@ public class LevelInfo : MonoBehaviour {
                     CriticalDamageNumberTimer[i] = 0;
                     CriticalDamageNumbers[i].SetActive(false);
                 }
-                else if ((bool)CriticalDamageNumberActors[i])
+                else if (CriticalDamageNumberActors[i])
                 {
                     EZScreenPlacement screenPlacement = CriticalDamageNumbers[i].GetComponent<EZScreenPlacement>();
 
@@ -793,7 +793,7 @@ public class LevelInfo : MonoBehaviour {
     {
         Combo = 0;
         m_combosNewRecord = false;
-        if ((bool)m_myActor)
+        if (m_myActor)
         {
             m_myActor.RemoveEnergyOrbBuff();
         }
@@ -843,7 +843,7 @@ public class LevelInfo : MonoBehaviour {
         Combo += number;
         MaxCombo = Combo;
 
-        if ((bool)TutorialManager.Active && Combo >= 3)
+        if (TutorialManager.Active && Combo >= 3)
         {
             TutorialManager.Active.StartTutorial(TutorialManager.TutorialIndex.Tutorial_Combo);
         }
@@ -877,7 +877,7 @@ public class LevelInfo : MonoBehaviour {
             // large jump can cross several tiers and start several effects.
             if (Combo >= TIER_COMBO[i] && Combo - number < TIER_COMBO[i])
             {
-                if ((bool)UIGameManager.Active)
+                if (UIGameManager.Active)
                 {
                     UIGameManager.Active.StartGetBuffEffect(i);
                 }
@@ -972,7 +972,7 @@ public class LevelInfo : MonoBehaviour {
 
         if (Global.IsNetWork)
         {
-            if ((bool)m_netWorkLevelLoad)
+            if (m_netWorkLevelLoad)
             {
                 m_netWorkLevelLoad.CallRefeshBossMusic();
             }
@@ -988,7 +988,7 @@ public class LevelInfo : MonoBehaviour {
             GameObject model = null;
             if (charIndex == (int)Global.CharIndex.Warrior)
             {
-                if ((bool)m_createWarrior)
+                if (m_createWarrior)
                 {
                     model = m_createWarrior;
                     isCreate = true;
@@ -997,7 +997,7 @@ public class LevelInfo : MonoBehaviour {
             }
             else if (charIndex == (int)Global.CharIndex.Medic)
             {
-                if ((bool)m_createMedic)
+                if (m_createMedic)
                 {
                     model = m_createMedic;
                     isCreate = true;
@@ -1006,7 +1006,7 @@ public class LevelInfo : MonoBehaviour {
             }
             else if (charIndex == (int)Global.CharIndex.Gunner)
             {
-                if ((bool)m_createGunner)
+                if (m_createGunner)
                 {
                     model = m_createGunner;
                     isCreate = true;
@@ -1015,7 +1015,7 @@ public class LevelInfo : MonoBehaviour {
             }
             else if (charIndex == (int)Global.CharIndex.Explode)
             {
-                if ((bool)m_createExplode)
+                if (m_createExplode)
                 {
                     model = m_createExplode;
                     isCreate = true;
@@ -1105,7 +1105,7 @@ public class LevelInfo : MonoBehaviour {
                 break;
         }
 
-        if ((bool)model)
+        if (model)
         {
             CreateChar.generator.ChangeElements(Global.CharString[(int)type]);
             // Y is always snapped here, regardless of m_CreateCharYFix.
@@ -1124,7 +1124,7 @@ public class LevelInfo : MonoBehaviour {
             newChar = (GameObject)Network.Instantiate(model, pos, Quaternion.identity, 0);
 
             NetworkInterpolatedTransform mainCharNIT = newChar.GetComponent<NetworkInterpolatedTransform>();
-            if ((bool)mainCharNIT)
+            if (mainCharNIT)
             {
                 mainCharNIT.enabled = true;
             }
@@ -1134,18 +1134,18 @@ public class LevelInfo : MonoBehaviour {
             newChar = (GameObject)Instantiate(model, pos, Quaternion.identity);
 
             NetworkInterpolatedTransform mainCharNIT = newChar.GetComponent<NetworkInterpolatedTransform>();
-            if ((bool)mainCharNIT)
+            if (mainCharNIT)
             {
                 mainCharNIT.enabled = false;
             }
         }
 
-        if ((bool)newChar)
+        if (newChar)
         {
             Actor newActor = newChar.GetComponent<Actor>();
-            if ((bool)newActor)
+            if (newActor)
             {
-                if ((bool)(newActor.m_meshPrefab))
+                if (newActor.m_meshPrefab)
                 {
                     //add char image
                     GameObject[] mainchar = CreateChar.CreateGameObject(newActor.m_meshPrefab, newActor.m_meshTorso, pos, Quaternion.identity);
@@ -1194,7 +1194,7 @@ public class LevelInfo : MonoBehaviour {
         if (Global.IsNetWork)
         {
             m_netWorkLevelLoad = (NetworkLevelLoad)FindObjectOfType(typeof(NetworkLevelLoad));
-            if ((bool)m_netWorkLevelLoad)
+            if (m_netWorkLevelLoad)
             {
                 m_netWorkLevelLoad.Call_PlayerReady();
             }
@@ -1205,7 +1205,7 @@ public class LevelInfo : MonoBehaviour {
     {
         if (m_currentCharObjects.Count > 0)
         {
-            if ((bool)TutorialManager.Active)
+            if (TutorialManager.Active)
             {
                 // Switching is blocked while the switch tutorial's reading time is running.
                 // Otherwise that tutorial is restarted.
@@ -1255,7 +1255,7 @@ public class LevelInfo : MonoBehaviour {
 
     private void Event_ChangeWeapon(string weapon, Actor actor)
     {
-        if ((bool)actor)
+        if (actor)
         {
             actor.ChangeEquip(weapon, Actor.EquipEnum.Weapon, true, 0);
             ++m_switchWeaponTime;
@@ -1304,7 +1304,7 @@ public class LevelInfo : MonoBehaviour {
 
         foreach (GameObject item in objectList)
         {
-            if ((bool)item)
+            if (item)
             {
                 Vector3 p = item.collider.ClosestPointOnBounds(pos);
                 float d = (pos - p).sqrMagnitude;
@@ -1336,7 +1336,7 @@ public class LevelInfo : MonoBehaviour {
 
         foreach (GameObject item in objectList)
         {
-            if ((bool)item)
+            if (item)
             {
                 Vector3 p = item.collider.ClosestPointOnBounds(pos);
                 float d = (pos - p).sqrMagnitude;
@@ -1351,11 +1351,11 @@ public class LevelInfo : MonoBehaviour {
 
     public bool IsCollideBackGound(Vector3 pos)
     {
-        if ((bool)backGround)
+        if (backGround)
         {
             // Anything below the background's y position also counts as colliding. The && binds
             // before the ||, so that check applies even without a collider.
-            if ((bool)backGround.collider && backGround.collider.bounds.Contains(pos) || pos.y < backGround.transform.position.y)
+            if (backGround.collider && backGround.collider.bounds.Contains(pos) || pos.y < backGround.transform.position.y)
             {
                 return true;
             }
@@ -1381,7 +1381,7 @@ public class LevelInfo : MonoBehaviour {
         for (int i = 0; i < m_currentCharObjects.Count; ++i)
         {
             Actor actor = m_currentCharObjects[i].GetComponent<Actor>();
-            if ((bool)actor && actor.m_characterType == charType)
+            if (actor && actor.m_characterType == charType)
             {
                 return m_currentCharObjects[i];
             }

@@ -183,8 +183,8 @@ public partial class UIShop : MonoBehaviour
                     starup.transform.FindChild("Special/Title").GetComponent<SpriteText>().Text = String.Format(DataTables.GetTextDataByID(978), DataTables.GetTextDataByID(prefixArray[nextData.m_attributeType - 1]));
                     // The attribute number is a fraction shown as a whole percent, 0.15 becomes
                     // 15%; Convert.ToInt32 rounds half to even, so 0.125 becomes 12%.
-                    starup.transform.FindChild("Special/Special/Num1").GetComponent<SpriteText>().Text = ((string)"")+System.Convert.ToInt32(curData.m_attributeNumber * 100) + "%";
-                    starup.transform.FindChild("Special/Special/Num2").GetComponent<SpriteText>().Text = ((string)"")+System.Convert.ToInt32(nextData.m_attributeNumber * 100) + "%";
+                    starup.transform.FindChild("Special/Special/Num1").GetComponent<SpriteText>().Text = System.Convert.ToInt32(curData.m_attributeNumber * 100) + "%";
+                    starup.transform.FindChild("Special/Special/Num2").GetComponent<SpriteText>().Text = System.Convert.ToInt32(nextData.m_attributeNumber * 100) + "%";
 
                     starup.transform.FindChild("Tip").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(992);
                 }

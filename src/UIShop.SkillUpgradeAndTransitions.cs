@@ -401,7 +401,7 @@ public partial class UIShop : MonoBehaviour
             ShowSwitchPanel();
             // The bool cast is Unity's object check: it is false when the panel is unassigned or
             // destroyed.
-            if ((bool)m_WeaponPanel)
+            if (m_WeaponPanel)
             {
                 m_WeaponPanel.StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
             }
@@ -429,7 +429,7 @@ public partial class UIShop : MonoBehaviour
 
     void PlayFirstPanelGroundHide()
     {
-        if ((bool)m_WeaponPanel)
+        if (m_WeaponPanel)
         {
             m_WeaponPanel.StartTransition(UIPanelManager.SHOW_MODE.DismissForward);
         }
@@ -480,7 +480,7 @@ public partial class UIShop : MonoBehaviour
     bool IsPlayFirstPanelAnimIsOK()
     {
         bool isOk = true;
-        if ((bool)m_characterPanel)
+        if (m_characterPanel)
         {
             if (m_characterPanel.IsTransitioning)
             {
