@@ -7,115 +7,110 @@ public partial class UIShop : MonoBehaviour
 {
 	private void InitWanSearchList()
 	{
-		GameObject original;
+		GameObject itemTemplate;
 		if (this.m_MultiType == UIShop.MultiType.ENDLESS)
 		{
-			original = (GameObject)Resources.Load("UI/SHOP/Item_Search");
+			itemTemplate = (GameObject)Resources.Load("UI/SHOP/Item_Search");
 		}
 		else
 		{
-			original = (GameObject)Resources.Load("UI/SHOP/Item_Search_Scene3");
+			itemTemplate = (GameObject)Resources.Load("UI/SHOP/Item_Search_Scene3");
 		}
-		UIPanel component = this.m_MultiPlayer_Search.transform.FindChild("Items").GetComponent<UIPanel>();
-		UIPanel component2 = this.m_MultiPlayer_Search.transform.FindChild("Slider").GetComponent<UIPanel>();
-		UIScrollList component3 = this.m_MultiPlayer_Search.transform.FindChild("Items/ScrollList").GetComponent<UIScrollList>();
-		component3.ClearList(true);
+		UIScrollList searchList = this.m_MultiPlayer_Search.transform.FindChild("Items/ScrollList").GetComponent<UIScrollList>();
+		searchList.ClearList(true);
 		this.SearchHostClear();
-		HostData[] array = MasterServer.PollHostList();
-		int num = 0;
-		int num2 = 20;
-		for (int i = 0; i < array.Length; i++)
+		HostData[] hosts = MasterServer.PollHostList();
+		int listedCount = 0;
+		int maxListed = 20;
+		for (int i = 0; i < hosts.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-			UIButton component4 = gameObject.transform.FindChild("ButtonJoin").GetComponent<UIButton>();
-			SpriteText component5 = gameObject.transform.FindChild("ButtonJoin/Text").GetComponent<SpriteText>();
-			Transform transform = gameObject.transform.FindChild("Difficulty");
-			PackedSprite component6 = gameObject.transform.FindChild("Lock").GetComponent<PackedSprite>();
-			PackedSprite component7 = gameObject.transform.FindChild("Signal/Bad").GetComponent<PackedSprite>();
-			PackedSprite component8 = gameObject.transform.FindChild("Signal/Good").GetComponent<PackedSprite>();
-			PackedSprite component9 = gameObject.transform.FindChild("Signal/Perfect").GetComponent<PackedSprite>();
-			SpriteText component10 = gameObject.transform.FindChild("Text_Name").GetComponent<SpriteText>();
-			component5.Text = DataTables.GetTextDataByID(350, TextDataEnum.INVALID);
+			GameObject listItem = UnityEngine.Object.Instantiate(itemTemplate) as GameObject;
+			UIButton joinButton = listItem.transform.FindChild("ButtonJoin").GetComponent<UIButton>();
+			SpriteText joinText = listItem.transform.FindChild("ButtonJoin/Text").GetComponent<SpriteText>();
+			Transform difficulty = listItem.transform.FindChild("Difficulty");
+			PackedSprite lockIcon = listItem.transform.FindChild("Lock").GetComponent<PackedSprite>();
+			PackedSprite signalBad = listItem.transform.FindChild("Signal/Bad").GetComponent<PackedSprite>();
+			PackedSprite signalGood = listItem.transform.FindChild("Signal/Good").GetComponent<PackedSprite>();
+			PackedSprite signalPerfect = listItem.transform.FindChild("Signal/Perfect").GetComponent<PackedSprite>();
+			SpriteText nameText = listItem.transform.FindChild("Text_Name").GetComponent<SpriteText>();
+			joinText.Text = DataTables.GetTextDataByID(350, TextDataEnum.INVALID);
 			// The host comment is expected as "<password>|<difficulty>"; rows without exactly two
 			// fields or with a non-numeric difficulty are skipped and get no ping.
-			string[] array2 = array[i].comment.Split(new char[]
-			{
-				'|'
-			});
-			if (array2.Length != 2)
+			string[] commentFields = hosts[i].comment.Split('|');
+			if (commentFields.Length != 2)
 			{
 				continue;
 			}
-			string text = array2[0];
-			int num3;
-			if (!int.TryParse(array2[1], out num3))
+			string password = commentFields[0];
+			int difficultyLevel;
+			if (!int.TryParse(commentFields[1], out difficultyLevel))
 			{
 				continue;
 			}
 			// Join parameter for WAN is "ip|port|guid|difficulty|password", five fields, which
 			// PressConnectToHost checks before connecting by GUID. Only the first address in the
 			// host's ip array is used.
-			component4.ButtonStrParam = string.Concat(new object[]
+			joinButton.ButtonStrParam = string.Concat(new object[]
 			{
-				array[i].ip[0],
+				hosts[i].ip[0],
 				"|",
-				array[i].port,
+				hosts[i].port,
 				"|",
-				array[i].guid,
+				hosts[i].guid,
 				"|",
-				num3,
+				difficultyLevel,
 				"|",
-				text
+				password
 			});
 			if (this.m_MultiType == UIShop.MultiType.ENDLESS)
 			{
-				for (int j = 0; j < transform.childCount; j++)
+				for (int j = 0; j < difficulty.childCount; j++)
 				{
-					Transform child = transform.GetChild(j);
-					PackedSprite component11 = child.GetComponent<PackedSprite>();
+					Transform child = difficulty.GetChild(j);
+					PackedSprite pip = child.GetComponent<PackedSprite>();
 					// Difficulty pips are cumulative: a difficulty of 2 shows children 0, 1 and 2
 					// and hides the rest.
-					if (j <= num3)
+					if (j <= difficultyLevel)
 					{
-						component11.SetHideForScroll(false);
+						pip.SetHideForScroll(false);
 					}
 					else
 					{
-						component11.SetHideForScroll(true);
+						pip.SetHideForScroll(true);
 					}
 				}
 			}
 			else
 			{
-				SpriteText component12 = transform.FindChild("Text_level").GetComponent<SpriteText>();
-				SpriteText component13 = transform.FindChild("Text_num").GetComponent<SpriteText>();
-				component12.Text = DataTables.GetTextDataByID(422, TextDataEnum.INVALID);
+				SpriteText levelLabel = difficulty.FindChild("Text_level").GetComponent<SpriteText>();
+				SpriteText levelNumber = difficulty.FindChild("Text_num").GetComponent<SpriteText>();
+				levelLabel.Text = DataTables.GetTextDataByID(422, TextDataEnum.INVALID);
 				// Shown one-based, so difficulty 0 reads as 1.
-				component13.Text = (num3 + 1).ToString();
+				levelNumber.Text = (difficultyLevel + 1).ToString();
 			}
-			component10.Text = array[i].gameName;
+			nameText.Text = hosts[i].gameName;
 			// A non-empty password field shows the lock icon.
-			if (text != string.Empty)
+			if (password != string.Empty)
 			{
-				component6.SetHideForScroll(false);
+				lockIcon.SetHideForScroll(false);
 			}
 			else
 			{
-				component6.SetHideForScroll(true);
+				lockIcon.SetHideForScroll(true);
 			}
 			// Pings are added in the same order as list items, so index i in the ping list matches
 			// item i in the scroll list; UpdateSearchListPing relies on that pairing.
-			Ping item = new Ping(array[i].ip[0]);
-			this.m_searchPlayerPingList.Add(item);
+			Ping ping = new Ping(hosts[i].ip[0]);
+			this.m_searchPlayerPingList.Add(ping);
 			// Starts on the bad-signal sprite until the first ping result arrives.
-			component7.SetHideForScroll(false);
-			component8.SetHideForScroll(true);
-			component9.SetHideForScroll(true);
-			component3.AddItem(gameObject);
+			signalBad.SetHideForScroll(false);
+			signalGood.SetHideForScroll(true);
+			signalPerfect.SetHideForScroll(true);
+			searchList.AddItem(listItem);
 			// The count only rises for rows that were added, and the check runs after the
 			// increment, so up to 21 rows can be listed when the limit is 20.
-			num++;
-			if (num > num2)
+			listedCount++;
+			if (listedCount > maxListed)
 			{
 				break;
 			}
@@ -136,48 +131,45 @@ public partial class UIShop : MonoBehaviour
 			{
 				// Item i is paired with ping i, which holds only while no list row is skipped
 				// between the two lists being filled.
-				UIScrollList component = this.m_MultiPlayer_Search.transform.FindChild("Items/ScrollList").GetComponent<UIScrollList>();
-				IUIListObject item = component.GetItem(i);
+				UIScrollList searchList = this.m_MultiPlayer_Search.transform.FindChild("Items/ScrollList").GetComponent<UIScrollList>();
+				IUIListObject item = searchList.GetItem(i);
 				if (item != null)
 				{
-					PackedSprite component2 = item.transform.FindChild("Signal/Bad").GetComponent<PackedSprite>();
-					PackedSprite component3 = item.transform.FindChild("Signal/Good").GetComponent<PackedSprite>();
-					PackedSprite component4 = item.transform.FindChild("Signal/Perfect").GetComponent<PackedSprite>();
-					UIButton component5 = item.transform.FindChild("ButtonJoin").GetComponent<UIButton>();
+					PackedSprite signalBad = item.transform.FindChild("Signal/Bad").GetComponent<PackedSprite>();
+					PackedSprite signalGood = item.transform.FindChild("Signal/Good").GetComponent<PackedSprite>();
+					PackedSprite signalPerfect = item.transform.FindChild("Signal/Perfect").GetComponent<PackedSprite>();
+					UIButton joinButton = item.transform.FindChild("ButtonJoin").GetComponent<UIButton>();
 					int time = this.m_searchPlayerPingList[i].time;
 					// A negative time is treated as unreachable and shows the bad signal.
 					if (time < 0)
 					{
-						component2.SetHideForScroll(false);
-						component3.SetHideForScroll(true);
-						component4.SetHideForScroll(true);
+						signalBad.SetHideForScroll(false);
+						signalGood.SetHideForScroll(true);
+						signalPerfect.SetHideForScroll(true);
 					}
 					else if (time < 200)
 					{
-						component2.SetHideForScroll(true);
-						component3.SetHideForScroll(true);
-						component4.SetHideForScroll(false);
+						signalBad.SetHideForScroll(true);
+						signalGood.SetHideForScroll(true);
+						signalPerfect.SetHideForScroll(false);
 					}
 					else if (time < 400)
 					{
-						component2.SetHideForScroll(true);
-						component3.SetHideForScroll(false);
-						component4.SetHideForScroll(true);
+						signalBad.SetHideForScroll(true);
+						signalGood.SetHideForScroll(false);
+						signalPerfect.SetHideForScroll(true);
 					}
 					else
 					{
-						component2.SetHideForScroll(false);
-						component3.SetHideForScroll(true);
-						component4.SetHideForScroll(true);
+						signalBad.SetHideForScroll(false);
+						signalGood.SetHideForScroll(true);
+						signalPerfect.SetHideForScroll(true);
 					}
 					// Each finished ping is replaced with a new one to the address in the join
 					// parameter, so the signal keeps refreshing while the list is open.
 					this.m_searchPlayerPingList[i].DestroyPing();
-					string[] array = component5.ButtonStrParam.Split(new char[]
-					{
-						'|'
-					});
-					this.m_searchPlayerPingList[i] = new Ping(array[0]);
+					string[] joinFields = joinButton.ButtonStrParam.Split('|');
+					this.m_searchPlayerPingList[i] = new Ping(joinFields[0]);
 				}
 			}
 		}
@@ -187,18 +179,15 @@ public partial class UIShop : MonoBehaviour
 	{
 		if (this.m_MultiState == UIShop.MultiState.LAN)
 		{
-			string[] array = param.Split(new char[]
-			{
-				'|'
-			});
+			string[] lanFields = param.Split('|');
 			// LAN parameter is "ip|port|difficulty|password", four fields; any other count is
 			// ignored silently. int.Parse throws on a malformed port or difficulty.
-			if (array.Length == 4)
+			if (lanFields.Length == 4)
 			{
-				this.connectIP = array[0];
-				this.connectPort = int.Parse(array[1]);
-				UIShop.MultiDiffLeve = int.Parse(array[2]);
-				this.connectPassword = array[3];
+				this.connectIP = lanFields[0];
+				this.connectPort = int.Parse(lanFields[1]);
+				UIShop.MultiDiffLeve = int.Parse(lanFields[2]);
+				this.connectPassword = lanFields[3];
 				// With no password the connection starts at once; otherwise the password menu is
 				// shown and the connect is left to that flow.
 				if (this.connectPassword == string.Empty)
@@ -214,17 +203,14 @@ public partial class UIShop : MonoBehaviour
 		}
 		else if (this.m_MultiState == UIShop.MultiState.WAN)
 		{
-			string[] array2 = param.Split(new char[]
+			string[] wanFields = param.Split('|');
+			if (wanFields.Length == 5)
 			{
-				'|'
-			});
-			if (array2.Length == 5)
-			{
-				this.connectIP = array2[0];
-				this.connectPort = int.Parse(array2[1]);
-				this.connectGUID = array2[2];
-				UIShop.MultiDiffLeve = int.Parse(array2[3]);
-				this.connectPassword = array2[4];
+				this.connectIP = wanFields[0];
+				this.connectPort = int.Parse(wanFields[1]);
+				this.connectGUID = wanFields[2];
+				UIShop.MultiDiffLeve = int.Parse(wanFields[3]);
+				this.connectPassword = wanFields[4];
 				if (this.connectPassword == string.Empty)
 				{
 					// WAN joins go through the GUID so the connection can use NAT punch-through
@@ -248,10 +234,10 @@ public partial class UIShop : MonoBehaviour
 			{
 				LevelInfo.Active.m_currentCharObjects.Remove(this.m_networkPlayerTempObject);
 			}
-			Actor component = this.m_networkPlayerTempObject.GetComponent<Actor>();
-			if (component)
+			Actor actor = this.m_networkPlayerTempObject.GetComponent<Actor>();
+			if (actor)
 			{
-				component.DestroyActor();
+				actor.DestroyActor();
 			}
 			UnityEngine.Object.Destroy(this.m_networkPlayerTempObject);
 		}
@@ -434,51 +420,51 @@ public partial class UIShop : MonoBehaviour
 	{
 		if (DataCache.CurrentPlayerInfo != null)
 		{
-			int num = (int)UICharacterSelect.SelectCharacterType;
-			string text = DataCache.CurrentPlayerInfo.GetCurrentArmor(UICharacterSelect.SelectCharacterType, Armor.Category.Hat);
-			if (text == null)
+			int characterType = (int)UICharacterSelect.SelectCharacterType;
+			string hat = DataCache.CurrentPlayerInfo.GetCurrentArmor(UICharacterSelect.SelectCharacterType, Armor.Category.Hat);
+			if (hat == null)
 			{
-				text = DataCache.m_stringArmor[(int)UICharacterSelect.SelectCharacterType, 0][0];
+				hat = DataCache.m_stringArmor[(int)UICharacterSelect.SelectCharacterType, (int)Armor.Category.Hat][0];
 			}
-			string text2 = DataCache.CurrentPlayerInfo.GetCurrentArmor(UICharacterSelect.SelectCharacterType, Armor.Category.Upper);
-			if (text2 == null)
+			string upper = DataCache.CurrentPlayerInfo.GetCurrentArmor(UICharacterSelect.SelectCharacterType, Armor.Category.Upper);
+			if (upper == null)
 			{
-				text2 = DataCache.m_stringArmor[(int)UICharacterSelect.SelectCharacterType, 1][0];
+				upper = DataCache.m_stringArmor[(int)UICharacterSelect.SelectCharacterType, (int)Armor.Category.Upper][0];
 			}
-			string text3 = DataCache.CurrentPlayerInfo.GetCurrentArmor(UICharacterSelect.SelectCharacterType, Armor.Category.Pants);
-			if (text3 == null)
+			string pants = DataCache.CurrentPlayerInfo.GetCurrentArmor(UICharacterSelect.SelectCharacterType, Armor.Category.Pants);
+			if (pants == null)
 			{
-				text3 = DataCache.m_stringArmor[(int)UICharacterSelect.SelectCharacterType, 2][0];
+				pants = DataCache.m_stringArmor[(int)UICharacterSelect.SelectCharacterType, (int)Armor.Category.Pants][0];
 			}
-			string text4 = DataCache.CurrentPlayerInfo.GetCurrentWeapon(UICharacterSelect.SelectCharacterType);
-			if (text4 == null)
+			string weapon = DataCache.CurrentPlayerInfo.GetCurrentWeapon(UICharacterSelect.SelectCharacterType);
+			if (weapon == null)
 			{
-				text4 = DataCache.m_stringWeapon[(int)UICharacterSelect.SelectCharacterType][0];
+				weapon = DataCache.m_stringWeapon[(int)UICharacterSelect.SelectCharacterType][0];
 			}
-			string text5 = string.Empty;
+			string playerName = string.Empty;
 			if (Network.isServer)
 			{
-				text5 = Global.NetworkPlay1Name;
+				playerName = Global.NetworkPlay1Name;
 			}
 			else
 			{
-				text5 = Global.NetworkPlay2Name;
+				playerName = Global.NetworkPlay2Name;
 			}
-			bool flag = false;
+			bool needPassword = false;
 			// Only the host reports whether the room has a password.
 			if (Network.isServer && this.m_lastEffectPassword != null && this.m_lastEffectPassword != string.Empty)
 			{
-				flag = true;
+				needPassword = true;
 			}
 			base.networkView.RPC("RPC_ReceiveNetWorkCharacterInitData", RPCMode.Others, new object[]
 			{
-				num,
-				text4,
-				text,
-				text2,
-				text3,
-				text5,
-				flag
+				characterType,
+				weapon,
+				hat,
+				upper,
+				pants,
+				playerName,
+				needPassword
 			});
 		}
 	}
@@ -500,35 +486,35 @@ public partial class UIShop : MonoBehaviour
 		LevelInfo.Active.CreateMainActorByCharIndex((Global.CharIndex)characterType, this.m_selectCharacterStarPos);
 		// Relies on CreateMainActorByCharIndex appending the new actor at the end of
 		// m_currentCharObjects.
-		GameObject gameObject = LevelInfo.Active.m_currentCharObjects[LevelInfo.Active.m_currentCharObjects.Count - 1];
+		GameObject remotePlayer = LevelInfo.Active.m_currentCharObjects[LevelInfo.Active.m_currentCharObjects.Count - 1];
 		Vector3 position = this.m_selectCharacterStarPos;
-		this.m_networkPlayerTempObject = gameObject;
+		this.m_networkPlayerTempObject = remotePlayer;
 		// The remote player stands 1 left, 2 back and 0.3 lower than the local character's start
 		// position.
 		position.x -= 1f;
 		position.z += 2f;
 		position.y -= 0.3f;
-		gameObject.transform.position = position;
-		Actor component = gameObject.GetComponent<Actor>();
-		if (component)
+		remotePlayer.transform.position = position;
+		Actor actor = remotePlayer.GetComponent<Actor>();
+		if (actor)
 		{
-			component.LastPos = position;
+			actor.LastPos = position;
 		}
-		gameObject.transform.eulerAngles = new Vector3(0f, this.m_characterDefaultAngles, 0f);
-		BaseCharacterAi component2 = gameObject.GetComponent<BaseCharacterAi>();
-		component2.Start();
+		remotePlayer.transform.eulerAngles = new Vector3(0f, this.m_characterDefaultAngles, 0f);
+		BaseCharacterAi characterAi = remotePlayer.GetComponent<BaseCharacterAi>();
+		characterAi.Start();
 		EquipComponent equipComponent = null;
 		int myLevel = 0;
 		// equipComponent and myLevel are reused for each slot; each call overwrites them before
 		// the matching create event.
 		EquipComponent.GetMyComponentTypeAndLevel(weapon, Actor.EquipEnum.Weapon, ref equipComponent, ref myLevel);
-		component2.Event_CharacterCreateWeapon(weapon, equipComponent, myLevel);
+		characterAi.Event_CharacterCreateWeapon(weapon, equipComponent, myLevel);
 		EquipComponent.GetMyComponentTypeAndLevel(hat, Actor.EquipEnum.Hat, ref equipComponent, ref myLevel);
-		component2.Event_CharacterCreateHat(hat, equipComponent, myLevel);
+		characterAi.Event_CharacterCreateHat(hat, equipComponent, myLevel);
 		EquipComponent.GetMyComponentTypeAndLevel(upper, Actor.EquipEnum.Upper, ref equipComponent, ref myLevel);
-		component2.Event_CharacterCreateUpper(upper, equipComponent, myLevel);
+		characterAi.Event_CharacterCreateUpper(upper, equipComponent, myLevel);
 		EquipComponent.GetMyComponentTypeAndLevel(pants, Actor.EquipEnum.Pants, ref equipComponent, ref myLevel);
-		component2.Event_CharacterCreatePants(pants, equipComponent, myLevel);
+		characterAi.Event_CharacterCreatePants(pants, equipComponent, myLevel);
 		if (Network.isServer)
 		{
 			Global.NetworkPlay2Name = playerName;
@@ -610,12 +596,12 @@ public partial class UIShop : MonoBehaviour
 	{
 		if (this.m_IapConfirmSubMenu)
 		{
-			SpriteText component = this.m_IapConfirmSubMenu.transform.Find("BG/Text_Confirm").GetComponent<SpriteText>();
-			SpriteText component2 = this.m_IapConfirmSubMenu.transform.Find("BG/Text_Item").GetComponent<SpriteText>();
-			SpriteText component3 = this.m_IapConfirmSubMenu.transform.Find("BG/Text_Price").GetComponent<SpriteText>();
-			component2.Text = itemStr;
-			component3.Text = priceStr;
-			component.Text = sureStr;
+			SpriteText confirmText = this.m_IapConfirmSubMenu.transform.Find("BG/Text_Confirm").GetComponent<SpriteText>();
+			SpriteText itemText = this.m_IapConfirmSubMenu.transform.Find("BG/Text_Item").GetComponent<SpriteText>();
+			SpriteText priceText = this.m_IapConfirmSubMenu.transform.Find("BG/Text_Price").GetComponent<SpriteText>();
+			itemText.Text = itemStr;
+			priceText.Text = priceStr;
+			confirmText.Text = sureStr;
 			this.m_iapConfirmItemId = itemId;
 			this.m_iapConfirmItemStr = itemStr;
 			this.PlayShowSubMenuAnimation(this.m_IapConfirmSubMenu);
@@ -644,28 +630,28 @@ public partial class UIShop : MonoBehaviour
 	{
 		if (this.m_skillSlotUnlockSubMenu)
 		{
-			SpriteText component = this.m_skillSlotUnlockSubMenu.transform.Find("BG/Text_Confirm").GetComponent<SpriteText>();
-			SpriteText component2 = this.m_skillSlotUnlockSubMenu.transform.Find("BG/Text_Price").GetComponent<SpriteText>();
+			SpriteText confirmText = this.m_skillSlotUnlockSubMenu.transform.Find("BG/Text_Confirm").GetComponent<SpriteText>();
+			SpriteText priceText = this.m_skillSlotUnlockSubMenu.transform.Find("BG/Text_Price").GetComponent<SpriteText>();
 			// Prepending an empty string turns the price into text.
-			component2.Text = string.Empty + Global.UNLOCK_SKILL_SLOT_PRICE;
-			EZScreenPlacement component3 = this.m_skillSlotUnlockSubMenu.transform.Find("Yes").GetComponent<EZScreenPlacement>();
-			EZScreenPlacement component4 = this.m_skillSlotUnlockSubMenu.transform.Find("No").GetComponent<EZScreenPlacement>();
+			priceText.Text = string.Empty + Global.UNLOCK_SKILL_SLOT_PRICE;
+			EZScreenPlacement yesPlacement = this.m_skillSlotUnlockSubMenu.transform.Find("Yes").GetComponent<EZScreenPlacement>();
+			EZScreenPlacement noPlacement = this.m_skillSlotUnlockSubMenu.transform.Find("No").GetComponent<EZScreenPlacement>();
 			// With enough gems Yes and No sit at -130 and 130; otherwise Yes is hidden and No is
 			// centred at 0.
 			if (enough)
 			{
-				component2.Color = Color.white;
-				component.Text = DataTables.GetTextDataByID(379, TextDataEnum.INVALID);
-				component3.PositionOnScreen(-130, (int)component3.screenPos.y, (float)((int)component3.screenPos.z));
-				component4.PositionOnScreen(130, (int)component4.screenPos.y, (float)((int)component4.screenPos.z));
-				component3.gameObject.active = true;
+				priceText.Color = Color.white;
+				confirmText.Text = DataTables.GetTextDataByID(379, TextDataEnum.INVALID);
+				yesPlacement.PositionOnScreen(-130, (int)yesPlacement.screenPos.y, (float)((int)yesPlacement.screenPos.z));
+				noPlacement.PositionOnScreen(130, (int)noPlacement.screenPos.y, (float)((int)noPlacement.screenPos.z));
+				yesPlacement.gameObject.active = true;
 			}
 			else
 			{
-				component2.Color = Color.red;
-				component.Text = DataTables.GetTextDataByID(380, TextDataEnum.INVALID);
-				component4.PositionOnScreen(0, (int)component4.screenPos.y, (float)((int)component4.screenPos.z));
-				component3.gameObject.active = false;
+				priceText.Color = Color.red;
+				confirmText.Text = DataTables.GetTextDataByID(380, TextDataEnum.INVALID);
+				noPlacement.PositionOnScreen(0, (int)noPlacement.screenPos.y, (float)((int)noPlacement.screenPos.z));
+				yesPlacement.gameObject.active = false;
 			}
 			this.PlayShowSubMenuAnimation(this.m_skillSlotUnlockSubMenu);
 		}
@@ -739,8 +725,8 @@ public partial class UIShop : MonoBehaviour
 	public void ShowGoToMainMenuConfirm()
 	{
 		this.m_SM_GoToMainMenu.SetActive(true);
-		SpriteText component = this.m_SM_GoToMainMenu.transform.FindChild("BG/Text").GetComponent<SpriteText>();
-		component.Text = DataTables.GetTextDataByID(386, TextDataEnum.INVALID);
+		SpriteText messageText = this.m_SM_GoToMainMenu.transform.FindChild("BG/Text").GetComponent<SpriteText>();
+		messageText.Text = DataTables.GetTextDataByID(386, TextDataEnum.INVALID);
 		this.PlayShowSubMenuAnimation(this.m_SM_GoToMainMenu);
 	}
 
@@ -759,15 +745,12 @@ public partial class UIShop : MonoBehaviour
 		string key = string.Empty;
 		if (equipType == Actor.EquipEnum.Weapon)
 		{
-			string[] array = equipName.Split(new char[]
-			{
-				'_'
-			});
-			if (array.Length == 4)
+			string[] nameParts = equipName.Split('_');
+			if (nameParts.Length == 4)
 			{
 				// Weapon names with four underscore parts drop the third part for the description
 				// key: "a_b_c_d" looks up "a_b_d". Other weapon names map to an empty key.
-				key = array[0] + "_" + array[1] + "_" + array[3];
+				key = nameParts[0] + "_" + nameParts[1] + "_" + nameParts[3];
 			}
 		}
 		else
@@ -789,68 +772,66 @@ public partial class UIShop : MonoBehaviour
 	{
 		for (int i = 0; i < equipScroll.Count; i++)
 		{
-			GameObject gameObject = equipScroll.GetItem(i).gameObject;
-			for (int j = 0; j < gameObject.transform.GetChildCount(); j++)
+			GameObject page = equipScroll.GetItem(i).gameObject;
+			for (int j = 0; j < page.transform.GetChildCount(); j++)
 			{
-				GameObject gameObject2 = gameObject.transform.GetChild(j).gameObject;
-				string buttonStrParam = gameObject2.transform.FindChild("Button").GetComponent<UIButton>().ButtonStrParam;
-				UIButton component = gameObject2.transform.FindChild("Button").GetComponent<UIButton>();
-				GameObject gameObject3 = gameObject2.transform.FindChild("ButtonCoins").gameObject;
-				GameObject gameObject4 = gameObject2.transform.FindChild("ButtonRocks").gameObject;
-				SpriteText component2 = gameObject4.transform.FindChild("Text").GetComponent<SpriteText>();
-				SpriteText component3 = gameObject3.transform.FindChild("Text").GetComponent<SpriteText>();
-				SpriteText component4 = gameObject2.transform.FindChild("CountDown").GetComponent<SpriteText>();
-				SpriteText component5 = gameObject2.transform.FindChild("Text_Off").GetComponent<SpriteText>();
+				GameObject card = page.transform.GetChild(j).gameObject;
+				UIButton button = card.transform.FindChild("Button").GetComponent<UIButton>();
+				string buttonStrParam = button.ButtonStrParam;
+				GameObject coinsButton = card.transform.FindChild("ButtonCoins").gameObject;
+				GameObject rocksButton = card.transform.FindChild("ButtonRocks").gameObject;
+				SpriteText rocksPriceText = rocksButton.transform.FindChild("Text").GetComponent<SpriteText>();
+				SpriteText coinsPriceText = coinsButton.transform.FindChild("Text").GetComponent<SpriteText>();
+				SpriteText countDownText = card.transform.FindChild("CountDown").GetComponent<SpriteText>();
+				SpriteText offText = card.transform.FindChild("Text_Off").GetComponent<SpriteText>();
 				if (buttonStrParam != null)
 				{
-					Actor.EquipEnum equipTypeWithName = Global.GetEquipTypeWithName(buttonStrParam);
-					if (DataCache.CurrentPlayerInfo.IsInHalfPriceTime(UICharacterSelect.SelectCharacterType, equipTypeWithName, buttonStrParam))
+					Actor.EquipEnum equipType = Global.GetEquipTypeWithName(buttonStrParam);
+					if (DataCache.CurrentPlayerInfo.IsInHalfPriceTime(UICharacterSelect.SelectCharacterType, equipType, buttonStrParam))
 					{
 						// ButtonParam 1 marks a row whose shown prices are currently halved.
-						component.ButtonParam = 1;
-						float halfPriceLastTime = DataCache.CurrentPlayerInfo.GetHalfPriceLastTime(UICharacterSelect.SelectCharacterType, equipTypeWithName, buttonStrParam);
+						button.ButtonParam = 1;
+						float halfPriceLastTime = DataCache.CurrentPlayerInfo.GetHalfPriceLastTime(UICharacterSelect.SelectCharacterType, equipType, buttonStrParam);
 						if (halfPriceLastTime > 0f)
 						{
-							SpriteText component6 = gameObject2.transform.FindChild("CountDown").GetComponent<SpriteText>();
 							// Remaining seconds to h:mm:ss, for example 3725 gives 1:02:05; hours
 							// are not padded.
-							int num = (int)halfPriceLastTime / 3600;
-							int num2 = ((int)halfPriceLastTime - num * 3600) / 60;
-							int num3 = (int)halfPriceLastTime - num * 3600 - num2 * 60;
-							string text = num2.ToString();
-							string text2 = num3.ToString();
-							if (num2 < 10)
+							int hours = (int)halfPriceLastTime / 3600;
+							int minutes = ((int)halfPriceLastTime - hours * 3600) / 60;
+							int seconds = (int)halfPriceLastTime - hours * 3600 - minutes * 60;
+							string minutesText = minutes.ToString();
+							string secondsText = seconds.ToString();
+							if (minutes < 10)
 							{
-								text = "0" + text;
+								minutesText = "0" + minutesText;
 							}
-							if (num3 < 10)
+							if (seconds < 10)
 							{
-								text2 = "0" + text2;
+								secondsText = "0" + secondsText;
 							}
-							component6.Text = num.ToString() + ":" + text + ":" + text2;
-							component6.SetHideForScroll(false);
-							SpriteText component7 = gameObject2.transform.FindChild("Text_Off").GetComponent<SpriteText>();
-							component7.SetHideForScroll(false);
-							component7.Text = DataTables.GetTextDataByID(295, TextDataEnum.INVALID);
+							countDownText.Text = hours.ToString() + ":" + minutesText + ":" + secondsText;
+							countDownText.SetHideForScroll(false);
+							offText.SetHideForScroll(false);
+							offText.Text = DataTables.GetTextDataByID(295, TextDataEnum.INVALID);
 						}
 						else
 						{
 							// The half-price time has run out, so the shown prices are doubled
 							// back and ButtonParam is cleared.
-							component2.Text = string.Empty + int.Parse(component2.Text) * 2;
-							component3.Text = string.Empty + int.Parse(component3.Text) * 2;
-							component4.SetHideForScroll(true);
-							component5.SetHideForScroll(true);
-							component.ButtonParam = 0;
+							rocksPriceText.Text = string.Empty + int.Parse(rocksPriceText.Text) * 2;
+							coinsPriceText.Text = string.Empty + int.Parse(coinsPriceText.Text) * 2;
+							countDownText.SetHideForScroll(true);
+							offText.SetHideForScroll(true);
+							button.ButtonParam = 0;
 						}
 					}
-					else if (component.ButtonParam == 1)
+					else if (button.ButtonParam == 1)
 					{
-						component2.Text = string.Empty + int.Parse(component2.Text) * 2;
-						component3.Text = string.Empty + int.Parse(component3.Text) * 2;
-						component4.SetHideForScroll(true);
-						component5.SetHideForScroll(true);
-						component.ButtonParam = 0;
+						rocksPriceText.Text = string.Empty + int.Parse(rocksPriceText.Text) * 2;
+						coinsPriceText.Text = string.Empty + int.Parse(coinsPriceText.Text) * 2;
+						countDownText.SetHideForScroll(true);
+						offText.SetHideForScroll(true);
+						button.ButtonParam = 0;
 					}
 				}
 			}
