@@ -81,6 +81,7 @@ namespace Game.Tests
 			LevelInfo.Active = level;
 			LevelInfo.m_createDone = true;
 			level.ClearCombos();
+			LevelInfo.ClearMaxCombo();
 
 			// The HUD with the scene's combo counter; its other views are absent, so its Start stays off.
 			UIGameManager ui = new GameObject("UIGameManager").AddComponent<UIGameManager>();
