@@ -44,39 +44,39 @@ public partial class UIShop : MonoBehaviour
                         // The equipment id is split on '_'. Part 0 is matched against the
                         // character strings and part 2 against the armor categories, so the id
                         // needs at least three parts.
-                        string str = node["getEquipment"].ToString();
-                        string[] strArray = str.Split(new char[1]
+                        string equipmentId = node["getEquipment"].ToString();
+                        string[] idParts = equipmentId.Split(new char[1]
                         {
               '_'
                         });
                         // These defaults (Gunner, weapon icon) stay in effect when part 0 matches
                         // neither character string.
                         WarningDialog.IconType iconType = WarningDialog.IconType.GunnerWeapon;
-                        Global.CharIndex index = Global.CharIndex.Gunner;
-                        if (strArray[0].Equals(Global.CharString[1]))
+                        Global.CharIndex charIndex = Global.CharIndex.Gunner;
+                        if (idParts[0].Equals(Global.CharString[1]))
                         {
                             // Any of the first three armor categories counts as armor; every other
                             // category gets the weapon icon.
-                            if (strArray[2].Equals(Armor.categoryStr[0]) || strArray[2].Equals(Armor.categoryStr[1]) || strArray[2].Equals(Armor.categoryStr[2]))
+                            if (idParts[2].Equals(Armor.categoryStr[0]) || idParts[2].Equals(Armor.categoryStr[1]) || idParts[2].Equals(Armor.categoryStr[2]))
                                 iconType = WarningDialog.IconType.GunnerArmor;
                             else
                                 iconType = WarningDialog.IconType.GunnerWeapon;
-                            index = Global.CharIndex.Gunner;
+                            charIndex = Global.CharIndex.Gunner;
                         }
-                        else if (strArray[0].Equals(Global.CharString[3]))
+                        else if (idParts[0].Equals(Global.CharString[3]))
                         {
-                            if (strArray[2].Equals(Armor.categoryStr[0]) || strArray[2].Equals(Armor.categoryStr[1]) || strArray[2].Equals(Armor.categoryStr[2]))
+                            if (idParts[2].Equals(Armor.categoryStr[0]) || idParts[2].Equals(Armor.categoryStr[1]) || idParts[2].Equals(Armor.categoryStr[2]))
                                 iconType = WarningDialog.IconType.ExplodeArmor;
                             else
                                 iconType = WarningDialog.IconType.ExplodeWeapon;
-                            index = Global.CharIndex.Explode;
+                            charIndex = Global.CharIndex.Explode;
                         }
-                        UpgradableEquipmentData upgradableEquipmentData = Global.GetCurrentUpgradableEquipmentData(index, str);
+                        UpgradableEquipmentData upgradableEquipmentData = Global.GetCurrentUpgradableEquipmentData(charIndex, equipmentId);
                         // If no equipment data is found for the id, no dialog is shown at all.
                         if (upgradableEquipmentData != null)
                         {
                             string colorViaQuality = Global.GetColorViaQuality(upgradableEquipmentData.m_quality);
-                            WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), iconType, upgradableEquipmentData.m_icon, string.Empty, string.Empty, string.Format(DataTables.GetTextDataByID(1013), colorViaQuality + DataTables.GetTextDataByID(upgradableEquipmentData.m_name) + "[#d3d3d3](" + Global.GetCharName(index) + DataTables.GetTextDataByID(1024) + ")"), (MonoBehaviour)this, string.Empty, string.Empty, string.Empty);
+                            WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), iconType, upgradableEquipmentData.m_icon, string.Empty, string.Empty, string.Format(DataTables.GetTextDataByID(1013), colorViaQuality + DataTables.GetTextDataByID(upgradableEquipmentData.m_name) + "[#d3d3d3](" + Global.GetCharName(charIndex) + DataTables.GetTextDataByID(1024) + ")"), (MonoBehaviour)this, string.Empty, string.Empty, string.Empty);
                         }
                     }
                 }
@@ -105,12 +105,12 @@ public partial class UIShop : MonoBehaviour
 
         if (this.m_curTap == TapState.BANK && this.m_currentBankTabIndex == 0)
         {
-            for (int index1 = 0; index1 < this.m_bankScroll.Count; ++index1)
+            for (int page = 0; page < this.m_bankScroll.Count; ++page)
             {
-                GameObject gameObject = this.m_bankScroll.GetItem(index1).gameObject;
-                for (int index2 = 0; index2 < gameObject.transform.childCount; ++index2)
+                GameObject pageObject = this.m_bankScroll.GetItem(page).gameObject;
+                for (int child = 0; child < pageObject.transform.childCount; ++child)
                 {
-                    GameObject go = gameObject.transform.GetChild(index2).gameObject;
+                    GameObject go = pageObject.transform.GetChild(child).gameObject;
                     // The draw type is read back from ButtonStrParam, which RefreshGachaButton
                     // wrote when the item was created.
                     int type = int.Parse(go.transform.FindChild("Button").GetComponent<UIButton>().ButtonStrParam);
@@ -131,17 +131,17 @@ public partial class UIShop : MonoBehaviour
     /// </summary>
     private void RefreshGachaButton(GameObject go, int type, bool isCreate)
     {
-        UIButton component0 = go.transform.FindChild("Button").GetComponent<UIButton>();
+        UIButton cardButton = go.transform.FindChild("Button").GetComponent<UIButton>();
 
-        component0.ButtonStrParam = type.ToString();
+        cardButton.ButtonStrParam = type.ToString();
 
-        UIButton component1 = go.transform.FindChild("ButtonGacha").GetComponent<UIButton>();
+        UIButton gachaButton = go.transform.FindChild("ButtonGacha").GetComponent<UIButton>();
 
-        component1.scriptWithMethodToInvoke = this;
+        gachaButton.scriptWithMethodToInvoke = this;
 
-        component1.methodToInvoke = "Gacha";
+        gachaButton.methodToInvoke = "Gacha";
 
-        component1.strParam = type.ToString();
+        gachaButton.strParam = type.ToString();
 
         // Scaling and collider resizing run only on creation; running them on every refresh would
         // shrink the button again each time.
@@ -149,7 +149,7 @@ public partial class UIShop : MonoBehaviour
         {
             Global.ScaleAllLeavesToFitScreen(go.transform, 1.4f);
 
-            BoxCollider collider = component0.GetComponent<BoxCollider>();
+            BoxCollider collider = cardButton.GetComponent<BoxCollider>();
 
             if ((Object)collider != (Object)null)
             {
@@ -164,31 +164,31 @@ public partial class UIShop : MonoBehaviour
             }
         }
 
-        PackedSprite component2 = go.transform.FindChild("Icon").GetComponent<PackedSprite>();
+        PackedSprite icon = go.transform.FindChild("Icon").GetComponent<PackedSprite>();
 
-        PackedSprite component3 = this.m_bankIconCollect.transform.FindChild("Package_" + (type + 1)).GetComponent<PackedSprite>();
+        PackedSprite packageIcon = this.m_bankIconCollect.transform.FindChild("Package_" + (type + 1)).GetComponent<PackedSprite>();
 
-        component2.SetUVs(component3.GetUVs());
+        icon.SetUVs(packageIcon.GetUVs());
 
         go.transform.FindChild("Tip").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(1007 + type);
 
-        SpriteText obj1 = go.transform.FindChild("Reward").GetComponent<SpriteText>();
+        SpriteText rewardText = go.transform.FindChild("Reward").GetComponent<SpriteText>();
 
         // Once the total draw count reaches the rewarding threshold, the progress counter is
         // hidden instead of showing a value past the limit.
         if (type == 0 && Global.gacha1TotalCount >= Global.gachaCountForRewarding || type == 1 && Global.gacha2TotalCount >= Global.gachaCountForRewarding)
 
-            obj1.gameObject.SetActive(false);
+            rewardText.gameObject.SetActive(false);
 
         else
         {
-            obj1.gameObject.SetActive(true);
+            rewardText.gameObject.SetActive(true);
 
-            obj1.Text = string.Format(DataTables.GetTextDataByID(1009 + type), (object)Global.gachaCountForRewarding, (object)(type == 0 ? Global.gacha1TotalCount : Global.gacha2TotalCount));
+            rewardText.Text = string.Format(DataTables.GetTextDataByID(1009 + type), (object)Global.gachaCountForRewarding, (object)(type == 0 ? Global.gacha1TotalCount : Global.gacha2TotalCount));
 
         }
 
-        SpriteText component4 = go.transform.FindChild("FreeTime").GetComponent<SpriteText>();
+        SpriteText freeTimeText = go.transform.FindChild("FreeTime").GetComponent<SpriteText>();
 
         if (type == 0)
         {
@@ -197,89 +197,89 @@ public partial class UIShop : MonoBehaviour
             if (Global.GetServerTime() - Global.gacha1FreeTime >= Global.gacha1FreeInteval)
             {
                 if (!Global.IsToday(Global.gacha1FreeTime))
-                    component4.Text = DataTables.GetTextDataByID(1011) + ": " + (object)Global.gacha1FreeDailyCount + "/" + (object)Global.gacha1FreeDailyCount;
+                    freeTimeText.Text = DataTables.GetTextDataByID(1011) + ": " + (object)Global.gacha1FreeDailyCount + "/" + (object)Global.gacha1FreeDailyCount;
 
                 else if (Global.gacha1FreeCount >= Global.gacha1FreeDailyCount)
-                    component4.Text = string.Empty;
+                    freeTimeText.Text = string.Empty;
                 else
-                    component4.Text = DataTables.GetTextDataByID(1011) + ": " + (object)(Global.gacha1FreeDailyCount - Global.gacha1FreeCount) + "/" + (object)Global.gacha1FreeDailyCount;
+                    freeTimeText.Text = DataTables.GetTextDataByID(1011) + ": " + (object)(Global.gacha1FreeDailyCount - Global.gacha1FreeCount) + "/" + (object)Global.gacha1FreeDailyCount;
 
             }
 
             else if (Global.gacha1FreeCount >= Global.gacha1FreeDailyCount)
-                component4.Text = string.Empty;
+                freeTimeText.Text = string.Empty;
             else
             {
                 // Seconds left until the next free draw. For example, 3725 is shown as 01:02:05.
-                int num1 = Global.gacha1FreeInteval - (Global.GetServerTime() - Global.gacha1FreeTime);
+                int secondsLeft = Global.gacha1FreeInteval - (Global.GetServerTime() - Global.gacha1FreeTime);
 
-                component4.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", (object)(num1 / 3600), (object)(num1 % 3600 / 60), (object)(num1 % 3600 % 60)));
+                freeTimeText.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", (object)(secondsLeft / 3600), (object)(secondsLeft % 3600 / 60), (object)(secondsLeft % 3600 % 60)));
             }
         }
         else if (Global.GetServerTime() - Global.gacha2FreeTime >= Global.gacha2FreeInteval)
 
-            component4.Text = string.Empty;
+            freeTimeText.Text = string.Empty;
         else
         {
-            int num = Global.gacha2FreeInteval - (Global.GetServerTime() - Global.gacha2FreeTime);
+            int secondsLeft = Global.gacha2FreeInteval - (Global.GetServerTime() - Global.gacha2FreeTime);
 
-            component4.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", (object)(num / 3600), (object)(num % 3600 / 60), (object)(num % 3600 % 60)));
+            freeTimeText.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", (object)(secondsLeft / 3600), (object)(secondsLeft % 3600 / 60), (object)(secondsLeft % 3600 % 60)));
         }
 
-        // flag marks a free draw as available now, which swaps the price and gem icon for the
+        // isFreeNow marks a free draw as available now, which swaps the price and gem icon for the
         // "free" label.
-        bool flag = false;
+        bool isFreeNow = false;
 
         if (type == 0)
         {
-            int num = 0;
+            int freeDraws = 0;
 
             // Draw 0 is free if the interval has passed and daily uses remain, or if the last free
             // draw was on an earlier day. Draw 1 depends only on its interval.
             if (Global.IsToday(Global.gacha1FreeTime))
             {
                 if (Global.GetServerTime() - Global.gacha1FreeTime >= Global.gacha1FreeInteval)
-                    num = Global.gacha1FreeDailyCount - Global.gacha1FreeCount;
+                    freeDraws = Global.gacha1FreeDailyCount - Global.gacha1FreeCount;
 
             }
             else
 
-                num = Global.gacha1FreeDailyCount;
+                freeDraws = Global.gacha1FreeDailyCount;
 
-            if (num > 0)
-                flag = true;
+            if (freeDraws > 0)
+                isFreeNow = true;
         }
         else if (type == 1 && Global.GetServerTime() - Global.gacha2FreeTime >= Global.gacha2FreeInteval)
 
-            flag = true;
+            isFreeNow = true;
 
-        SpriteText component5 = go.transform.FindChild("Free").GetComponent<SpriteText>();
+        SpriteText freeText = go.transform.FindChild("Free").GetComponent<SpriteText>();
 
-        SpriteText component6 = go.transform.FindChild("Cost").GetComponent<SpriteText>();
+        SpriteText costText = go.transform.FindChild("Cost").GetComponent<SpriteText>();
 
-        PackedSprite component7 = go.transform.FindChild("GemIcon").GetComponent<PackedSprite>();
+        PackedSprite gemIcon = go.transform.FindChild("GemIcon").GetComponent<PackedSprite>();
 
-        if (flag)
+        if (isFreeNow)
         {
-            component7.gameObject.SetActive(false);
+            gemIcon.gameObject.SetActive(false);
 
-            component6.gameObject.SetActive(false);
+            costText.gameObject.SetActive(false);
 
-            component5.gameObject.SetActive(true);
+            freeText.gameObject.SetActive(true);
 
-            component5.Text = DataTables.GetTextDataByID(12);
+            freeText.Text = DataTables.GetTextDataByID(12);
 
         }
         else
         {
-            component7.gameObject.SetActive(true);
+            gemIcon.gameObject.SetActive(true);
 
-            component6.gameObject.SetActive(true);
+            costText.gameObject.SetActive(true);
 
-            component5.gameObject.SetActive(false);
+            freeText.gameObject.SetActive(false);
 
-            if (type == 0) component6.Text = Global.gacha1Price.ToString();
-            else if (type == 1) component6.Text = Global.gacha2Price.ToString();
+            if (type == 0) costText.Text = Global.gacha1Price.ToString();
+            else if (type == 1) costText.Text = Global.gacha2Price.ToString();
         }
     }
 
@@ -294,13 +294,13 @@ public partial class UIShop : MonoBehaviour
         this.m_currentBankTabIndex = index;
 
         // Exactly three tab icons are assumed; only the selected one shows its frame.
-        for (int index1 = 0; index1 < 3; ++index1)
+        for (int tab = 0; tab < 3; ++tab)
         {
-            GameObject frame = this.m_bankPanel.transform.FindChild("Icon" + (object)index1 + "/Frame").gameObject;
+            GameObject frame = this.m_bankPanel.transform.FindChild("Icon" + (object)tab + "/Frame").gameObject;
 
-            bool flag = index1 == index;
+            bool isSelected = tab == index;
 
-            frame.SetActive(flag);
+            frame.SetActive(isSelected);
         }
 
         this.m_bankIconCollect = Object.Instantiate(Resources.Load("UI/SHOP/Icon_Bank") as GameObject) as GameObject;
@@ -331,22 +331,22 @@ public partial class UIShop : MonoBehaviour
             maxContainItemNum = this.CountEquipmentMaxContainItemNum();
 
         // Pages are the item count rounded up. For example, 7 items at 3 per page give 3 pages.
-        int num = count / maxContainItemNum;
+        int pageCount = count / maxContainItemNum;
         if (count % maxContainItemNum != 0)
-            ++num;
+            ++pageCount;
         int serialNumber = 0;
-        for (int index1 = 0; index1 < num; ++index1)
+        for (int page = 0; page < pageCount; ++page)
         {
             this.CreateItemObject(ref go, ref objList, template, ref count, maxContainItemNum, index == 0);
-            for (int index2 = 0; index2 < objList.Count; ++index2)
+            for (int slot = 0; slot < objList.Count; ++slot)
             {
-                for (int index3 = serialNumber; index3 < bankItemList.Count; ++index3)
+                for (int skip = serialNumber; skip < bankItemList.Count; ++skip)
                 {
-                    if (bankItemList[index3].m_type == BankButtonType.NONE)
+                    if (bankItemList[skip].m_type == BankButtonType.NONE)
                         ++serialNumber;
                 }
 
-                bankItemList[serialNumber].m_bankButton = objList[index2];
+                bankItemList[serialNumber].m_bankButton = objList[slot];
                 // Types 2 and 3 are the two draws. They map to draw types 0 and 1 and skip the
                 // price setup below.
                 if ((int)bankItemList[serialNumber].m_type >= 2 && (int)bankItemList[serialNumber].m_type <= 3)
@@ -358,86 +358,86 @@ public partial class UIShop : MonoBehaviour
                     continue;
                 }
 
-                UIButton component1 = bankItemList[serialNumber].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>();
+                UIButton buyButton = bankItemList[serialNumber].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>();
 
-                PackedSprite component2 = bankItemList[serialNumber].m_bankButton.transform.FindChild("Icon").GetComponent<PackedSprite>();
+                PackedSprite icon = bankItemList[serialNumber].m_bankButton.transform.FindChild("Icon").GetComponent<PackedSprite>();
 
-                SpriteText component3 = bankItemList[serialNumber].m_bankButton.transform.FindChild("Button/ButtonText").GetComponent<SpriteText>();
+                SpriteText priceText = bankItemList[serialNumber].m_bankButton.transform.FindChild("Button/ButtonText").GetComponent<SpriteText>();
 
-                SpriteText component4 = bankItemList[serialNumber].m_bankButton.transform.FindChild("NumText").GetComponent<SpriteText>();
+                SpriteText amountText = bankItemList[serialNumber].m_bankButton.transform.FindChild("NumText").GetComponent<SpriteText>();
 
-                SpriteText component5 = bankItemList[serialNumber].m_bankButton.transform.FindChild("Text_Hot").GetComponent<SpriteText>();
+                SpriteText hotText = bankItemList[serialNumber].m_bankButton.transform.FindChild("Text_Hot").GetComponent<SpriteText>();
 
-                PackedSprite component6 = bankItemList[serialNumber].m_bankButton.transform.FindChild("Button/HardMoneyIcon").GetComponent<PackedSprite>();
+                PackedSprite gemIcon = bankItemList[serialNumber].m_bankButton.transform.FindChild("Button/HardMoneyIcon").GetComponent<PackedSprite>();
 
-                PackedSprite component7 = this.m_bankIconCollect.transform.FindChild(bankItemList[serialNumber].m_iconName).GetComponent<PackedSprite>();
+                PackedSprite atlasIcon = this.m_bankIconCollect.transform.FindChild(bankItemList[serialNumber].m_iconName).GetComponent<PackedSprite>();
 
-                component2.SetUVs(component7.GetUVs());
+                icon.SetUVs(atlasIcon.GetUVs());
 
-                component1.ButtonParam = (int)bankItemList[serialNumber].m_type;
+                buyButton.ButtonParam = (int)bankItemList[serialNumber].m_type;
 
                 // The hot label is kept hidden while the list scrolls.
-                component5.SetHideForScroll(true);
+                hotText.SetHideForScroll(true);
 
                 // The gem icon starts hidden; only the energy exchange item shows it again.
-                component6.Hide(true);
+                gemIcon.Hide(true);
 
-                BoxCollider component8 = component1.GetComponent<BoxCollider>();
+                BoxCollider buttonCollider = buyButton.GetComponent<BoxCollider>();
 
-                if ((Object)component8 != (Object)null)
+                if ((Object)buttonCollider != (Object)null)
                 {
                     if (Screen.height <= 800)
 
-                        component8.size = new Vector3(component8.size.x * 640f / (float)Screen.height, component8.size.y * 640f / (float)Screen.height, component8.size.z);
+                        buttonCollider.size = new Vector3(buttonCollider.size.x * 640f / (float)Screen.height, buttonCollider.size.y * 640f / (float)Screen.height, buttonCollider.size.z);
                     else
 
-                        component8.size = new Vector3(component8.size.x * 800f / (float)Screen.height, component8.size.y * 800f / (float)Screen.height, component8.size.z);
+                        buttonCollider.size = new Vector3(buttonCollider.size.x * 800f / (float)Screen.height, buttonCollider.size.y * 800f / (float)Screen.height, buttonCollider.size.z);
                 }
                 if (bankItemList[serialNumber].m_type == BankButtonType.EXCHANGE || bankItemList[serialNumber].m_type == BankButtonType.EXCHANGE_ANTI)
                 {
-                    component3.Text = DataTables.GetTextDataByID(9);
+                    priceText.Text = DataTables.GetTextDataByID(9);
 
-                    component4.Text = string.Empty;
+                    amountText.Text = string.Empty;
                 }
                 else if (bankItemList[serialNumber].m_type == BankButtonType.EXCHANGE_ENERGY)
                 {
-                    component6.Hide(false);
+                    gemIcon.Hide(false);
 
-                    component3.Text = string.Empty + Global.energyHardPrice;
+                    priceText.Text = string.Empty + Global.energyHardPrice;
 
-                    component4.Text = string.Empty + Global.energyHardNumber;
+                    amountText.Text = string.Empty + Global.energyHardNumber;
                 }
                 else if (bankItemList[serialNumber].m_type == BankButtonType.FREE)
                 {
-                    component3.Text = DataTables.GetTextDataByID(10);
+                    priceText.Text = DataTables.GetTextDataByID(10);
 
-                    component4.Text = DataTables.GetTextDataByID(12);
+                    amountText.Text = DataTables.GetTextDataByID(12);
                 }
                 else
                 {
                     // The hide rules below must match those in UpdateNewPrice, which re-applies
                     // them when prices refresh.
-                    component3.Text = this.GetBankItemPriceString(bankItemList[serialNumber]);
+                    priceText.Text = this.GetBankItemPriceString(bankItemList[serialNumber]);
 
                     if (bankItemList[serialNumber].m_type == BankButtonType.SOFT_1 && DataCache.CurrentPlayerInfo.m_hasBoughtSoft1)
 
-                        component1.Hide(true);
+                        buyButton.Hide(true);
 
                     if (bankItemList[serialNumber].m_type == BankButtonType.ENERGY_1 && !DataCache.CurrentPlayerInfo.IsShowEnergyPackage())
 
-                        component1.Hide(true);
+                        buyButton.Hide(true);
 
                     if ((int)bankItemList[serialNumber].m_type >= 0 && (int)bankItemList[serialNumber].m_type <= 1 && !DataCache.CurrentPlayerInfo.IsShowBankPackage(bankItemList[serialNumber].m_type))
 
-                        component1.Hide(true);
+                        buyButton.Hide(true);
 
-                    component4.Text = bankItemList[serialNumber].m_num.ToString();
+                    amountText.Text = bankItemList[serialNumber].m_num.ToString();
 
                     // For types 0 and 1, the store title of the package product replaces the plain
                     // amount.
                     if ((int)bankItemList[serialNumber].m_type >= 0 && (int)bankItemList[serialNumber].m_type <= 1)
 
-                        component4.Text = PurchaseManager.GetTitleByProductId(PurchaseManager.GetPackageProductId((int)bankItemList[serialNumber].m_type));
+                        amountText.Text = PurchaseManager.GetTitleByProductId(PurchaseManager.GetPackageProductId((int)bankItemList[serialNumber].m_type));
 
                 }
 
@@ -485,39 +485,39 @@ public partial class UIShop : MonoBehaviour
 
         List<BankStruct> bankItemList = this.GetBankItemList(this.m_currentBankTabIndex);
 
-        for (int index1 = 0; index1 < bankItemList.Count; ++index1)
+        for (int i = 0; i < bankItemList.Count; ++i)
         {
-            if (bankItemList[index1] != null && bankItemList[index1].m_type != BankButtonType.EXCHANGE && (bankItemList[index1].m_type != BankButtonType.EXCHANGE_ANTI && bankItemList[index1].m_type != BankButtonType.FREE) && (bankItemList[index1].m_type != BankButtonType.EXCHANGE_ENERGY && (bool)((Object)bankItemList[index1].m_bankButton)))
+            if (bankItemList[i] != null && bankItemList[i].m_type != BankButtonType.EXCHANGE && (bankItemList[i].m_type != BankButtonType.EXCHANGE_ANTI && bankItemList[i].m_type != BankButtonType.FREE) && (bankItemList[i].m_type != BankButtonType.EXCHANGE_ENERGY && (bool)((Object)bankItemList[i].m_bankButton)))
             {
-                Transform transform = bankItemList[index1].m_bankButton.transform.FindChild("Button/ButtonText");
+                Transform priceTransform = bankItemList[i].m_bankButton.transform.FindChild("Button/ButtonText");
 
-                if ((bool)((Object)transform))
+                if ((bool)((Object)priceTransform))
                 {
-                    SpriteText component = transform.GetComponent<SpriteText>();
+                    SpriteText priceText = priceTransform.GetComponent<SpriteText>();
 
-                    if ((Object)component != (Object)null)
+                    if ((Object)priceText != (Object)null)
                     {
-                        string text = component.Text;
+                        string shownPrice = priceText.Text;
 
-                        string bankItemPriceString = this.GetBankItemPriceString(bankItemList[index1]);
+                        string bankItemPriceString = this.GetBankItemPriceString(bankItemList[i]);
 
                         // A label is overwritten only with a non-empty value that differs, so a
                         // pending lookup never blanks a price already shown.
-                        if (!(text == bankItemPriceString) && bankItemPriceString != null && !string.IsNullOrEmpty(bankItemPriceString))
+                        if (!(shownPrice == bankItemPriceString) && bankItemPriceString != null && !string.IsNullOrEmpty(bankItemPriceString))
 
-                            component.Text = bankItemPriceString;
+                            priceText.Text = bankItemPriceString;
 
-                        if (bankItemList[index1].m_type == BankButtonType.SOFT_1 && DataCache.CurrentPlayerInfo.m_hasBoughtSoft1)
+                        if (bankItemList[i].m_type == BankButtonType.SOFT_1 && DataCache.CurrentPlayerInfo.m_hasBoughtSoft1)
 
-                            bankItemList[index1].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
+                            bankItemList[i].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
 
-                        if (bankItemList[index1].m_type == BankButtonType.ENERGY_1 && !DataCache.CurrentPlayerInfo.IsShowEnergyPackage())
+                        if (bankItemList[i].m_type == BankButtonType.ENERGY_1 && !DataCache.CurrentPlayerInfo.IsShowEnergyPackage())
 
-                            bankItemList[index1].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
+                            bankItemList[i].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
 
-                        if ((int)bankItemList[index1].m_type >= 0 && (int)bankItemList[index1].m_type <= 1 && !DataCache.CurrentPlayerInfo.IsShowBankPackage(bankItemList[index1].m_type))
+                        if ((int)bankItemList[i].m_type >= 0 && (int)bankItemList[i].m_type <= 1 && !DataCache.CurrentPlayerInfo.IsShowBankPackage(bankItemList[i].m_type))
 
-                            bankItemList[index1].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
+                            bankItemList[i].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
                     }
                 }
             }
@@ -574,28 +574,28 @@ public partial class UIShop : MonoBehaviour
     /// </summary>
     private void InitCharacterSwitch()
     {
-        GameObject gameObject1 = this.m_CharacterSwitch.transform.FindChild("IconExploder").gameObject;
+        GameObject exploderIcon = this.m_CharacterSwitch.transform.FindChild("IconExploder").gameObject;
 
-        GameObject gameObject2 = this.m_CharacterSwitch.transform.FindChild("IconGunner").gameObject;
+        GameObject gunnerIcon = this.m_CharacterSwitch.transform.FindChild("IconGunner").gameObject;
 
-        SpriteText component = this.m_CharacterSwitch.transform.FindChild("LevelText").GetComponent<SpriteText>();
+        SpriteText levelText = this.m_CharacterSwitch.transform.FindChild("LevelText").GetComponent<SpriteText>();
 
-        int num;
+        int otherLevel;
 
         if (UIShop.SelectCharacterType == Global.CharIndex.Gunner)
         {
-            gameObject2.SetActive(false);
+            gunnerIcon.SetActive(false);
 
-            num = DataCache.CurrentPlayerInfo.GetCharacterLevel(3);
+            otherLevel = DataCache.CurrentPlayerInfo.GetCharacterLevel(3);
 
         }
         else
         {
-            gameObject1.SetActive(false);
+            exploderIcon.SetActive(false);
 
-            num = DataCache.CurrentPlayerInfo.GetCharacterLevel(1);
+            otherLevel = DataCache.CurrentPlayerInfo.GetCharacterLevel(1);
         }
-        component.Text = DataTables.GetTextDataByID(46) + (object)num;
+        levelText.Text = DataTables.GetTextDataByID(46) + (object)otherLevel;
     }
 
 
@@ -715,13 +715,13 @@ public partial class UIShop : MonoBehaviour
 
         this.m_buttonListPanel = this.m_buttonListGameObjct.GetComponent<UIPanel>();
 
-        UIButton bg = this.m_SkillButton.transform.FindChild("BG").GetComponent<UIButton>();
+        UIButton skillButtonBg = this.m_SkillButton.transform.FindChild("BG").GetComponent<UIButton>();
 
-        UIScrollList component1 = this.m_buttonListGameObjct.transform.FindChild("ScrollList").GetComponent<UIScrollList>();
+        UIScrollList buttonScroll = this.m_buttonListGameObjct.transform.FindChild("ScrollList").GetComponent<UIScrollList>();
 
-        EZScreenPlacement component2 = this.m_buttonListGameObjct.transform.FindChild("ScrollList").GetComponent<EZScreenPlacement>();
+        EZScreenPlacement scrollPlacement = this.m_buttonListGameObjct.transform.FindChild("ScrollList").GetComponent<EZScreenPlacement>();
 
-        EZScreenPlacement component3 = this.m_buttonListGameObjct.transform.FindChild("CornerBelow").GetComponent<EZScreenPlacement>();
+        EZScreenPlacement cornerBelowPlacement = this.m_buttonListGameObjct.transform.FindChild("CornerBelow").GetComponent<EZScreenPlacement>();
 
         UIPanel component4 = this.m_buttonListGameObjct.GetComponent<UIPanel>();
 
@@ -730,48 +730,48 @@ public partial class UIShop : MonoBehaviour
         const int topOffset = 60;
         const int bottomOffset = 60;
 
-        float y = (float)bg.ImageSize.y;
+        float rowHeight = (float)skillButtonBg.ImageSize.y;
 
-        float num1 = (float)component1.extraEndSpacing;
+        float endSpacing = (float)buttonScroll.extraEndSpacing;
 
         // The list height needed for five rows plus 60 and both end spacings. For example, with
         // rows of 100 and spacing 10 this is 580.
-        float num2 = (float)((double)y * 5.0 + 60.0 + (double)num1 * 2.0);
+        float neededHeight = (float)((double)rowHeight * 5.0 + 60.0 + (double)endSpacing * 2.0);
 
         // The space available below the top offset. With a screen height of 640 this is 640 - 110
         // - 60 = 470, so the list is clamped to 470 and must scroll.
-        float num3 = (float)((double)Screen.height - 110.0 - (double)topOffset);
+        float availableHeight = (float)((double)Screen.height - 110.0 - (double)topOffset);
 
-        float num4 = Mathf.Min(num2, num3);
+        float listHeight = Mathf.Min(neededHeight, availableHeight);
 
-        component3.PositionOnScreen(new Vector3(component3.screenPos.x, (float)-(Screen.height - bottomOffset), component3.screenPos.z));
+        cornerBelowPlacement.PositionOnScreen(new Vector3(cornerBelowPlacement.screenPos.x, (float)-(Screen.height - bottomOffset), cornerBelowPlacement.screenPos.z));
 
         // Touch scrolling is turned on only when the list was clamped to the screen.
-        if ((double)num4 == (double)num2)
+        if ((double)listHeight == (double)neededHeight)
 
-            component1.touchScroll = false;
+            buttonScroll.touchScroll = false;
 
         else
 
-            component1.touchScroll = true;
+            buttonScroll.touchScroll = true;
 
         // The list is centred at the top offset plus half its height. In the example above that is
         // 60 + 235 = 295 px from the top.
-        float num5 = topOffset + num4 / 2f;
+        float listCentreY = topOffset + listHeight / 2f;
 
-        component2.PositionOnScreen(new Vector3(component2.screenPos.x, -num5, component2.screenPos.z));
-        component1.SetViewableAreaPixelDimensions(component1.renderCamera, (int)component1.viewableArea.x, (int)num4);
-        component1.AddItem(this.m_BankButton);
-        component1.AddItem(this.m_WeaponButton);
+        scrollPlacement.PositionOnScreen(new Vector3(scrollPlacement.screenPos.x, -listCentreY, scrollPlacement.screenPos.z));
+        buttonScroll.SetViewableAreaPixelDimensions(buttonScroll.renderCamera, (int)buttonScroll.viewableArea.x, (int)listHeight);
+        buttonScroll.AddItem(this.m_BankButton);
+        buttonScroll.AddItem(this.m_WeaponButton);
 
         // The weapon button is moved to z = -1 after it is added to the list.
         this.m_WeaponButton.transform.localPosition = this.Vector3SetZ(this.m_WeaponButton.transform.localPosition, -1f);
 
-        component1.AddItem(this.m_SkillButton);
+        buttonScroll.AddItem(this.m_SkillButton);
 
-        component1.AddItem(this.m_TurretButton);
+        buttonScroll.AddItem(this.m_TurretButton);
 
-        component1.ScrollToItem(0, 0.0f);
+        buttonScroll.ScrollToItem(0, 0.0f);
 
         this.UpgradeButtonListBadge();
     }
