@@ -10,16 +10,16 @@ public partial class UIShop : MonoBehaviour
     private void UpdateEquipmentButton(GameObject go, string name, bool isCreate)
     {
         go.transform.FindChild("LevelUpText").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(801);
-        UIButton button = go.transform.FindChild("ButtonLevelUp").GetComponent<UIButton>();
-        button.scriptWithMethodToInvoke = this;
-        button.methodToInvoke = "ShowEquipmentLevelUp";
-        button.strParam = name;
+        UIButton levelUpButton = go.transform.FindChild("ButtonLevelUp").GetComponent<UIButton>();
+        levelUpButton.scriptWithMethodToInvoke = this;
+        levelUpButton.methodToInvoke = "ShowEquipmentLevelUp";
+        levelUpButton.strParam = name;
 
         go.transform.FindChild("EquipText").GetComponent<SpriteText>().Text = DataTables.GetTextDataByID(612);
-        UIButton button2 = go.transform.FindChild("ButtonEquip").GetComponent<UIButton>();
-        button2.scriptWithMethodToInvoke = this;
-        button2.methodToInvoke = "ShowEquipmentReplace";
-        button2.strParam = name;
+        UIButton equipButton = go.transform.FindChild("ButtonEquip").GetComponent<UIButton>();
+        equipButton.scriptWithMethodToInvoke = this;
+        equipButton.methodToInvoke = "ShowEquipmentReplace";
+        equipButton.strParam = name;
 
         // Scaling and resizing the collider change the card itself, so they run only when the card
         // is first created. A card that is refreshed again would otherwise be scaled twice.

@@ -557,7 +557,7 @@ public partial class UIShop : MonoBehaviour
                     if (Global.HasFreeGacha() && Global.m_showPromote)
                     {
                         Global.m_showPromote = false;
-                        List<int> index = Global.GetFreeGacha();
+                        List<int> freeGachaTypes = Global.GetFreeGacha();
 
                         List<WarningDialog.IconType> iconTypes = new List<WarningDialog.IconType>();
                         List<string> names = new List<string>();
@@ -565,18 +565,18 @@ public partial class UIShop : MonoBehaviour
                         // The caption uses the text entry for the highest package index. For
                         // packages 0 and 3, for example, this picks entry 1007 + 3 = 1010. If the
                         // list is empty it stays at 1007.
-                        int tempIndex = 1007;
-                        for (int i = 0; i < index.Count; ++i)
+                        int captionTextId = 1007;
+                        for (int i = 0; i < freeGachaTypes.Count; ++i)
                         {
                             iconTypes.Add(WarningDialog.IconType.Currency);
                             // Package icons are numbered from 1, so index 0 maps to "Package_1".
-                            names.Add("Package_" + (index[i] + 1));
+                            names.Add("Package_" + (freeGachaTypes[i] + 1));
                             quantity.Add(string.Empty);
-                            if (tempIndex < index[i] + 1007)
-                                tempIndex = index[i] + 1007;
+                            if (captionTextId < freeGachaTypes[i] + 1007)
+                                captionTextId = freeGachaTypes[i] + 1007;
                         }
                         WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1037), iconTypes, names, quantity, string.Empty,
-                            DataTables.GetTextDataByID(1038) + " " + DataTables.GetTextDataByID(tempIndex), this, "HideWarningAndTapBank", "0", string.Empty);
+                            DataTables.GetTextDataByID(1038) + " " + DataTables.GetTextDataByID(captionTextId), this, "HideWarningAndTapBank", "0", string.Empty);
                     }
                     else if (!DataCache.CurrentPlayerInfo.m_hasBoughtSoft1 && Global.m_showPromote)
                     {
@@ -783,20 +783,20 @@ public partial class UIShop : MonoBehaviour
         // saved right away, then unlocked and currently unlocked facilities on later runs.
         if (DataCache.CurrentPlayerInfo.m_hasAutoAddFacilityOnce)
         {
-            for (int num = 0; num < DataTables.m_facilitiesPool.Count; num++)
+            for (int facilityIndex = 0; facilityIndex < DataTables.m_facilitiesPool.Count; facilityIndex++)
             {
-                if (DataCache.CurrentPlayerInfo.IsFacilityUnlocked(num) && DataCache.CurrentPlayerInfo.IsFacilityCurrentlyUnlocked(num))
+                if (DataCache.CurrentPlayerInfo.IsFacilityUnlocked(facilityIndex) && DataCache.CurrentPlayerInfo.IsFacilityCurrentlyUnlocked(facilityIndex))
                 {
-                    DataCache.CurrentPlayerInfo.AddFacilityEachRun(num);
+                    DataCache.CurrentPlayerInfo.AddFacilityEachRun(facilityIndex);
                 }
             }
             return;
         }
-        for (int num2 = 0; num2 < DataCache.CurrentPlayerInfo.m_playerFacilities.Length; num2++)
+        for (int i = 0; i < DataCache.CurrentPlayerInfo.m_playerFacilities.Length; i++)
         {
-            if (DataCache.CurrentPlayerInfo.m_playerFacilities[num2].useCountdown > 0)
+            if (DataCache.CurrentPlayerInfo.m_playerFacilities[i].useCountdown > 0)
             {
-                DataCache.CurrentPlayerInfo.AddFacilityEachRun(DataCache.CurrentPlayerInfo.m_playerFacilities[num2].index);
+                DataCache.CurrentPlayerInfo.AddFacilityEachRun(DataCache.CurrentPlayerInfo.m_playerFacilities[i].index);
             }
         }
         DataCache.CurrentPlayerInfo.m_hasAutoAddFacilityOnce = true;
