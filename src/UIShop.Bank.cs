@@ -37,7 +37,7 @@ public partial class UIShop : MonoBehaviour
                     // the equipment one.
                     if (node.Keys.Contains("getGold"))
                     {
-                        WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), WarningDialog.IconType.Currency, "Soft_6", node["getGold"].ToString(), string.Empty, string.Format(DataTables.GetTextDataByID(1013), node["getGold"].ToString() + DataTables.GetTextDataByID(59)), (MonoBehaviour)this, string.Empty, string.Empty, string.Empty);
+                        WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), WarningDialog.IconType.Currency, "Soft_6", node["getGold"].ToString(), string.Empty, string.Format(DataTables.GetTextDataByID(1013), node["getGold"].ToString() + DataTables.GetTextDataByID(59)), this, string.Empty, string.Empty, string.Empty);
                     }
                     else
                     {
@@ -45,10 +45,7 @@ public partial class UIShop : MonoBehaviour
                         // character strings and part 2 against the armor categories, so the id
                         // needs at least three parts.
                         string equipmentId = node["getEquipment"].ToString();
-                        string[] idParts = equipmentId.Split(new char[1]
-                        {
-              '_'
-                        });
+                        string[] idParts = equipmentId.Split('_');
                         // These defaults (Gunner, weapon icon) stay in effect when part 0 matches
                         // neither character string.
                         WarningDialog.IconType iconType = WarningDialog.IconType.GunnerWeapon;
@@ -76,7 +73,7 @@ public partial class UIShop : MonoBehaviour
                         if (upgradableEquipmentData != null)
                         {
                             string colorViaQuality = Global.GetColorViaQuality(upgradableEquipmentData.m_quality);
-                            WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), iconType, upgradableEquipmentData.m_icon, string.Empty, string.Empty, string.Format(DataTables.GetTextDataByID(1013), colorViaQuality + DataTables.GetTextDataByID(upgradableEquipmentData.m_name) + "[#d3d3d3](" + Global.GetCharName(charIndex) + DataTables.GetTextDataByID(1024) + ")"), (MonoBehaviour)this, string.Empty, string.Empty, string.Empty);
+                            WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), iconType, upgradableEquipmentData.m_icon, string.Empty, string.Empty, string.Format(DataTables.GetTextDataByID(1013), colorViaQuality + DataTables.GetTextDataByID(upgradableEquipmentData.m_name) + "[#d3d3d3](" + Global.GetCharName(charIndex) + DataTables.GetTextDataByID(1024) + ")"), this, string.Empty, string.Empty, string.Empty);
                         }
                     }
                 }
@@ -86,7 +83,7 @@ public partial class UIShop : MonoBehaviour
                     int typeid = int.Parse(node["getMaterialId"].ToString());
                     UpgradeMaterialData materialData = DataTables.GetUpgradableMaterialData(typeid);
                     if (materialData != null)
-                        WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), WarningDialog.IconType.Material, DataTables.GetUpgradableMaterialIcon(materialData.m_id), node["getMaterialCount"].ToString(), string.Empty, string.Format(DataTables.GetTextDataByID(1013), (object)("\"" + DataTables.GetTextDataByID(materialData.m_name) + "\"")), (MonoBehaviour)this, string.Empty, string.Empty, string.Empty);
+                        WarningDialog.Active.ShowWarningDialogType2(DataTables.GetTextDataByID(1014), WarningDialog.IconType.Material, DataTables.GetUpgradableMaterialIcon(materialData.m_id), node["getMaterialCount"].ToString(), string.Empty, string.Format(DataTables.GetTextDataByID(1013), "\"" + DataTables.GetTextDataByID(materialData.m_name) + "\""), this, string.Empty, string.Empty, string.Empty);
                 }
             }
 
@@ -151,7 +148,7 @@ public partial class UIShop : MonoBehaviour
 
             BoxCollider collider = cardButton.GetComponent<BoxCollider>();
 
-            if ((Object)collider != (Object)null)
+            if (collider != null)
             {
                 // Collider sizes are scaled against a reference height. At 720 px the factor is
                 // 640/720, about 0.89. At 1080 px it is 800/1080, about 0.74.
@@ -184,7 +181,7 @@ public partial class UIShop : MonoBehaviour
         {
             rewardText.gameObject.SetActive(true);
 
-            rewardText.Text = string.Format(DataTables.GetTextDataByID(1009 + type), (object)Global.gachaCountForRewarding, (object)(type == 0 ? Global.gacha1TotalCount : Global.gacha2TotalCount));
+            rewardText.Text = string.Format(DataTables.GetTextDataByID(1009 + type), Global.gachaCountForRewarding, type == 0 ? Global.gacha1TotalCount : Global.gacha2TotalCount);
 
         }
 
@@ -197,12 +194,12 @@ public partial class UIShop : MonoBehaviour
             if (Global.GetServerTime() - Global.gacha1FreeTime >= Global.gacha1FreeInteval)
             {
                 if (!Global.IsToday(Global.gacha1FreeTime))
-                    freeTimeText.Text = DataTables.GetTextDataByID(1011) + ": " + (object)Global.gacha1FreeDailyCount + "/" + (object)Global.gacha1FreeDailyCount;
+                    freeTimeText.Text = DataTables.GetTextDataByID(1011) + ": " + Global.gacha1FreeDailyCount + "/" + Global.gacha1FreeDailyCount;
 
                 else if (Global.gacha1FreeCount >= Global.gacha1FreeDailyCount)
                     freeTimeText.Text = string.Empty;
                 else
-                    freeTimeText.Text = DataTables.GetTextDataByID(1011) + ": " + (object)(Global.gacha1FreeDailyCount - Global.gacha1FreeCount) + "/" + (object)Global.gacha1FreeDailyCount;
+                    freeTimeText.Text = DataTables.GetTextDataByID(1011) + ": " + (Global.gacha1FreeDailyCount - Global.gacha1FreeCount) + "/" + Global.gacha1FreeDailyCount;
 
             }
 
@@ -213,7 +210,7 @@ public partial class UIShop : MonoBehaviour
                 // Seconds left until the next free draw. For example, 3725 is shown as 01:02:05.
                 int secondsLeft = Global.gacha1FreeInteval - (Global.GetServerTime() - Global.gacha1FreeTime);
 
-                freeTimeText.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", (object)(secondsLeft / 3600), (object)(secondsLeft % 3600 / 60), (object)(secondsLeft % 3600 % 60)));
+                freeTimeText.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", secondsLeft / 3600, secondsLeft % 3600 / 60, secondsLeft % 3600 % 60));
             }
         }
         else if (Global.GetServerTime() - Global.gacha2FreeTime >= Global.gacha2FreeInteval)
@@ -223,7 +220,7 @@ public partial class UIShop : MonoBehaviour
         {
             int secondsLeft = Global.gacha2FreeInteval - (Global.GetServerTime() - Global.gacha2FreeTime);
 
-            freeTimeText.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", (object)(secondsLeft / 3600), (object)(secondsLeft % 3600 / 60), (object)(secondsLeft % 3600 % 60)));
+            freeTimeText.Text = string.Format(DataTables.GetTextDataByID(1012), string.Format("{0:D2}:{1:D2}:{2:D2}", secondsLeft / 3600, secondsLeft % 3600 / 60, secondsLeft % 3600 % 60));
         }
 
         // isFreeNow marks a free draw as available now, which swaps the price and gem icon for the
@@ -296,14 +293,14 @@ public partial class UIShop : MonoBehaviour
         // Exactly three tab icons are assumed; only the selected one shows its frame.
         for (int tab = 0; tab < 3; ++tab)
         {
-            GameObject frame = this.m_bankPanel.transform.FindChild("Icon" + (object)tab + "/Frame").gameObject;
+            GameObject frame = this.m_bankPanel.transform.FindChild("Icon" + tab + "/Frame").gameObject;
 
             bool isSelected = tab == index;
 
             frame.SetActive(isSelected);
         }
 
-        this.m_bankIconCollect = Object.Instantiate(Resources.Load("UI/SHOP/Icon_Bank") as GameObject) as GameObject;
+        this.m_bankIconCollect = Object.Instantiate(Resources.Load("UI/SHOP/Icon_Bank")) as GameObject;
 
         this.m_bankIconCollect.SetActive(false);
 
@@ -321,7 +318,7 @@ public partial class UIShop : MonoBehaviour
 
         int count = bankItemList.Count;
 
-        GameObject go = (GameObject)null;
+        GameObject go = null;
 
         List<GameObject> objList = null;
 
@@ -384,7 +381,7 @@ public partial class UIShop : MonoBehaviour
 
                 BoxCollider buttonCollider = buyButton.GetComponent<BoxCollider>();
 
-                if ((Object)buttonCollider != (Object)null)
+                if (buttonCollider != null)
                 {
                     if (Screen.height <= 800)
 
@@ -464,9 +461,9 @@ public partial class UIShop : MonoBehaviour
     /// </summary>
     private void DelBank()
     {
-        Object.Destroy((Object)this.m_bankIconCollect);
+        Object.Destroy(this.m_bankIconCollect);
 
-        if (!(bool)((Object)this.m_bankScroll))
+        if (!this.m_bankScroll)
             return;
 
         this.m_bankScroll.ClearList(true);
@@ -487,15 +484,15 @@ public partial class UIShop : MonoBehaviour
 
         for (int i = 0; i < bankItemList.Count; ++i)
         {
-            if (bankItemList[i] != null && bankItemList[i].m_type != BankButtonType.EXCHANGE && (bankItemList[i].m_type != BankButtonType.EXCHANGE_ANTI && bankItemList[i].m_type != BankButtonType.FREE) && (bankItemList[i].m_type != BankButtonType.EXCHANGE_ENERGY && (bool)((Object)bankItemList[i].m_bankButton)))
+            if (bankItemList[i] != null && bankItemList[i].m_type != BankButtonType.EXCHANGE && (bankItemList[i].m_type != BankButtonType.EXCHANGE_ANTI && bankItemList[i].m_type != BankButtonType.FREE) && (bankItemList[i].m_type != BankButtonType.EXCHANGE_ENERGY && bankItemList[i].m_bankButton != null))
             {
                 Transform priceTransform = bankItemList[i].m_bankButton.transform.FindChild("Button/ButtonText");
 
-                if ((bool)((Object)priceTransform))
+                if (priceTransform != null)
                 {
                     SpriteText priceText = priceTransform.GetComponent<SpriteText>();
 
-                    if ((Object)priceText != (Object)null)
+                    if (priceText != null)
                     {
                         string shownPrice = priceText.Text;
 
@@ -545,7 +542,7 @@ public partial class UIShop : MonoBehaviour
 
         if (info.m_type == BankButtonType.ENERGY_1)
 
-            str = !DataCache.CurrentPlayerInfo.IsShowEnergyPackage() ? DataTables.GetTextDataByID(943) : str + "(" + string.Format(DataTables.GetTextDataByID(952), (object)1) + ")";
+            str = !DataCache.CurrentPlayerInfo.IsShowEnergyPackage() ? DataTables.GetTextDataByID(943) : str + "(" + string.Format(DataTables.GetTextDataByID(952), 1) + ")";
 
         if ((int)info.m_type >= 0 && (int)info.m_type <= 1)
 
@@ -595,7 +592,7 @@ public partial class UIShop : MonoBehaviour
 
             otherLevel = DataCache.CurrentPlayerInfo.GetCharacterLevel(1);
         }
-        levelText.Text = DataTables.GetTextDataByID(46) + (object)otherLevel;
+        levelText.Text = DataTables.GetTextDataByID(46) + otherLevel;
     }
 
 
@@ -730,9 +727,9 @@ public partial class UIShop : MonoBehaviour
         const int topOffset = 60;
         const int bottomOffset = 60;
 
-        float rowHeight = (float)skillButtonBg.ImageSize.y;
+        float rowHeight = skillButtonBg.ImageSize.y;
 
-        float endSpacing = (float)buttonScroll.extraEndSpacing;
+        float endSpacing = buttonScroll.extraEndSpacing;
 
         // The list height needed for five rows plus 60 and both end spacings. For example, with
         // rows of 100 and spacing 10 this is 580.

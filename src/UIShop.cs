@@ -406,9 +406,9 @@ public partial class UIShop : MonoBehaviour
         Init();
         PurchaseManager.LoadStore();
 
-        if ((bool)m_hkAdBg)
+        if (m_hkAdBg)
             m_hkAdBg.SetActive(false);
-        if ((bool)m_globalFreeAdBg)
+        if (m_globalFreeAdBg)
             m_globalFreeAdBg.transform.FindChild("Pro_Icon").gameObject.SetActive(false);
 
         // The guide object is created only once, even if this method is ever reached again.
