@@ -720,9 +720,7 @@ public partial class UIShop : MonoBehaviour
 
         EZScreenPlacement cornerBelowPlacement = this.m_buttonListGameObjct.transform.FindChild("CornerBelow").GetComponent<EZScreenPlacement>();
 
-        UIPanel component4 = this.m_buttonListGameObjct.GetComponent<UIPanel>();
-
-        component4.StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
+        this.m_buttonListPanel.StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
 
         const int topOffset = 60;
         const int bottomOffset = 60;
