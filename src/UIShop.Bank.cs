@@ -50,7 +50,7 @@ public partial class UIShop : MonoBehaviour
                         // neither character string.
                         WarningDialog.IconType iconType = WarningDialog.IconType.GunnerWeapon;
                         Global.CharIndex charIndex = Global.CharIndex.Gunner;
-                        if (idParts[0].Equals(Global.CharString[1]))
+                        if (idParts[0].Equals(Global.CharString[(int)Global.CharIndex.Gunner]))
                         {
                             // Any of the first three armor categories counts as armor; every other
                             // category gets the weapon icon.
@@ -60,7 +60,7 @@ public partial class UIShop : MonoBehaviour
                                 iconType = WarningDialog.IconType.GunnerWeapon;
                             charIndex = Global.CharIndex.Gunner;
                         }
-                        else if (idParts[0].Equals(Global.CharString[3]))
+                        else if (idParts[0].Equals(Global.CharString[(int)Global.CharIndex.Explode]))
                         {
                             if (idParts[2].Equals(Armor.categoryStr[0]) || idParts[2].Equals(Armor.categoryStr[1]) || idParts[2].Equals(Armor.categoryStr[2]))
                                 iconType = WarningDialog.IconType.ExplodeArmor;
@@ -344,11 +344,11 @@ public partial class UIShop : MonoBehaviour
                 }
 
                 bankItemList[serialNumber].m_bankButton = objList[slot];
-                // Types 2 and 3 are the two draws. They map to draw types 0 and 1 and skip the
-                // price setup below.
-                if ((int)bankItemList[serialNumber].m_type >= 2 && (int)bankItemList[serialNumber].m_type <= 3)
+                // GACHA_1 and GACHA_2 are the two draws. They map to draw types 0 and 1 and skip
+                // the price setup below.
+                if ((int)bankItemList[serialNumber].m_type >= (int)BankButtonType.GACHA_1 && (int)bankItemList[serialNumber].m_type <= (int)BankButtonType.GACHA_2)
                 {
-                    int type = (int)bankItemList[serialNumber].m_type - 2;
+                    int type = (int)bankItemList[serialNumber].m_type - (int)BankButtonType.GACHA_1;
 
                     this.RefreshGachaButton(bankItemList[serialNumber].m_bankButton, type, true);
                     ++serialNumber;
@@ -424,15 +424,15 @@ public partial class UIShop : MonoBehaviour
 
                         buyButton.Hide(true);
 
-                    if ((int)bankItemList[serialNumber].m_type >= 0 && (int)bankItemList[serialNumber].m_type <= 1 && !DataCache.CurrentPlayerInfo.IsShowBankPackage(bankItemList[serialNumber].m_type))
+                    if ((int)bankItemList[serialNumber].m_type >= (int)BankButtonType.PACKAGE_1 && (int)bankItemList[serialNumber].m_type <= (int)BankButtonType.PACKAGE_2 && !DataCache.CurrentPlayerInfo.IsShowBankPackage(bankItemList[serialNumber].m_type))
 
                         buyButton.Hide(true);
 
                     amountText.Text = bankItemList[serialNumber].m_num.ToString();
 
-                    // For types 0 and 1, the store title of the package product replaces the plain
-                    // amount.
-                    if ((int)bankItemList[serialNumber].m_type >= 0 && (int)bankItemList[serialNumber].m_type <= 1)
+                    // For PACKAGE_1 and PACKAGE_2, the store title of the package product replaces
+                    // the plain amount.
+                    if ((int)bankItemList[serialNumber].m_type >= (int)BankButtonType.PACKAGE_1 && (int)bankItemList[serialNumber].m_type <= (int)BankButtonType.PACKAGE_2)
 
                         amountText.Text = PurchaseManager.GetTitleByProductId(PurchaseManager.GetPackageProductId((int)bankItemList[serialNumber].m_type));
 
@@ -512,7 +512,7 @@ public partial class UIShop : MonoBehaviour
 
                             bankItemList[i].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
 
-                        if ((int)bankItemList[i].m_type >= 0 && (int)bankItemList[i].m_type <= 1 && !DataCache.CurrentPlayerInfo.IsShowBankPackage(bankItemList[i].m_type))
+                        if ((int)bankItemList[i].m_type >= (int)BankButtonType.PACKAGE_1 && (int)bankItemList[i].m_type <= (int)BankButtonType.PACKAGE_2 && !DataCache.CurrentPlayerInfo.IsShowBankPackage(bankItemList[i].m_type))
 
                             bankItemList[i].m_bankButton.transform.FindChild("Button/Button").GetComponent<UIButton>().Hide(true);
                     }
@@ -544,7 +544,7 @@ public partial class UIShop : MonoBehaviour
 
             str = !DataCache.CurrentPlayerInfo.IsShowEnergyPackage() ? DataTables.GetTextDataByID(943) : str + "(" + string.Format(DataTables.GetTextDataByID(952), 1) + ")";
 
-        if ((int)info.m_type >= 0 && (int)info.m_type <= 1)
+        if ((int)info.m_type >= (int)BankButtonType.PACKAGE_1 && (int)info.m_type <= (int)BankButtonType.PACKAGE_2)
 
             str = !DataCache.CurrentPlayerInfo.IsShowBankPackage(info.m_type) ? DataTables.GetTextDataByID(943) : str + "(" + DataTables.GetTextDataByID(942) + ")";
 
@@ -567,7 +567,8 @@ public partial class UIShop : MonoBehaviour
 
     /// <summary>
     /// The icon of the selected character is hidden, so the switch shows the other character. The
-    /// level shown is also the other character's: 3 when Gunner is selected, otherwise 1.
+    /// level shown is also the other character's: Explode's when Gunner is selected, otherwise
+    /// Gunner's.
     /// </summary>
     private void InitCharacterSwitch()
     {
@@ -583,14 +584,14 @@ public partial class UIShop : MonoBehaviour
         {
             gunnerIcon.SetActive(false);
 
-            otherLevel = DataCache.CurrentPlayerInfo.GetCharacterLevel(3);
+            otherLevel = DataCache.CurrentPlayerInfo.GetCharacterLevel((int)Global.CharIndex.Explode);
 
         }
         else
         {
             exploderIcon.SetActive(false);
 
-            otherLevel = DataCache.CurrentPlayerInfo.GetCharacterLevel(1);
+            otherLevel = DataCache.CurrentPlayerInfo.GetCharacterLevel((int)Global.CharIndex.Gunner);
         }
         levelText.Text = DataTables.GetTextDataByID(46) + otherLevel;
     }
