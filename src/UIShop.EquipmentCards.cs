@@ -726,16 +726,16 @@ public partial class UIShop : MonoBehaviour
         //Coin Price
         for (int i = 0; i < m_bankList.Length; ++i)
         {
-            // Only slot 6 gets a coin price, from CoinPrice[0]. Slots 13 to 20 take GemPrice[0] to
-            // GemPrice[7], each with text 371 put in front.
-            if (i >= 6 && i <= 6)
+            // Only slot SOFT_1 gets a coin price, from CoinPrice[0]. Slots HARD_1 to HARD_8 take
+            // GemPrice[0] to GemPrice[7], each with text 371 put in front.
+            if (i >= (int)BankButtonType.SOFT_1 && i <= (int)BankButtonType.SOFT_1)
             {
-                m_bankList[i].m_price = DataTables.GetTextDataByID(371) + PurchaseManager.CoinPrice[i - 6];
+                m_bankList[i].m_price = DataTables.GetTextDataByID(371) + PurchaseManager.CoinPrice[i - (int)BankButtonType.SOFT_1];
             }
 
-            if (i >= 13 && i <= 20)
+            if (i >= (int)BankButtonType.HARD_1 && i <= (int)BankButtonType.HARD_8)
             {
-                m_bankList[i].m_price = DataTables.GetTextDataByID(371) + PurchaseManager.GemPrice[i - 13];
+                m_bankList[i].m_price = DataTables.GetTextDataByID(371) + PurchaseManager.GemPrice[i - (int)BankButtonType.HARD_1];
             }
 
             // The array index is compared with the enum values, so the order of BankButtonType has
@@ -769,51 +769,51 @@ public partial class UIShop : MonoBehaviour
                 case (int)BankButtonType.HARD_1:
                     m_bankList[i].m_type = BankButtonType.HARD_1;
                     m_bankList[i].m_iconName = "Hard_1";
-                    // The gem counts use the same i - 13 offset as the gem prices, so HARD_1 to
-                    // HARD_8 need to stay at indexes 13 to 20.
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    // The gem counts use the same i - HARD_1 offset as the gem prices, so HARD_1 to
+                    // HARD_8 need to stay contiguous.
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.HARD_2:
                     m_bankList[i].m_type = BankButtonType.HARD_2;
                     m_bankList[i].m_iconName = "Hard_2";
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.HARD_3:
                     m_bankList[i].m_type = BankButtonType.HARD_3;
                     m_bankList[i].m_iconName = "Hard_3";
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.HARD_4:
                     m_bankList[i].m_type = BankButtonType.HARD_4;
                     m_bankList[i].m_iconName = "Hard_4";
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.HARD_5:
                     m_bankList[i].m_type = BankButtonType.HARD_5;
                     m_bankList[i].m_iconName = "Hard_5";
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.HARD_6:
                     m_bankList[i].m_type = BankButtonType.HARD_6;
                     m_bankList[i].m_iconName = "Hard_6";
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.HARD_7:
                     m_bankList[i].m_type = BankButtonType.HARD_7;
                     m_bankList[i].m_iconName = "Hard_6";
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.HARD_8:
                     m_bankList[i].m_type = BankButtonType.HARD_8;
                     m_bankList[i].m_iconName = "Hard_6";
-                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - 13];
+                    m_bankList[i].m_num = PurchaseManager.GemNumber[i - (int)BankButtonType.HARD_1];
                     break;
                 case (int)BankButtonType.ENERGY_1:
                     m_bankList[i].m_type = BankButtonType.ENERGY_1;
                     m_bankList[i].m_iconName = "Energy";
-                    // Energy reads EnergyNumber[i - 5], and coins read CoinNumber[i - 6]. Both
-                    // offsets depend on the enum values of ENERGY_1 and SOFT_1.
-                    m_bankList[i].m_num = PurchaseManager.EnergyNumber[i - 5];
+                    // Energy reads EnergyNumber[i - ENERGY_1], and coins read CoinNumber[i - SOFT_1],
+                    // so both start at their first entry.
+                    m_bankList[i].m_num = PurchaseManager.EnergyNumber[i - (int)BankButtonType.ENERGY_1];
                     break;
                 case (int)BankButtonType.PACKAGE_1:
                     m_bankList[i].m_type = BankButtonType.PACKAGE_1;
@@ -828,7 +828,7 @@ public partial class UIShop : MonoBehaviour
                 case (int)BankButtonType.SOFT_1:
                     m_bankList[i].m_type = BankButtonType.SOFT_1;
                     m_bankList[i].m_iconName = "Soft_1";
-                    m_bankList[i].m_num = PurchaseManager.CoinNumber[i - 6];
+                    m_bankList[i].m_num = PurchaseManager.CoinNumber[i - (int)BankButtonType.SOFT_1];
                     break;
             }
         }

@@ -369,7 +369,7 @@ public partial class UIShop : MonoBehaviour
     public static int SingleDiffLeve = 0;
     public static int MultiDiffLeve = 0;
 
-    public static BankStruct[] m_bankList = new BankStruct[23];
+    public static BankStruct[] m_bankList = new BankStruct[(int)BankButtonType.MAX_NUM];
     public static bool m_hasInitBankList = false;
     public static float m_accumDeltaTime = 0f;
 
