@@ -166,6 +166,19 @@ public partial class UIShop : MonoBehaviour {
             // SubEnergy returning false stops the local clear with no message and no reward.
             if (DataCache.CurrentPlayerInfo.SubEnergy(Global.GetWaveWipeOutEnergy(waveId)))
             {
+                // A free clear is counted as used today; with none left, the clear takes the price
+                // that WipeOut asked.
+                int freeCount = DataCache.CurrentPlayerInfo.GetWipeOutCount();
+                if (freeCount > 0)
+                {
+                    DataCache.CurrentPlayerInfo.SetWipeOutCount(Global.dailyWipeOutCount - freeCount + 1);
+                    DataCache.CurrentPlayerInfo.SetWipeOutTime(Global.GetServerTime());
+                    DataCache.CurrentPlayerInfo.SaveWipeOutCount();
+                }
+                else
+                {
+                    DataCache.CurrentPlayerInfo.SubSilicon(Global.wipeOutPrice);
+                }
                 WaveData waveData = DataTables.GetWaveData(waveId);
                 if (waveData != null)
                 {

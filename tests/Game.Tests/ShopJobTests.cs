@@ -386,6 +386,14 @@ namespace Game.Tests
 			Assert.Equal("Wave 9 swept.", Text(dialog, "Type2/Text_Description"));
 			Click(dialog, "ReturnButton");
 
+			// The sweep used one of the day's free sweeps; with none left, one is paid in gems once confirmed.
+			Assert.Equal(Global.dailyWipeOutCount - 1, player.GetWipeOutCount());
+			player.SetWipeOutCount(Global.dailyWipeOutCount);
+			Click(map, "Waves/InfoBg/WipeOut/ButtonWipeOut");
+			Click(dialog, "Button");
+			Assert.Equal(100 - Global.wipeOutPrice, player.GetRealSilicon());
+			Click(dialog, "ReturnButton");
+
 			// Short of energy, a tap on the selected wave asks to go to the shop instead of starting it.
 			player.SetEnergy(4);
 			Click(map, "Waves/Waves/ButtonWave09/NotPerfect");
