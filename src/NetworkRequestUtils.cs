@@ -795,12 +795,14 @@ public class NetworkRequestUtils : MonoBehaviour
         CurrentHttpRequestDisposed = false;
         
         yield return CurrentHttpRequest;
+        // A request that the time-out disposed has had its spinner popped and its fail dialog shown there.
+        bool timedOut = CurrentHttpRequestDisposed;
         
         if(url.Equals(Url_BattleEnd) && UIShop.Active)
         {
             UIShop.Active.BattleStartIgnore = false;
         }
-        if(url.Equals(Url_Tutorial) == false)
+        if(url.Equals(Url_Tutorial) == false && timedOut == false)
         {
             PopNetworkProcessingSpinner();
         }
@@ -862,7 +864,7 @@ public class NetworkRequestUtils : MonoBehaviour
             fail = true;
         }
 
-        if(fail && url.Equals(Url_Tutorial) == false)
+        if(fail && url.Equals(Url_Tutorial) == false && timedOut == false)
         {
             FailDialog(url);
         }

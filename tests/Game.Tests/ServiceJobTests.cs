@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
@@ -131,7 +132,8 @@ namespace Game.Tests
 		{
 			// The stand-in never sends these two replies: a reply source of the test's own, in the game's wire format.
 			List<Dictionary<string, string>> received = new List<Dictionary<string, string>>();
-			Queue<string> replies = new Queue<string>(new[] { "{\"versionError\":\"9.9\"}", "{\"url\":\"http://update.test/\"}", "{\"needLogin\":true}" });
+			// null: no reply at all.
+			Queue<string> replies = new Queue<string>(new[] { "{\"versionError\":\"9.9\"}", "{\"url\":\"http://update.test/\"}", null, "{\"needLogin\":true}" });
 			HttpListener listener = new HttpListener();
 			string address = "127.0.0.1:" + Program.FreePort();
 			listener.Prefixes.Add("http://" + address + "/");
@@ -148,7 +150,9 @@ namespace Game.Tests
 						fields[Des.DecryptDES(WebUtility.UrlDecode(kv[0]), "DES_KEY0")] = Des.DecryptDES(WebUtility.UrlDecode(kv[1]), "DES_KEY0");
 					}
 					lock (received) received.Add(fields);
-					byte[] reply = Encoding.UTF8.GetBytes(Des.EncryptDES(replies.Dequeue(), "DES_KEY0"));
+					string next = replies.Dequeue();
+					if (next == null) continue;
+					byte[] reply = Encoding.UTF8.GetBytes(Des.EncryptDES(next, "DES_KEY0"));
 					context.Response.OutputStream.Write(reply, 0, reply.Length);
 					context.Response.Close();
 				}
@@ -189,10 +193,16 @@ namespace Game.Tests
 				Assert.Equal("/game/GetUpdateUrl.php", received[1]["path"]);
 				Assert.False(answered);
 
-				// needLogin: the dialog says so; its button logs out, back to the start scene.
-				net.Request(NetworkRequestUtils.Url_RequestPlayerInfo, (done, text2, parameters) => answered = true, "uuid-1");
-				Assert.True(EngineHost.RunUntil(() => dialog.IsShowing, 300));
-				Assert.Equal(DataTables.GetTextDataByID(838, TextDataEnum.INVALID), text.Text);
+				// No reply within the time-out: the request is dropped once, with its retry dialog, and nothing stays pending.
+				typeof(NetworkRequestUtils).GetField("TimeOutDuration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(net, 1f);
+				net.Request(NetworkRequestUtils.Url_RequestPlayerInfo, (done, text2, parameters) => answered = done, "uuid-1");
+				Assert.True(EngineHost.RunUntil(() => text.Text == DataTables.GetTextDataByID(922), 300));
+				EngineHost.Step(5);
+				Assert.Equal(0, net.GetCurrentRequestNumber());
+
+				// Retried, it is answered needLogin: the dialog says so; its button logs out, back to the start scene.
+				button.Click();
+				Assert.True(EngineHost.RunUntil(() => text.Text == DataTables.GetTextDataByID(838, TextDataEnum.INVALID), 300));
 				button.Click();
 				Assert.True(EngineHost.RunUntil(() => m_loaded != null, 60));
 				Assert.Equal("StartScene", m_loaded);
