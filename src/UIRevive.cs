@@ -205,9 +205,9 @@ public class UIRevive : MonoBehaviour
         {
             if (NetworkRequestUtils.UsingNetworkData)
             {
-                // Online, the gem balance is checked against GetGemNum rather than currencyNum,
-                // and the server applies the charge.
-                if ((currencyType == Global.CurrencyType.Walnutrium && DataCache.CurrentPlayerInfo.GetRealSilicon() >= GetGemNum())
+                // Online, the balance is checked against the price the dialog showed, and the server
+                // applies the charge.
+                if ((currencyType == Global.CurrencyType.Walnutrium && DataCache.CurrentPlayerInfo.GetRealSilicon() >= currencyNum)
                     || (currencyType == Global.CurrencyType.Coin && DataCache.CurrentPlayerInfo.GetRealGold() >= currencyNum))
                 {
                     NetworkRequestUtils.Active.Request(NetworkRequestUtils.Url_Revive,

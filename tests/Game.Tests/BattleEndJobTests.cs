@@ -242,6 +242,18 @@ namespace Game.Tests
 					// The server counts this battle's revives (its first here) and takes the price: the client keeps both.
 					Assert.Equal(1, Global.reviveCount);
 					Assert.Equal(60, DataCache.CurrentPlayerInfo.GetRealSilicon());
+
+					// An endless run asks its own 20 gems, below the rising price: its OK asks the server too.
+					new GameObject("EndlessLevel").AddComponent<EndlessLevel>();
+					Global.reviveCount = 5;
+					DataCache.CurrentPlayerInfo.SetSilicon(20);
+					EngineHost.Step(70);
+					hero.OnApplyDamage(1000);
+					Assert.True(EngineHost.RunUntil(() => !level.m_currentCharObjects.Contains(hero.gameObject), 5));
+					EngineHost.Step();
+					Assert.True(Tap(Live("ReviveMenu"), "Button_OK"));
+					Assert.True(EngineHost.RunUntil(() => level.m_currentCharObjects.Contains(hero.gameObject), 3000), "no endless revive reply");
+					Assert.Equal(2, Global.reviveCount);
 					NoScriptFailed();
 				}
 				finally
