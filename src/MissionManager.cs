@@ -287,11 +287,9 @@ public class MissionManager : MonoBehaviour
             {
                 WaveData cur = DataTables.GetWaveData(curWave);
                 WaveData pre = DataTables.GetWaveData(curWave - Global.MAX_LEVEL);
-                // Integer division applies left to right, so the multiplier is cur.m_coin /
-                // pre.m_coin, truncated, then halved and truncated again. With coins 300 and 100
-                // the factor is 3 / 2 = 1; with 150 and 100 it is 1 / 2 = 0, so the reported gold
-                // becomes zero.
-                bySelfCoin *= cur.m_coin / pre.m_coin / 2;
+                // Scaled by half the coin ratio to the base wave, multiplied first so that integer
+                // division truncates only the result: with coins 150 and 100, 40 gold becomes 30.
+                bySelfCoin = bySelfCoin * cur.m_coin / pre.m_coin / 2;
             }
 
             float waitTime = Time.time - UICharacterSelect.LastPlayTime;

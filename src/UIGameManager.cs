@@ -4000,12 +4000,11 @@ public class UIGameManager : MonoBehaviour
 								awardGold = 0;
 						}
 			
-						// Waves past MAX_LEVEL scale collected gold by coin(this) / coin(base) / 2
-						// in integer division. For example, 300 / 100 / 2 gives 1, and a ratio
-						// under 2 gives 0.
+						// Waves past MAX_LEVEL scale collected gold by coin(this) / coin(base) / 2,
+						// multiplied first so that integer division truncates only the result.
 						if (waveIndex > Global.MAX_LEVEL) {
 							WaveData baseWaveData = DataTables.GetWaveData( waveIndex - Global.MAX_LEVEL );
-							restGold *= waveData.m_coin / baseWaveData.m_coin / 2;
+							restGold = restGold * waveData.m_coin / baseWaveData.m_coin / 2;
 						}
 				}		
 			
