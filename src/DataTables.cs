@@ -891,8 +891,7 @@ public class DataTables : MonoBehaviour
 				}
 				
 				// Same '\r'-only fallback as the other newer tables, but without
-				// RemoveEmptyEntries. A trailing empty line is kept as a row and will fail to
-				// parse.
+				// RemoveEmptyEntries: an empty line, such as a trailing one, is skipped below.
 				if (itemtxt.Length == 1)
 				{
 					itemtxt = FileTxt.text.Split('\r');
@@ -904,6 +903,10 @@ public class DataTables : MonoBehaviour
 				{
 					itemtxt[i + IndexOffSetNew] = itemtxt[i + IndexOffSetNew].Replace("\r", string.Empty);
 					
+					if (string.IsNullOrEmpty(itemtxt[i + IndexOffSetNew]))
+					{
+						continue;
+					}
 					SkillInfoTable[i] = new SkillInfoData();
 					string[] data = itemtxt[i + IndexOffSetNew].Split('\t');
 					SkillInfoTable[i].m_id = int.Parse(data[0]);
@@ -917,8 +920,9 @@ public class DataTables : MonoBehaviour
 				}
 			}
 		}
-		catch
+		catch (System.Exception ex)
 		{
+			Debug.LogError(ex);
 		}
 	}
 	
