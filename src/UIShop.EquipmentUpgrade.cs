@@ -429,8 +429,7 @@ public partial class UIShop : MonoBehaviour
         if (nextData != null)
         {
             // Below the max level the panel offers a level-up; at the max level with further data
-            // it offers a rank-up. When nextData is null neither button's visibility is changed
-            // here.
+            // it offers a rank-up. When nextData is null both buttons are hidden.
             if (currentData.m_level < currentData.m_maxLevel)
             {
                 buttonUpgrade.SetActive(true);
@@ -537,6 +536,11 @@ public partial class UIShop : MonoBehaviour
                 SpriteText sStarUp   = uibuttonUpgrade.transform.FindChild("UpgradeText").GetComponent<SpriteText>();
                 sStarUp.Text         = DataTables.GetTextDataByID(802);
             }
+        }
+        else
+        {
+            buttonUpgrade.SetActive(false);
+            buttonStarUp.SetActive(false);
         }
         
         // Material
