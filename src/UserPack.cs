@@ -134,8 +134,12 @@ public class UserPack : MonoBehaviour
             return;
         }
 
-        // Charges the cost of the level being left, then advances; the store can go negative here,
-        // e.g. 10 - 501 = -491 from level 0.
+        // Charges the cost of the level being left, then advances; a store short of the cost is
+        // left as it is.
+        if (m_itemMp < m_upgradeMp[m_currentMpLevel])
+        {
+            return;
+        }
         m_itemMp -= m_upgradeMp[m_currentMpLevel++];
     }
 
