@@ -130,9 +130,9 @@ namespace Game.Tests
 		[Fact]
 		public void RequestIsSignedAndVersionErrorAndNeedLoginRepliesStopIt()
 		{
-			// The stand-in never sends these two replies: a reply source of the test's own, in the game's wire format.
+			// The stand-in never sends these two replies, nor withholds one (null): a reply source of the test's own, in
+			// the game's wire format.
 			List<Dictionary<string, string>> received = new List<Dictionary<string, string>>();
-			// null: no reply at all.
 			Queue<string> replies = new Queue<string>(new[] { "{\"versionError\":\"9.9\"}", "{\"url\":\"http://update.test/\"}", null, "{\"needLogin\":true}" });
 			HttpListener listener = new HttpListener();
 			string address = "127.0.0.1:" + Program.FreePort();
